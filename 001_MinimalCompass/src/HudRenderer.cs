@@ -25,7 +25,7 @@ public class HudRenderer : IRenderer, IDisposable {
 	public WaypointMapLayer? wpLayer;
 	private IShaderProgram? shader;
 	private IEnumerable<Waypoint>? waypoints;
-	private Margins margins = new Margins(10);
+	private Margins margins = new Margins(0, 10);
 	private readonly Matrixf mvMatrix = new Matrixf();
 	private readonly List<DirectionMarker> directionMarkers = new List<DirectionMarker>(4);
 	private readonly List<DirectionMarker> moreDirectionMarkers = new List<DirectionMarker>(4);

@@ -1,0 +1,212 @@
+// The host's part of starting the mods: both sides, the three mods and the two stand-in optional
+// mods, one operator player at 0 100 0, and the verbs that drive them.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Host;
+using Vintagestory.API.Common;
+using Vintagestory.API.MathTools;
+using Vintagestory.GameContent;
+
+namespace Example;
+
+public class ExampleSession
+{
+    public readonly GameHost Host;
+    public readonly string Root;
+
+    public ExampleSession(string dataPath, Action<string>? print = null)
+    {
+        Root = GameHost.FindRoot();
+        var mods = new List<ModSource>
+        {
+            ModSource.Game(Root),
+            ModSource.ConfigLib(Root),
+            ModSource.Cartographer(Root),
+            ModSource.FromFolder(Path.Combine(Root, "001_MinimalCompass"), typeof(MinimalCompass.MinimalCompassModSystem).Assembly),
+        };
+        Host = new GameHost(dataPath, mods) { OnPrint = print };
+        Host.Start();
+        Host.JoinPlayer("player", true, new Vec3d(0, 100, 0));
+    }
+
+    /// <summary>Runs one input line; returns what it printed.</summary>
+    public List<string> Run(string line)
+    {
+        int before = Host.Output.Count;
+        line = line.Trim();
+        if (line.Length > 0 && !line.StartsWith("#"))
+        {
+            try
+            {
+                Do(line);
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            {
+                Host.Print("error: " + e.Message);
+            }
+        }
+        return Host.Output.Skip(before).ToList();
+    }
+
+    private static double D(string s) => double.Parse(s, CultureInfo.InvariantCulture);
+
+    private void Do(string line)
+    {
+        if (line.StartsWith("."))
+        {
+            Host.Print(Host.RunClientCommand(line.Substring(1)).StatusMessage);
+            return;
+        }
+        if (line.StartsWith("/"))
+        {
+            Host.Print(Host.RunServerCommand(line.Substring(1)).StatusMessage);
+            return;
+        }
+        var w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var client = Host.Client;
+        var player = Host.ServerPlayer;
+        switch (w[0])
+        {
+            case "tick":
+                Host.Tick((float)D(w[1]));
+                Host.Print($"time is now {Host.ElapsedMilliseconds / 1000.0:0.##} s");
+                break;
+            case "key":
+                if (!client.HostInput.Press(w[1])) Host.Print("no hotkey " + w[1]);
+                break;
+            case "hold":
+            case "release":
+                SetControl(w[1], w[0] == "hold");
+                break;
+            case "frame":
+                foreach (var item in client.HostRender.RenderFrame(1 / 60f)) Host.Print("drawn: " + item);
+                PrintHuds();
+                break;
+            case "gui":
+                foreach (var dialog in client.HostGui.OpenedGuis)
+                {
+                    Host.Print("dialog " + dialog.GetType().Name);
+                    foreach (var kv in dialog.Composers)
+                        foreach (var element in kv.Value.Elements) Host.Print($"  {kv.Key}: {element}");
+                }
+                break;
+            case "configlib":
+                Host.Print(ConfigLibScreen(w[1], w.Length > 2 ? w[2] : null));
+                break;
+            case "give":
+                Give(w[1], w.Length > 2 ? int.Parse(w[2]) : 1);
+                break;
+            case "slot":
+                player.InventoryManager.ActiveHotbarSlotNumber = int.Parse(w[1]);
+                Host.Sync();
+                Host.Print($"slot {w[1]}: {player.InventoryManager.ActiveHotbarSlot}");
+                break;
+            case "tp":
+                player.Entity.TeleportTo(new Vec3d(D(w[1]), D(w[2]), D(w[3])));
+                Host.Sync();
+                Host.Print($"at {player.Entity.ServerPos}");
+                break;
+            case "look":
+                float yaw = (float)(D(w[1]) * GameMath.DEG2RAD);
+                Host.ClientPlayer.CameraYaw = yaw;
+                player.Entity.ServerPos.Yaw = yaw;
+                Host.Print($"looking at yaw {w[1]}");
+                break;
+            case "waypoint":
+                client.Loader.GetModSystem<WorldMapManager>().MapLayers.OfType<WaypointMapLayer>().First().ownWaypoints.Add(new Waypoint
+                {
+                    Position = new Vec3d(D(w[1]), D(w[2]), D(w[3])),
+                    Pinned = bool.Parse(w[4]),
+                    Title = string.Join(" ", w.Skip(5)),
+                    Color = unchecked((int)0xFFFFFFFF),
+                    OwningPlayerUid = player.PlayerUID,
+                });
+                Host.Print("waypoint added");
+                break;
+            case "sharedwaypoint":
+                var shared = client.Loader.GetModSystem<WorldMapManager>().MapLayers.OfType<NB.Cartographer.SharedWaypointMapLayer>().FirstOrDefault();
+                if (shared == null) { Host.Print("Cartographer is not loaded"); break; }
+                shared.clientWaypoints.Add(new NB.Cartographer.SharedWaypoint
+                {
+                    Position = new Vec3d(D(w[1]), D(w[2]), D(w[3])),
+                    PlayerName = w[4],
+                    Title = string.Join(" ", w.Skip(5)),
+                    Color = unchecked((int)0xFFFFFFFF),
+                });
+                Host.Print("shared waypoint added");
+                break;
+            case "entities":
+                foreach (var e in Host.Server.HostWorld.Entities.Values) Host.Print($"{e.EntityId} {e.Code} at {e.ServerPos}");
+                break;
+            case "dump":
+                var entity = Host.Server.HostWorld.GetEntityById(long.Parse(w[1]));
+                Host.Print(entity == null ? "no such entity" : $"{entity.EntityId} {entity.Code} at {entity.ServerPos} watched {entity.WatchedAttributes}");
+                break;
+            case "priv":
+                Host.SetPrivilege(w[2], w[1] == "grant");
+                Host.Print($"privilege {w[2]} {(w[1] == "grant" ? "granted" : "revoked")}");
+                break;
+            default:
+                Host.Print("unknown verb " + w[0]);
+                break;
+        }
+    }
+
+    private void SetControl(string control, bool on)
+    {
+        foreach (var entity in new[] { Host.ServerPlayer.Entity, Host.ClientPlayer.Entity })
+        {
+            var c = entity.Controls;
+            switch (control)
+            {
+                case "forward": c.Forward = on; break;
+                case "backward": c.Backward = on; break;
+                case "left": c.Left = on; break;
+                case "right": c.Right = on; break;
+                case "jump": c.Jump = on; break;
+                case "sneak": c.Sneak = on; break;
+                case "sprint": c.Sprint = on; break;
+                default: throw new ArgumentException("unknown control " + control);
+            }
+        }
+        Host.Print($"{control} {(on ? "held" : "released")}");
+    }
+
+    private void Give(string code, int quantity)
+    {
+        var collectible = Host.Server.HostWorld.GetCollectible(new AssetLocation(code));
+        if (collectible == null) { Host.Print("no item or block " + code); return; }
+        var inv = Host.ServerPlayer.InventoryManager;
+        var slot = inv.ActiveHotbarSlot.Empty ? inv.ActiveHotbarSlot : inv.Hotbar.FirstOrDefault(s => s.Empty);
+        if (slot == null) { Host.Print("hotbar is full"); return; }
+        slot.Itemstack = new ItemStack(collectible, quantity);
+        Host.Sync();
+        var info = new System.Text.StringBuilder();
+        var clientSlot = Host.ClientPlayer.InventoryManager.Hotbar[inv.Hotbar.GetSlotId(slot)];
+        clientSlot.Itemstack.Collectible.GetHeldItemInfo(clientSlot, info, Host.Client.HostWorld, false);
+        Host.Print($"gave {quantity}x {clientSlot.Itemstack.GetName()} ({code}) in slot {inv.Hotbar.GetSlotId(slot)}");
+        if (info.Length > 0) Host.Print(info.ToString().TrimEnd());
+    }
+
+    private string ConfigLibScreen(string domain, string? button)
+    {
+        var configLib = Host.Client.Loader.GetModSystem<ConfigLib.ConfigLibModSystem>();
+        if (configLib == null) return "ConfigLib is not loaded";
+        if (ImGuiFrame.Unavailable is string why) return why;
+        int vertices = configLib.Draw(domain, new ConfigLib.ControlButtons { Save = button == "save", Defaults = button == "defaults" });
+        return $"drew the {domain} settings screen ({vertices} vertices)";
+    }
+
+    private void PrintHuds()
+    {
+        foreach (var dialog in Host.Client.HostGui.OpenedGuis)
+            foreach (var kv in dialog.Composers)
+                foreach (var element in kv.Value.Elements.OfType<Vintagestory.API.Client.GuiElementDynamicText>())
+                    Host.Print($"hud {kv.Key}: \"{element.Text}\"");
+        var info = Host.Client.BlockInfoHud?.Bounds;
+        if (info != null) Host.Print($"block info hud at y {info.fixedY:0.##}");
+    }
+}

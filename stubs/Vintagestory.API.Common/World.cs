@@ -1,0 +1,43 @@
+// Stand-in of the game's API (Vintagestory.API.Common), written from this project's calls.
+using System;
+using Vintagestory.API.Common.Entities;
+using Vintagestory.API.MathTools;
+
+namespace Vintagestory.API.Common
+{
+    public interface IWorldAccessor
+    {
+        EnumAppSide Side { get; }
+        ICoreAPI Api { get; }
+        Random Rand { get; }
+        long ElapsedMilliseconds { get; }
+        IBlockAccessor BlockAccessor { get; }
+        IPlayer[] AllOnlinePlayers { get; }
+
+        IPlayer PlayerByUid(string playerUid);
+        Item GetItem(AssetLocation itemCode);
+        Block GetBlock(AssetLocation blockCode);
+        Block GetBlock(int blockId);
+        EntityProperties GetEntityType(AssetLocation entityCode);
+
+        Entity GetEntityById(long entityId);
+        void SpawnEntity(Entity entity);
+        void DespawnEntity(Entity entity, EntityDespawnData reason);
+        Entity[] GetEntitiesAround(Vec3d position, float horRange, float vertRange, ActionConsumable<Entity> matches = null);
+        Entity GetNearestEntity(Vec3d position, float horRange, float vertRange, ActionConsumable<Entity> matches = null);
+
+        long RegisterGameTickListener(Action<float> onGameTick, int millisecondInterval, int initialDelayOffsetMs = 0);
+        long RegisterCallback(Action<float> onDelayedCallback, int millisecondDelay);
+        void UnregisterGameTickListener(long listenerId);
+        void UnregisterCallback(long listenerId);
+    }
+
+    public interface IBlockAccessor
+    {
+        Block GetBlock(BlockPos pos);
+        Block GetBlock(int x, int y, int z);
+        void SetBlock(int blockId, BlockPos pos);
+        BlockEntity GetBlockEntity(BlockPos pos);
+        T GetBlockEntity<T>(BlockPos pos) where T : BlockEntity;
+    }
+}
