@@ -26,6 +26,7 @@ public class ExampleSession
             ModSource.ConfigLib(Root),
             ModSource.Cartographer(Root),
             ModSource.FromFolder(Path.Combine(Root, "001_MinimalCompass"), typeof(MinimalCompass.MinimalCompassModSystem).Assembly),
+            ModSource.FromFolder(Path.Combine(Root, "002_RealSmoke"), typeof(RealSmoke.RealSmokeModSystem).Assembly),
         };
         Host = new GameHost(dataPath, mods) { OnPrint = print };
         Host.Start();
@@ -137,6 +138,23 @@ public class ExampleSession
                     Color = unchecked((int)0xFFFFFFFF),
                 });
                 Host.Print("shared waypoint added");
+                break;
+            case "place":
+                var block = Host.Server.HostWorld.GetBlock(new AssetLocation(w[1]));
+                if (block == null) { Host.Print("no block " + w[1]); break; }
+                var at = new BlockPos(int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]));
+                Host.Server.HostWorld.SetBlock(block.Id, at);
+                Host.Sync();
+                Host.Print($"placed {block.Code} at {at}");
+                break;
+            case "spawn":
+                var type = Host.Server.HostWorld.GetEntityType(new AssetLocation(w[1]));
+                if (type == null) { Host.Print("no entity type " + w[1]); break; }
+                var spawned = Host.Registry.CreateEntity(type);
+                spawned.ServerPos.SetPos(D(w[2]), D(w[3]), D(w[4]));
+                Host.Server.HostWorld.SpawnEntity(spawned);
+                Host.Sync();
+                Host.Print($"spawned {spawned.Code} with id {spawned.EntityId}");
                 break;
             case "entities":
                 foreach (var e in Host.Server.HostWorld.Entities.Values) Host.Print($"{e.EntityId} {e.Code} at {e.ServerPos}");

@@ -15,7 +15,12 @@ public class Session : IDisposable
     public readonly string DataPath = Path.Combine(Path.GetTempPath(), "games-tests-" + Guid.NewGuid().ToString("N"));
     public readonly ExampleSession Example;
 
-    public Session() { Example = new ExampleSession(DataPath); }
+    /// <param name="prepare">Runs on the data folder before the start, to lay config files there.</param>
+    public Session(Action<string>? prepare = null)
+    {
+        prepare?.Invoke(DataPath);
+        Example = new ExampleSession(DataPath);
+    }
 
     public GameHost Host => Example.Host;
 

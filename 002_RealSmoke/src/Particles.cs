@@ -147,7 +147,7 @@ namespace RealSmoke
 				Size = NatFloat.createUniform(0.22f, 0.1F),
 				GravityEffect = NatFloat.createUniform(0f, 0.35f),
 				OpacityEvolve = EvolvingNatFloat.create(EnumTransformFunction.LINEAR, -255),
-				SizeEvolve = EvolvingNatFloat.create(EnumTransformFunction.QUADRATIC, -0.5),
+				SizeEvolve = EvolvingNatFloat.create(EnumTransformFunction.QUADRATIC, -0.5f),
 				Quantity = emberQuantity,
 				DieInLiquid = true,
 				SecondarySpawnInterval = NatFloat.createUniform(0.2f, 0.1f),

@@ -207,7 +207,8 @@ namespace RealSmoke
 						// Has to be 1 since otherwise the measurement returned is always 1 behind
 						return k + 1;
 					}
-					return -1;
+					// The stack goes on upwards: keep looking for its top.
+					continue;
 				}
 				// An opaque block before any chimney ends the scan with no outlet.
 				if (block.AllSidesOpaque)

@@ -103,8 +103,8 @@ namespace Host
             foreach (var kv in byFile)
             {
                 string category = kv.Key.Path.Split('/')[0];
-                if (!registry.TypeFiles.TryGetValue(category, out var list)) registry.TypeFiles[category] = list = new List<JObject>();
-                list.Add(kv.Value);
+                if (!registry.TypeFiles.TryGetValue(category, out var list)) registry.TypeFiles[category] = list = new List<(string, JObject)>();
+                list.Add((kv.Key.Domain, kv.Value));
             }
         }
 

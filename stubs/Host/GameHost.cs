@@ -49,6 +49,10 @@ namespace Host
         /// <summary>Called with each printed line, as it is printed.</summary>
         public Action<string> OnPrint;
         public long ElapsedMilliseconds;
+        /// <summary>The climate everywhere, as plain settings: degrees Celsius, rainfall 0..1, wind in blocks per second.</summary>
+        public float Temperature = 15;
+        public float Rainfall = 0.5f;
+        public Vec3d Wind = new Vec3d(0.5, 0, 0);
         public long NextEntityId = 1;
         public HostPlayer ServerPlayer, ClientPlayer;
         private readonly HostWorldPlayerData playerData = new HostWorldPlayerData();

@@ -14,14 +14,14 @@ namespace Host
     {
         public readonly Dictionary<string, Type> ItemClasses = new Dictionary<string, Type> { ["Item"] = typeof(Item) };
         public readonly Dictionary<string, Type> BlockClasses = new Dictionary<string, Type> { ["Block"] = typeof(Block) };
-        public readonly Dictionary<string, Type> BlockEntityClasses = new Dictionary<string, Type> { ["Generic"] = typeof(BlockEntity) };
+        public readonly Dictionary<string, Type> BlockEntityClasses = new Dictionary<string, Type>();
         public readonly Dictionary<string, Type> BlockEntityBehaviorClasses = new Dictionary<string, Type>();
         public readonly Dictionary<string, Type> EntityClasses = new Dictionary<string, Type> { ["EntityPlayer"] = typeof(EntityPlayer), ["Entity"] = typeof(Entity) };
         public readonly Dictionary<string, Type> EntityBehaviorClasses = new Dictionary<string, Type>();
         public readonly Dictionary<string, Type> EntityRendererClasses = new Dictionary<string, Type>();
 
         /// <summary>The type files of every domain, after patches: "itemtypes", "blocktypes", "entities".</summary>
-        public readonly Dictionary<string, List<JObject>> TypeFiles = new Dictionary<string, List<JObject>>();
+        public readonly Dictionary<string, List<(string domain, JObject json)>> TypeFiles = new Dictionary<string, List<(string, JObject)>>();
 
         public readonly Dictionary<AssetLocation, EntityProperties> EntityTypes = new Dictionary<AssetLocation, EntityProperties>();
 
@@ -49,9 +49,10 @@ namespace Host
         public IEnumerable<(AssetLocation code, Dictionary<string, string> variant, JObject json)> Expand(string category)
         {
             if (!TypeFiles.TryGetValue(category, out var files)) yield break;
-            foreach (var json in files)
+            foreach (var (domain, json) in files)
             {
-                var baseCode = new AssetLocation(json["code"].ToString());
+                string code = json["code"].ToString();
+                var baseCode = code.Contains(':') ? new AssetLocation(code) : new AssetLocation(domain, code);
                 var combos = new List<(string path, Dictionary<string, string> variant)> { (baseCode.Path, new Dictionary<string, string>()) };
                 if (json["variantgroups"] is JArray groups)
                 {

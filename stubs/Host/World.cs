@@ -6,6 +6,7 @@ using System.Linq;
 using Vintagestory.API.Client;
 using Vintagestory.API.Common;
 using Vintagestory.API.Common.Entities;
+using Vintagestory.API.Config;
 using Vintagestory.API.MathTools;
 using Vintagestory.API.Server;
 
@@ -85,6 +86,58 @@ namespace Host
         public T GetBlockEntity<T>(BlockPos pos) where T : BlockEntity => GetBlockEntity(pos) as T;
 
         public bool IsFullyLoadedChunk(BlockPos pos) => true;
+
+        private class HostChunk : IWorldChunk
+        {
+            public Entity[] Entities { get; set; }
+            public int EntitiesCount => Entities.Length;
+        }
+
+        /// <summary>Every chunk is loaded; a chunk lists the entities standing in its 32 blocks.</summary>
+        public IWorldChunk GetChunk(int chunkX, int chunkY, int chunkZ)
+        {
+            int size = GlobalConstants.ChunkSize;
+            return new HostChunk
+            {
+                Entities = Entities.Values.Where(e => e.State != EnumEntityState.Despawned
+                    && Math.Floor(e.SidedPos.X / size) == chunkX && Math.Floor(e.SidedPos.Y / size) == chunkY && Math.Floor(e.SidedPos.Z / size) == chunkZ).ToArray()
+            };
+        }
+
+        public IWorldChunk GetChunkAtBlockPos(BlockPos pos)
+        {
+            int size = GlobalConstants.ChunkSize;
+            return GetChunk((int)Math.Floor(pos.X / (double)size), (int)Math.Floor(pos.Y / (double)size), (int)Math.Floor(pos.Z / (double)size));
+        }
+
+        public ClimateCondition GetClimateAt(BlockPos pos, EnumGetClimateMode mode = EnumGetClimateMode.NowValues) => new ClimateCondition { Temperature = side.Host.Temperature, Rainfall = side.Host.Rainfall };
+
+        public Vec3d GetWindSpeedAt(BlockPos pos) => side.Host.Wind.Clone();
+
+        /// <summary>0 where rain falls on the block; else the horizontal distance to the nearest such column, or 99.</summary>
+        public int GetDistanceToRainFall(BlockPos pos, int horizontalSearchWidth = 4, int verticalSearchWidth = 1)
+        {
+            int best = 99;
+            for (int dx = -horizontalSearchWidth; dx <= horizontalSearchWidth; dx++)
+                for (int dz = -horizontalSearchWidth; dz <= horizontalSearchWidth; dz++)
+                    for (int dy = -verticalSearchWidth; dy <= verticalSearchWidth; dy++)
+                    {
+                        int dist = Math.Max(Math.Abs(dx), Math.Abs(dz));
+                        if (dist < best && OpenToSky(new BlockPos(pos.X + dx, pos.Y + dy, pos.Z + dz))) best = dist;
+                    }
+            return best;
+        }
+
+        private bool OpenToSky(BlockPos pos)
+        {
+            if (GetBlock(pos).IsSolid) return false;
+            return !BlockIds.Keys.Any(p => p.X == pos.X && p.Z == pos.Z && p.Y > pos.Y && Blocks[BlockIds[p]].IsSolid);
+        }
+
+        public void SpawnParticles(IParticlePropertiesProvider particlePropertiesProvider, IPlayer dualCallByPlayer = null)
+        {
+            GameHost.Log(side, "particles", particlePropertiesProvider.Describe());
+        }
 
         // Entities
 

@@ -26,6 +26,8 @@ namespace Vintagestory.API.Common
         Entity[] GetEntitiesAround(Vec3d position, float horRange, float vertRange, ActionConsumable<Entity> matches = null);
         Entity GetNearestEntity(Vec3d position, float horRange, float vertRange, ActionConsumable<Entity> matches = null);
 
+        void SpawnParticles(IParticlePropertiesProvider particlePropertiesProvider, IPlayer dualCallByPlayer = null);
+
         long RegisterGameTickListener(Action<float> onGameTick, int millisecondInterval, int initialDelayOffsetMs = 0);
         long RegisterCallback(Action<float> onDelayedCallback, int millisecondDelay);
         void UnregisterGameTickListener(long listenerId);
@@ -39,5 +41,10 @@ namespace Vintagestory.API.Common
         void SetBlock(int blockId, BlockPos pos);
         BlockEntity GetBlockEntity(BlockPos pos);
         T GetBlockEntity<T>(BlockPos pos) where T : BlockEntity;
+        IWorldChunk GetChunkAtBlockPos(BlockPos pos);
+        IWorldChunk GetChunk(int chunkX, int chunkY, int chunkZ);
+        ClimateCondition GetClimateAt(BlockPos pos, EnumGetClimateMode mode = EnumGetClimateMode.NowValues);
+        int GetDistanceToRainFall(BlockPos pos, int horizontalSearchWidth = 4, int verticalSearchWidth = 1);
+        Vec3d GetWindSpeedAt(BlockPos pos);
     }
 }
