@@ -3,7 +3,7 @@ namespace Cairo
 {
     public enum Format { Argb32, Rgb24, A8 }
 
-    public class ImageSurface : System.IDisposable
+    public partial class ImageSurface : System.IDisposable
     {
         public int Width { get; }
         public int Height { get; }
@@ -11,7 +11,7 @@ namespace Cairo
         public void Dispose() { }
     }
 
-    public class Context : System.IDisposable
+    public partial class Context : System.IDisposable
     {
         public ImageSurface Target { get; }
         public Context(ImageSurface surface) { Target = surface; }

@@ -87,7 +87,10 @@ namespace Host
             {
                 foreach (var asset in GetMany(category + "/").Where(a => a.Location.Path.EndsWith(".json")))
                 {
-                    byFile[asset.Location] = JObject.Parse(asset.ToText());
+                    var json = JObject.Parse(asset.ToText());
+                    // A type's code is in the domain of the mod whose file it is.
+                    if (json["code"] != null && !json["code"].ToString().Contains(':')) json["code"] = asset.Location.Domain + ":" + json["code"];
+                    byFile[asset.Location] = json;
                 }
             }
             foreach (var asset in GetMany("patches/").Where(a => a.Location.Path.EndsWith(".json")))

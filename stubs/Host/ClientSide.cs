@@ -70,7 +70,7 @@ namespace Host
         }
     }
 
-    public class HostGui : IGuiAPI
+    public partial class HostGui : IGuiAPI
     {
         private readonly ClientSide capi;
         public HostGui(ClientSide capi) { this.capi = capi; }
@@ -78,7 +78,7 @@ namespace Host
         public GuiComposer CreateCompo(string dialogName, ElementBounds bounds) => new GuiComposer(capi, dialogName, bounds);
     }
 
-    public class ClientSide : SideApi, ICoreClientAPI
+    public partial class ClientSide : SideApi, ICoreClientAPI
     {
         public readonly HostRender HostRender;
         public readonly HostSettings HostSettings = new HostSettings();

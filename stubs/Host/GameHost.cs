@@ -218,6 +218,7 @@ namespace Host
             {
                 cw.DespawnEntity(ce, new EntityDespawnData { Reason = EnumDespawnReason.Removed });
             }
+            HostMounts.Mirror(sw, cw);
 
             if (ServerPlayer != null && ClientPlayer != null)
             {

@@ -91,7 +91,7 @@ namespace Host
         }
     }
 
-    public class HostNetwork : IServerNetworkAPI, IClientNetworkAPI
+    public partial class HostNetwork : IServerNetworkAPI, IClientNetworkAPI
     {
         public readonly GameHost Host;
         private readonly Dictionary<string, HostChannel> channels = new Dictionary<string, HostChannel>();

@@ -7,7 +7,7 @@ using Vintagestory.API.Server;
 
 namespace Host
 {
-    public class HostInventoryManager : IPlayerInventoryManager
+    public partial class HostInventoryManager : IPlayerInventoryManager
     {
         public readonly InventoryGeneric Hotbar;
 

@@ -10,7 +10,7 @@ using Vintagestory.API.Datastructures;
 
 namespace Host
 {
-    public class ClassRegistry
+    public partial class ClassRegistry
     {
         public readonly Dictionary<string, Type> ItemClasses = new Dictionary<string, Type> { ["Item"] = typeof(Item) };
         public readonly Dictionary<string, Type> BlockClasses = new Dictionary<string, Type> { ["Block"] = typeof(Block) };
@@ -116,6 +116,7 @@ namespace Host
                 if (json["behaviors"] is JArray behaviors) props.BehaviorsAsJsonObj = behaviors.Select(b => new JsonObject(b)).ToList();
                 if (json["hitboxSize"] is JObject hb) props.HitBoxSize = new Vec2f((float)hb["x"], (float)hb["y"]);
                 if (json["eyeHeight"] != null) props.EyeHeight = (double)json["eyeHeight"];
+                if (json["client"] is JObject client) props.Client.Renderer = client["renderer"]?.ToString();
                 EntityTypes[code] = props;
             }
         }

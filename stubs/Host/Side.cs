@@ -41,7 +41,7 @@ namespace Host
         }
     }
 
-    public abstract class SideApi : ICoreAPI
+    public abstract partial class SideApi : ICoreAPI
     {
         public readonly GameHost Host;
         public readonly HostModLoader Loader = new HostModLoader();

@@ -11,7 +11,7 @@ using Vintagestory.API.Server;
 
 namespace Host
 {
-    public class HostWorld : IServerWorldAccessor, IClientWorldAccessor, IBlockAccessor
+    public partial class HostWorld : IServerWorldAccessor, IClientWorldAccessor, IBlockAccessor
     {
         public readonly SideApi side;
         public readonly List<Block> Blocks = new List<Block>();
@@ -76,6 +76,7 @@ namespace Host
                 var be = (BlockEntity)Activator.CreateInstance(type);
                 be.Pos = pos;
                 be.Block = block;
+                be.CreateBehaviors(block, this);
                 BlockEntities[pos] = be;
                 be.Initialize(side);
             }
@@ -98,6 +99,7 @@ namespace Host
             entity.Pos.SetFrom(entity.ServerPos);
             Entities[entity.EntityId] = entity;
             entity.OnEntitySpawn();
+            OnSpawned(entity);
         }
 
         public void DespawnEntity(Entity entity, EntityDespawnData reason)
@@ -106,6 +108,7 @@ namespace Host
             entity.State = EnumEntityState.Despawned;
             entity.DespawnReason = reason;
             entity.OnEntityDespawn(reason);
+            OnDespawned(entity);
         }
 
         public Entity[] GetEntitiesAround(Vec3d position, float horRange, float vertRange, ActionConsumable<Entity> matches = null)

@@ -10,7 +10,7 @@ namespace Vintagestory.API.Client
 
     public enum EnumTextOrientation { Left, Right, Center, Justify }
 
-    public class ElementBounds
+    public partial class ElementBounds
     {
         public double fixedX, fixedY, fixedWidth, fixedHeight;
         public EnumDialogArea Alignment = EnumDialogArea.None;
@@ -33,7 +33,7 @@ namespace Vintagestory.API.Client
         public override string ToString() => $"{fixedX:0.##},{fixedY:0.##} {fixedWidth:0.##}x{fixedHeight:0.##}";
     }
 
-    public static class ElementStdBounds
+    public static partial class ElementStdBounds
     {
         public static ElementBounds AutosizedMainDialog => new ElementBounds { Alignment = EnumDialogArea.CenterMiddle };
     }
@@ -47,7 +47,7 @@ namespace Vintagestory.API.Client
         public double UnscaledFontsize;
     }
 
-    public class CairoFont : FontConfig
+    public partial class CairoFont : FontConfig
     {
         public EnumTextOrientation Orientation = EnumTextOrientation.Left;
 
@@ -58,7 +58,7 @@ namespace Vintagestory.API.Client
         public static CairoFont WhiteDetailText() => new CairoFont { Color = GuiStyle.DialogDefaultTextColor, UnscaledFontsize = GuiStyle.DetailFontSize, Fontname = GuiStyle.StandardFontName };
     }
 
-    public static class GuiStyle
+    public static partial class GuiStyle
     {
         /// <summary>Gap between a dialog and the screen's edge; a field, so that code loads it.</summary>
         public static double DialogToScreenPadding = 10;
@@ -72,7 +72,7 @@ namespace Vintagestory.API.Client
     }
 
     /// <summary>One element added to a composer, as the stand-in keeps it.</summary>
-    public class GuiElement
+    public partial class GuiElement
     {
         public string Kind;
         public string Key;
@@ -92,18 +92,19 @@ namespace Vintagestory.API.Client
         public string GetText() => Text;
     }
 
-    public class GuiComposer
+    public partial class GuiComposer
     {
         public readonly string DialogName;
         public ElementBounds Bounds;
         public readonly List<GuiElement> Elements = new List<GuiElement>();
         public bool Composed;
-        internal ICoreClientAPI Api;
+        public ICoreClientAPI Api;
 
         public GuiComposer(ICoreClientAPI api, string dialogName, ElementBounds bounds) { Api = api; DialogName = dialogName; Bounds = bounds; }
 
         public GuiComposer AddElement(GuiElement element, string key = null)
         {
+            if (!Adding) return this;
             if (key != null) element.Key = key;
             Elements.Add(element);
             return this;
@@ -144,13 +145,13 @@ namespace Vintagestory.API.Client
         }
     }
 
-    public interface IGuiAPI
+    public partial interface IGuiAPI
     {
         List<GuiDialog> OpenedGuis { get; }
         GuiComposer CreateCompo(string dialogName, ElementBounds bounds);
     }
 
-    public abstract class GuiDialog
+    public abstract partial class GuiDialog
     {
         protected ICoreClientAPI capi;
         public GuiDialogComposers Composers = new GuiDialogComposers();
@@ -178,6 +179,7 @@ namespace Vintagestory.API.Client
             opened = false;
             capi.Gui.OpenedGuis.Remove(this);
             OnGuiClosed();
+            OnClosed?.Invoke();
             return true;
         }
     }

@@ -5,7 +5,7 @@ using Vintagestory.API.Common;
 
 namespace Vintagestory.API.Client
 {
-    public interface ICoreClientAPI : ICoreAPI
+    public partial interface ICoreClientAPI : ICoreAPI
     {
         new IClientWorldAccessor World { get; }
         new IClientNetworkAPI Network { get; }
@@ -22,7 +22,7 @@ namespace Vintagestory.API.Client
         void RegisterEntityRendererClass(string className, Type rendererType);
     }
 
-    public interface IClientWorldAccessor : IWorldAccessor
+    public partial interface IClientWorldAccessor : IWorldAccessor
     {
         IClientPlayer Player { get; }
     }
@@ -60,7 +60,7 @@ namespace Vintagestory.API.Client
         void SendPacket<T>(T message);
     }
 
-    public interface IClientNetworkAPI : INetworkAPI
+    public partial interface IClientNetworkAPI : INetworkAPI
     {
         new IClientNetworkChannel RegisterChannel(string channelName);
         IClientNetworkChannel GetChannel(string channelName);

@@ -17,7 +17,7 @@ namespace Vintagestory.API.Common.Entities
         public DamageSource DamageSourceForDeath;
     }
 
-    public class EntityPos
+    public partial class EntityPos
     {
         public double X, Y, Z;
         public float Yaw, Pitch, Roll;
@@ -45,7 +45,7 @@ namespace Vintagestory.API.Common.Entities
         public override string ToString() => $"{X:0.##} {Y:0.##} {Z:0.##}";
     }
 
-    public class EntityProperties
+    public partial class EntityProperties
     {
         public AssetLocation Code;
         public string Class;
@@ -66,7 +66,7 @@ namespace Vintagestory.API.Common.Entities
     /// <summary>
     /// An entity of one side. The server's are mirrored to the client by the host each tick.
     /// </summary>
-    public class Entity
+    public partial class Entity
     {
         public long EntityId;
         public AssetLocation Code;
@@ -160,7 +160,7 @@ namespace Vintagestory.API.Common.Entities
         public virtual void TeleportToDouble(double x, double y, double z) => TeleportTo(new Vec3d(x, y, z));
     }
 
-    public abstract class EntityBehavior
+    public abstract partial class EntityBehavior
     {
         public Entity entity;
 

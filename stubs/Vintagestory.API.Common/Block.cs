@@ -6,7 +6,7 @@ using Vintagestory.API.MathTools;
 namespace Vintagestory.API.Common
 {
     /// <summary>A block type placed in the world's sparse map; air has id 0.</summary>
-    public class Block : CollectibleObject
+    public partial class Block : CollectibleObject
     {
         public int BlockId => Id;
         public string EntityClass;
@@ -23,7 +23,7 @@ namespace Vintagestory.API.Common
     }
 
     /// <summary>The data and logic kept at one placed block.</summary>
-    public class BlockEntity
+    public partial class BlockEntity
     {
         public ICoreAPI Api;
         public BlockPos Pos;
@@ -31,16 +31,22 @@ namespace Vintagestory.API.Common
         public List<BlockEntityBehavior> Behaviors = new List<BlockEntityBehavior>();
         public readonly List<long> TickHandlers = new List<long>();
 
-        public virtual void Initialize(ICoreAPI api)
+        /// <summary>Makes the behaviours the block type lists; the host calls it before Initialize.</summary>
+        public virtual void CreateBehaviors(Block block, IWorldAccessor worldForResolve)
         {
-            Api = api;
-            foreach (var entry in Block.BlockEntityBehaviors)
+            foreach (var entry in block.BlockEntityBehaviors)
             {
                 var behavior = Host.GameHost.Current.Registry.CreateBlockEntityBehavior(entry["name"].AsString(), this);
                 if (behavior == null) continue;
+                behavior.properties = entry["properties"];
                 Behaviors.Add(behavior);
-                behavior.Initialize(api, entry["properties"]);
             }
+        }
+
+        public virtual void Initialize(ICoreAPI api)
+        {
+            Api = api;
+            foreach (var behavior in Behaviors) behavior.Initialize(api, behavior.properties);
         }
 
         public T GetBehavior<T>() where T : class
@@ -69,13 +75,13 @@ namespace Vintagestory.API.Common
             foreach (var b in Behaviors) b.OnBlockRemoved();
         }
 
-        public virtual void MarkDirty(bool redrawOnClient = false) { }
+        public virtual void MarkDirty(bool redrawOnClient = false, IPlayer skipPlayer = null) { }
 
         public virtual void ToTreeAttributes(ITreeAttribute tree) { }
         public virtual void FromTreeAttributes(ITreeAttribute tree, IWorldAccessor worldAccessForResolve) { }
     }
 
-    public abstract class BlockEntityBehavior
+    public abstract partial class BlockEntityBehavior
     {
         public BlockEntity Blockentity;
         public ICoreAPI Api;

@@ -9,7 +9,7 @@ namespace Vintagestory.API.Common
     public enum EnumItemClass { Block, Item }
 
     /// <summary>An item or block type, made by the host from a type file through the class registry.</summary>
-    public abstract class CollectibleObject
+    public abstract partial class CollectibleObject
     {
         public int Id;
         public AssetLocation Code;
@@ -55,9 +55,9 @@ namespace Vintagestory.API.Common
         public ITreeAttribute Attributes = new TreeAttribute();
 
         public ItemStack() { }
-        public ItemStack(CollectibleObject collectible, int stacksize = 1) { Collectible = collectible; StackSize = stacksize; }
-        public ItemStack(Item item, int stacksize = 1) : this((CollectibleObject)item, stacksize) { }
-        public ItemStack(Block block, int stacksize = 1) : this((CollectibleObject)block, stacksize) { }
+        public ItemStack(CollectibleObject collectible, int quantity = 1) { Collectible = collectible; StackSize = quantity; }
+        public ItemStack(Item item, int quantity = 1) : this((CollectibleObject)item, quantity) { }
+        public ItemStack(Block block, int quantity = 1) : this((CollectibleObject)block, quantity) { }
 
         public EnumItemClass Class => Collectible.ItemClass;
         public Item Item => Collectible as Item;

@@ -10,7 +10,7 @@ namespace Vintagestory.API.Common
         public bool TriesToMove => Forward || Backward || Left || Right;
     }
 
-    public class EntityAgent : Entity
+    public partial class EntityAgent : Entity
     {
         public EntityControls Controls = new EntityControls();
         public EntityControls ServerControls => Controls;
@@ -31,7 +31,7 @@ namespace Vintagestory.API.Common
 
     public enum EnumTalkType { Meet, Idle, IdleShort, Laugh, Hurt, Goodbye, Death, Purr, Thrust, Shrug, Complain, Good }
 
-    public class EntityPlayer : EntityAgent
+    public partial class EntityPlayer : EntityAgent
     {
         public string PlayerUID;
         public EntityTalkUtil talkUtil;

@@ -4,7 +4,7 @@ using Vintagestory.API.Common.Entities;
 
 namespace Vintagestory.API.Common
 {
-    public interface ICoreAPI
+    public partial interface ICoreAPI
     {
         EnumAppSide Side { get; }
         IModLoader ModLoader { get; }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Vintagestory.API.Common
 {
-    public class ItemSlot
+    public partial class ItemSlot
     {
         public ItemStack Itemstack;
         public InventoryBase Inventory;
@@ -43,7 +43,7 @@ namespace Vintagestory.API.Common
         public override string ToString() => Itemstack?.ToString() ?? "empty";
     }
 
-    public abstract class InventoryBase : IEnumerable<ItemSlot>
+    public abstract partial class InventoryBase : IEnumerable<ItemSlot>
     {
         public string InventoryID;
         public ICoreAPI Api;
@@ -86,7 +86,7 @@ namespace Vintagestory.API.Common
         public override ItemSlot this[int slotId] { get => slots[slotId]; set => slots[slotId] = value; }
     }
 
-    public interface IPlayerInventoryManager
+    public partial interface IPlayerInventoryManager
     {
         ItemSlot ActiveHotbarSlot { get; }
         int ActiveHotbarSlotNumber { get; set; }

@@ -19,7 +19,7 @@ namespace Vintagestory.API.Common
         bool HasPrivilege(string privilegeCode);
     }
 
-    public class DamageSource
+    public partial class DamageSource
     {
         public EnumDamageSource Source;
         public EnumDamageType Type;

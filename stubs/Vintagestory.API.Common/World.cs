@@ -5,7 +5,7 @@ using Vintagestory.API.MathTools;
 
 namespace Vintagestory.API.Common
 {
-    public interface IWorldAccessor
+    public partial interface IWorldAccessor
     {
         EnumAppSide Side { get; }
         ICoreAPI Api { get; }
@@ -32,7 +32,7 @@ namespace Vintagestory.API.Common
         void UnregisterCallback(long listenerId);
     }
 
-    public interface IBlockAccessor
+    public partial interface IBlockAccessor
     {
         Block GetBlock(BlockPos pos);
         Block GetBlock(int x, int y, int z);

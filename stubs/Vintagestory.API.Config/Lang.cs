@@ -23,7 +23,7 @@ namespace Vintagestory.API.Config
         public static bool HasTranslation(string key) => Entries.ContainsKey(key.Contains(':') ? key : "game:" + key);
     }
 
-    public static class GlobalConstants
+    public static partial class GlobalConstants
     {
         public const int GeneralChatGroup = 0;
         public const int ChunkSize = 32;

@@ -3,7 +3,7 @@ using System;
 
 namespace Vintagestory.API.MathTools
 {
-    public class BlockPos : IEquatable<BlockPos>
+    public partial class BlockPos : IEquatable<BlockPos>
     {
         public int X, Y, Z;
 

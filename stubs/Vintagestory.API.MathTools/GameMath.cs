@@ -13,7 +13,7 @@ namespace Vintagestory.API.MathTools
         public static double Clamp(double v, double min, double max) => v < min ? min : v > max ? max : v;
     }
 
-    public static class ColorUtil
+    public static partial class ColorUtil
     {
         /// <summary>Splits an int colour (0xAARRGGBB) into 0..1 floats.</summary>
         public static Vec4f ToRGBAVec4f(int color, ref Vec4f vec)

@@ -3,7 +3,7 @@ using System;
 
 namespace Vintagestory.API.MathTools
 {
-    public class Vec3d
+    public partial class Vec3d
     {
         public double X, Y, Z;
 
@@ -36,7 +36,7 @@ namespace Vintagestory.API.MathTools
         public override string ToString() => $"{X:0.##} {Y:0.##} {Z:0.##}";
     }
 
-    public class Vec3f
+    public partial class Vec3f
     {
         public float X, Y, Z;
         public Vec3f() { }
