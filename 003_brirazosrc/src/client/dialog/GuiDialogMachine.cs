@@ -10,7 +10,6 @@ using Vintagestory.API.MathTools;
 using Vintagestory.GameContent;
 using rustboundmagic.src.client.dialog;
 using brirazo.src.common.entity;
-using brirazo.src.common.entity.wearable;
 using brirazo.src.system;
 
 #nullable disable

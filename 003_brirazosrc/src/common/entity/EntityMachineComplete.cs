@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using brirazo.src.common.block;
 using brirazo.src.common.entity.features;
 using brirazo.src.common.item;
 using brirazo.src.common.item.wipdisabled;

@@ -9,13 +9,9 @@ using Vintagestory.API.MathTools;
 using Vintagestory.API.Datastructures;
 using Vintagestory.API.Server;
 using Vintagestory.API.Util;
-using brirazo.src.global;
 using brirazo.src.client.dialog;
-using brirazo.src.client.utility;
 using brirazo.src.common.entity;
 using brirazo.src.system;
-using brirazo.src.util;
-using brirazo.src.global.data;
 using Vintagestory.GameContent;
 using brirazo.src.common.entity.features;
 

@@ -6,7 +6,6 @@ using Vintagestory.API.Common;
 using Vintagestory.API.MathTools;
 using Vintagestory.API.Server;
 using Vintagestory.API.Config;
-using throwncrafting.src.common.helper;
 using brirazo.src.common.entity.thrown;
 using brirazo.src.common.item;
 using Newtonsoft.Json.Linq;

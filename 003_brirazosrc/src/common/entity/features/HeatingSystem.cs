@@ -6,7 +6,6 @@ using Vintagestory.API.Config;
 using brirazo.src.common.entity.thrown;
 using Newtonsoft.Json.Linq;
 using Vintagestory.API;
-using brirazo.src.common.blockentity;
 using Vintagestory.API.Server;
 using brirazo.src.common.item;
 using Vintagestory.GameContent;

@@ -4,10 +4,6 @@ using Vintagestory.API.Common.Entities;
 using Vintagestory.API.Datastructures;
 using Vintagestory.GameContent;
 using brirazo.src.common.entity;
-using brirazo.src.common.block;
-using brirazo.src.common.block.primary;
-using brirazo.src.common.block.features;
-using brirazo.src.common.system;
 
 namespace brirazo.src.common.entity.features
 {

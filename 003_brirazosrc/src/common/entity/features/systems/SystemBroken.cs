@@ -7,9 +7,6 @@ using Vintagestory.API.Datastructures;
 using Vintagestory.API.Server;
 using Vintagestory.GameContent;
 using brirazo.src.common.entity;
-using brirazo.src.common.block;
-using brirazo.src.common.block.primary;
-using brirazo.src.common.block.features;
 
 namespace brirazo.src.common.entity.features.systems
 {
@@ -78,7 +75,7 @@ namespace brirazo.src.common.entity.features.systems
                 if (EntityMachineCore.WatchedAttributes.GetInt("wa-systemdurability-healthcurrent_vcm", 0) == 0 && // healthcurrent
                 EntityMachineCore.WatchedAttributes.GetBool("wa-machine-status-broken_vcm", false) == false)
                 {
-                    EntityMachineCore.WatchedAttributes.SetInt("wa-eventtrigger-currentevent_vcm", (int)EnumEvents.BROKEN);
+                    EntityMachineCore.WatchedAttributes.SetInt("wa-eventtrigger-currentevent_vcm", (int)ETriggerEvents.broken);
                     EntityMachineCore.WatchedAttributes.SetBool("wa-machine-status-broken_vcm", true);
                     EntityMachineCore.WatchedAttributes.SetBool("wa-machine-status-powered_vcm", false);
                     // Adds one per break, so the value counts how many times the machine has
