@@ -26,6 +26,7 @@ public class ExampleSession
             ModSource.ConfigLib(Root),
             ModSource.Cartographer(Root),
             ModSource.FromFolder(Path.Combine(Root, "001_MinimalCompass"), typeof(MinimalCompass.MinimalCompassModSystem).Assembly),
+            ModSource.FromFolder(Path.Combine(Root, "003_brirazosrc"), typeof(brirazo.src.BriraZo).Assembly),
         };
         Host = new GameHost(dataPath, mods) { OnPrint = print };
         Host.Start();

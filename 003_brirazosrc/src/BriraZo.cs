@@ -89,6 +89,17 @@ namespace brirazo.src
             // R, and the shown label comes from the language file.
             api.Input.RegisterHotKey("hotkey-opendialog_vcm", Lang.Get("brirazo:hotkey-opendialog"), GlKeys.R, HotkeyType.CharacterControls);
 
+            // The driving and skill keys KeyInput reads while a player drives a machine. Reading a
+            // code that was never registered throws, so all of them are registered here.
+            api.Input.RegisterHotKey(VMReferences.HOTKEY_MACHINE_MOVEFORWARD, Lang.Get("brirazo:hotkey-moveforward"), GlKeys.W, HotkeyType.CharacterControls);
+            api.Input.RegisterHotKey(VMReferences.HOTKEY_MACHINE_MOVEBACKWARD, Lang.Get("brirazo:hotkey-movebackward"), GlKeys.S, HotkeyType.CharacterControls);
+            api.Input.RegisterHotKey(VMReferences.HOTKEY_MACHINE_MOVETURNLEFT, Lang.Get("brirazo:hotkey-moveturnleft"), GlKeys.A, HotkeyType.CharacterControls);
+            api.Input.RegisterHotKey(VMReferences.HOTKEY_MACHINE_MOVETURNRIGHT, Lang.Get("brirazo:hotkey-moveturnright"), GlKeys.D, HotkeyType.CharacterControls);
+            api.Input.RegisterHotKey(VMReferences.HOTKEY_MACHINE_MOVEUP, Lang.Get("brirazo:hotkey-moveup"), GlKeys.Space, HotkeyType.CharacterControls);
+            api.Input.RegisterHotKey(VMReferences.HOTKEY_MACHINE_MOVEDOWN, Lang.Get("brirazo:hotkey-movedown"), GlKeys.ShiftLeft, HotkeyType.CharacterControls);
+            api.Input.RegisterHotKey(VMReferences.HOTKEY_MACHINE_SPRINT, Lang.Get("brirazo:hotkey-sprint"), GlKeys.ControlLeft, HotkeyType.CharacterControls);
+            api.Input.RegisterHotKey(VMReferences.HOTKEY_MACHINE_ABILITY, Lang.Get("brirazo:hotkey-ability"), GlKeys.F, HotkeyType.CharacterControls);
+
             // Renderers exist only on the client. This name must match the renderer class named in
             // the entity assets.
             api.RegisterEntityRendererClass("ShapeEntityMachineRenderer", typeof(ShapeEntityMachineRenderer));
