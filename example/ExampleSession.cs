@@ -27,6 +27,7 @@ public class ExampleSession
             ModSource.Cartographer(Root),
             ModSource.FromFolder(Path.Combine(Root, "001_MinimalCompass"), typeof(MinimalCompass.MinimalCompassModSystem).Assembly),
             ModSource.FromFolder(Path.Combine(Root, "002_RealSmoke"), typeof(RealSmoke.RealSmokeModSystem).Assembly),
+            ModSource.FromFolder(Path.Combine(Root, "003_brirazosrc"), typeof(brirazo.src.BriraZo).Assembly),
         };
         Host = new GameHost(dataPath, mods) { OnPrint = print };
         Host.Start();

@@ -12,7 +12,7 @@ using Vintagestory.API.Server;
 
 namespace Host
 {
-    public class HostWorld : IServerWorldAccessor, IClientWorldAccessor, IBlockAccessor
+    public partial class HostWorld : IServerWorldAccessor, IClientWorldAccessor, IBlockAccessor
     {
         public readonly SideApi side;
         public readonly List<Block> Blocks = new List<Block>();
@@ -77,6 +77,7 @@ namespace Host
                 var be = (BlockEntity)Activator.CreateInstance(type);
                 be.Pos = pos;
                 be.Block = block;
+                be.CreateBehaviors(block, this);
                 BlockEntities[pos] = be;
                 be.Initialize(side);
             }
@@ -91,6 +92,8 @@ namespace Host
         {
             public Entity[] Entities { get; set; }
             public int EntitiesCount => Entities.Length;
+            /// <summary>The world has no chunks to save; marking one modified does nothing.</summary>
+            public void MarkModified() { }
         }
 
         /// <summary>Every chunk is loaded; a chunk lists the entities standing in its 32 blocks.</summary>
@@ -134,9 +137,11 @@ namespace Host
             return !BlockIds.Keys.Any(p => p.X == pos.X && p.Z == pos.Z && p.Y > pos.Y && Blocks[BlockIds[p]].IsSolid);
         }
 
+        public static string Describe(IParticlePropertiesProvider particles) => particles is AdvancedParticleProperties advanced ? advanced.Describe() : $"{particles.GetType().Name} x{particles.Quantity:0.##} at {particles.Pos}";
+
         public void SpawnParticles(IParticlePropertiesProvider particlePropertiesProvider, IPlayer dualCallByPlayer = null)
         {
-            GameHost.Log(side, "particles", particlePropertiesProvider.Describe());
+            GameHost.Log(side, "particles", Describe(particlePropertiesProvider));
         }
 
         // Entities
@@ -151,6 +156,7 @@ namespace Host
             entity.Pos.SetFrom(entity.ServerPos);
             Entities[entity.EntityId] = entity;
             entity.OnEntitySpawn();
+            OnSpawned(entity);
         }
 
         public void DespawnEntity(Entity entity, EntityDespawnData reason)
@@ -159,6 +165,7 @@ namespace Host
             entity.State = EnumEntityState.Despawned;
             entity.DespawnReason = reason;
             entity.OnEntityDespawn(reason);
+            OnDespawned(entity);
         }
 
         public Entity[] GetEntitiesAround(Vec3d position, float horRange, float vertRange, ActionConsumable<Entity> matches = null)

@@ -16,5 +16,6 @@ namespace Vintagestory.API.Common
     {
         Entity[] Entities { get; }
         int EntitiesCount { get; }
+        void MarkModified();
     }
 }

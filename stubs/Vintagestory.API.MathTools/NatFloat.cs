@@ -19,7 +19,7 @@ namespace Vintagestory.API.MathTools
         public override string ToString() => var == 0 ? $"{avg:0.###}" : $"{avg:0.###}±{var:0.###}";
     }
 
-    public enum EnumTransformFunction { IDENTICAL, LINEAR, LINEARNULLIFY, LINEARREDUCE, LINEARINCREASE, QUADRATIC, INVERSELINEAR, ROOT, SINUS, CLAMPEDPOSITIVESINUS, COSINUS, SMOOTHSTEP }
+    public enum EnumTransformFunction { IDENTICAL, LINEAR, QUADRATIC }
 
     /// <summary>How a particle's value changes over its life.</summary>
     public class EvolvingNatFloat
