@@ -157,6 +157,15 @@ public class ExampleSession
                 Host.Sync();
                 Host.Print($"spawned {spawned.Code} with id {spawned.EntityId}");
                 break;
+            case "use":
+                UseOrAttack(w, true);
+                break;
+            case "attack":
+                UseOrAttack(w, false);
+                break;
+            case "click":
+                if (!Host.Click(w[1])) Host.Print("no button " + w[1] + " in an open dialog");
+                break;
             case "entities":
                 foreach (var e in Host.Server.HostWorld.Entities.Values) Host.Print($"{e.EntityId} {e.Code} at {e.ServerPos}");
                 break;
@@ -172,6 +181,34 @@ public class ExampleSession
                 Host.Print("unknown verb " + w[0]);
                 break;
         }
+    }
+
+    /// <summary>use [&lt;entity id&gt;[:&lt;selection box&gt;] | x y z] [sneak] [&lt;seconds held&gt;]; attack &lt;entity id&gt;[:&lt;selection box&gt;].</summary>
+    private void UseOrAttack(string[] w, bool use)
+    {
+        var args = w.Skip(1).ToList();
+        bool sneak = args.Remove("sneak");
+        long entityId = 0;
+        int box = 0;
+        BlockPos? pos = null;
+        if (args.Count >= 3 && args.Take(3).All(a => int.TryParse(a, out _)))
+        {
+            pos = new BlockPos(int.Parse(args[0]), int.Parse(args[1]), int.Parse(args[2]));
+            args.RemoveRange(0, 3);
+        }
+        else if (args.Count > 0 && !args[0].Contains('.'))
+        {
+            var target = args[0].Split(':');
+            entityId = long.Parse(target[0]);
+            box = target.Length > 1 ? int.Parse(target[1]) : 0;
+            args.RemoveAt(0);
+            if (Host.Server.HostWorld.GetEntityById(entityId) == null) { Host.Print("no such entity"); return; }
+        }
+        float seconds = args.Count > 0 ? (float)D(args[0]) : 0;
+        int before = Host.Output.Count;
+        if (use) Host.Use(entityId, box, pos, sneak, seconds);
+        else Host.Attack(entityId, box);
+        if (Host.Output.Count == before) Host.Print($"{(use ? "used" : "attacked")}; holding {Host.ServerPlayer.InventoryManager.ActiveHotbarSlot}");
     }
 
     private void SetControl(string control, bool on)

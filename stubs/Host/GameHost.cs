@@ -34,7 +34,7 @@ namespace Host
         public static ModSource Cartographer(string root) => new ModSource { Folder = null, Assembly = typeof(GameHost).Assembly, Namespace = "NB.Cartographer", Info = new ModInfo { ModID = "nbcartographer", Name = "Cartographer", Version = "2.0.11" } };
     }
 
-    public class GameHost
+    public partial class GameHost
     {
         public static GameHost Current;
 

@@ -125,6 +125,7 @@ namespace Host
         public List<DrawnItem> RenderFrame(float dt)
         {
             Frame = new List<DrawnItem>();
+            foreach (var dialog in capi.HostGui.OpenedGuis.ToArray()) dialog.OnBeforeRenderFrame3D(dt);
             foreach (EnumRenderStage stage in Enum.GetValues(typeof(EnumRenderStage)))
             {
                 foreach (var (renderer, _) in capi.Events.Renderers.Where(r => r.stage == stage).OrderBy(r => r.renderer.RenderOrder).ToArray())

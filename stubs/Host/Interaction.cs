@@ -1,0 +1,116 @@
+// Stand-in of the game's host machinery, written from this project's calls: the player's right
+// and left clicks with the held item on an entity or a block, on both sides, and a click on a
+// dialog's element.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Vintagestory.API.Client;
+using Vintagestory.API.Common;
+using Vintagestory.API.MathTools;
+
+namespace Host
+{
+    public partial class GameHost
+    {
+        private class Press
+        {
+            public EntityPlayer Player;
+            public ItemSlot Slot;
+            public BlockSelection BlockSel;
+            public EntitySelection EntitySel;
+            public bool Held;
+        }
+
+        /// <summary>What the player aims at on each side: the entity (with one of its selection boxes) or the block.</summary>
+        private List<Press> Aim(long entityId, int selectionBox, BlockPos blockPos, bool sneak)
+        {
+            var presses = new List<Press>();
+            foreach (var (side, player) in new (SideApi, HostPlayer)[] { (Client, ClientPlayer), (Server, ServerPlayer) })
+            {
+                var entity = entityId > 0 ? side.HostWorld.GetEntityById(entityId) : null;
+                var press = new Press
+                {
+                    Player = player.Entity,
+                    Slot = player.InventoryManager.ActiveHotbarSlot,
+                    EntitySel = entity == null ? null : new EntitySelection { Entity = entity, SelectionBoxIndex = selectionBox, HitPosition = entity.SidedPos.XYZ },
+                    BlockSel = blockPos == null ? null : new BlockSelection { Position = blockPos, HitPosition = blockPos.ToVec3d().Add(0.5, 1, 0.5) },
+                };
+                press.Player.EntitySelection = press.EntitySel;
+                press.Player.Controls.Sneak = sneak;
+                presses.Add(press);
+            }
+            return presses;
+        }
+
+        private void Release(List<Press> presses)
+        {
+            foreach (var press in presses) press.Player.Controls.Sneak = false;
+            Sync();
+        }
+
+        /// <summary>
+        /// A right click held for the seconds: the held item's use starts on the client, then on the
+        /// server; an item that does not take it passes the click to the entity or the block. While
+        /// held, the world goes on and the use steps each tick until it says stop; then it stops.
+        /// </summary>
+        public void Use(long entityId, int selectionBox, BlockPos blockPos, bool sneak, float seconds)
+        {
+            var presses = Aim(entityId, selectionBox, blockPos, sneak);
+            foreach (var press in presses)
+            {
+                var handling = EnumHandHandling.NotHandled;
+                press.Slot.Itemstack?.Collectible.OnHeldInteractStart(press.Slot, press.Player, press.BlockSel, press.EntitySel, true, ref handling);
+                press.Held = handling != EnumHandHandling.NotHandled;
+                if (press.Held) continue;
+                if (press.EntitySel?.Entity != null) press.EntitySel.Entity.OnInteract(press.Player, press.Slot, press.EntitySel.HitPosition, EnumInteractMode.Interact);
+                else if (press.BlockSel != null) press.Player.World.BlockAccessor.GetBlock(press.BlockSel.Position).OnBlockInteractStart(press.Player.World, press.Player.Player, press.BlockSel);
+            }
+            float used = 0;
+            var stepping = presses.Where(p => p.Held).ToList();
+            while (stepping.Count > 0 && used < seconds - 0.001f)
+            {
+                Tick(TickMs / 1000f);
+                used += TickMs / 1000f;
+                stepping.RemoveAll(p => p.Slot.Itemstack == null || !p.Slot.Itemstack.Collectible.OnHeldInteractStep(used, p.Slot, p.Player, p.BlockSel, p.EntitySel));
+            }
+            foreach (var press in presses.Where(p => p.Held && p.Slot.Itemstack != null))
+                press.Slot.Itemstack.Collectible.OnHeldInteractStop(used, press.Slot, press.Player, press.BlockSel, press.EntitySel);
+            Release(presses);
+        }
+
+        /// <summary>A left click on an entity: the held item's attack, else the entity is hit.</summary>
+        public void Attack(long entityId, int selectionBox)
+        {
+            var presses = Aim(entityId, selectionBox, null, false);
+            foreach (var press in presses)
+            {
+                var handling = EnumHandHandling.NotHandled;
+                press.Slot.Itemstack?.Collectible.OnHeldAttackStart(press.Slot, press.Player, null, press.EntitySel, ref handling);
+                press.Held = handling != EnumHandHandling.NotHandled;
+                if (press.Held) press.Slot.Itemstack.Collectible.OnHeldAttackStop(0, press.Slot, press.Player, null, press.EntitySel);
+                else press.EntitySel?.Entity.OnInteract(press.Player, press.Slot, press.EntitySel.HitPosition, EnumInteractMode.Attack);
+            }
+            Release(presses);
+        }
+
+        /// <summary>Presses the element with that key in an open dialog; false when there is none.</summary>
+        public bool Click(string key)
+        {
+            foreach (var dialog in Client.HostGui.OpenedGuis.ToArray())
+                foreach (var composer in dialog.Composers.Values)
+                {
+                    var element = composer.GetElement(key);
+                    if (element == null) continue;
+                    switch (element.Handler)
+                    {
+                        case ActionConsumable onClick: onClick(); break;
+                        case Action onClose: onClose(); break;
+                        default: return false;
+                    }
+                    Sync();
+                    return true;
+                }
+            return false;
+        }
+    }
+}
