@@ -144,9 +144,13 @@ public class ExampleSession
                 var block = Host.Server.HostWorld.GetBlock(new AssetLocation(w[1]));
                 if (block == null) { Host.Print("no block " + w[1]); break; }
                 var at = new BlockPos(int.Parse(w[2]), int.Parse(w[3]), int.Parse(w[4]));
-                Host.Server.HostWorld.SetBlock(block.Id, at);
+                var to = w.Length > 7 ? new BlockPos(int.Parse(w[5]), int.Parse(w[6]), int.Parse(w[7])) : at;
+                for (int x = Math.Min(at.X, to.X); x <= Math.Max(at.X, to.X); x++)
+                    for (int y = Math.Min(at.Y, to.Y); y <= Math.Max(at.Y, to.Y); y++)
+                        for (int z = Math.Min(at.Z, to.Z); z <= Math.Max(at.Z, to.Z); z++)
+                            Host.Server.HostWorld.SetBlock(block.Id, new BlockPos(x, y, z));
                 Host.Sync();
-                Host.Print($"placed {block.Code} at {at}");
+                Host.Print(to.Equals(at) ? $"placed {block.Code} at {at}" : $"placed {block.Code} from {at} to {to}");
                 break;
             case "spawn":
                 var type = Host.Server.HostWorld.GetEntityType(new AssetLocation(w[1]));
@@ -172,6 +176,9 @@ public class ExampleSession
             case "dump":
                 var entity = Host.Server.HostWorld.GetEntityById(long.Parse(w[1]));
                 Host.Print(entity == null ? "no such entity" : $"{entity.EntityId} {entity.Code} at {entity.ServerPos} watched {entity.WatchedAttributes}");
+                break;
+            case "info":
+                Info(w);
                 break;
             case "priv":
                 Host.SetPrivilege(w[2], w[1] == "grant");
@@ -209,6 +216,35 @@ public class ExampleSession
         if (use) Host.Use(entityId, box, pos, sneak, seconds);
         else Host.Attack(entityId, box);
         if (Host.Output.Count == before) Host.Print($"{(use ? "used" : "attacked")}; holding {Host.ServerPlayer.InventoryManager.ActiveHotbarSlot}");
+    }
+
+    /// <summary>info x y z | &lt;entity id&gt;: what the client shows when the player looks at that block or entity.</summary>
+    private void Info(string[] w)
+    {
+        var world = Host.Client.HostWorld;
+        var text = new System.Text.StringBuilder();
+        if (w.Length > 3)
+        {
+            var pos = new BlockPos(int.Parse(w[1]), int.Parse(w[2]), int.Parse(w[3]));
+            Host.Print($"{world.GetBlock(pos).Code} at {pos}");
+            var be = world.GetBlockEntity(pos);
+            be?.GetBlockInfo(Host.ClientPlayer, text);
+            var animations = be?.GetBehavior<BEBehaviorAnimatable>()?.animUtil?.activeAnimationsByAnimCode.Keys;
+            if (animations != null) Host.Print("animations: " + (animations.Count > 0 ? string.Join(", ", animations) : "none"));
+        }
+        else
+        {
+            var entity = world.GetEntityById(long.Parse(w[1]));
+            if (entity == null) { Host.Print("no such entity"); return; }
+            Host.Print($"{entity.EntityId} {entity.Code}");
+            text.Append(entity.GetInfoText());
+            if (world.EntityRenderers.TryGetValue(entity.EntityId, out var renderer) && renderer is EntityShapeRenderer shape)
+            {
+                shape.TesselateShape();
+                if (shape.Textures.Count > 0) text.AppendLine().Append("drawn with " + string.Join(", ", shape.Textures.Select(t => $"{t.Key} {t.Value}")));
+            }
+        }
+        foreach (var line in text.ToString().TrimEnd().Split('\n')) Host.Print("  " + line.TrimEnd());
     }
 
     private void SetControl(string control, bool on)

@@ -192,7 +192,10 @@ namespace Host
         public TextCommandResult RunServerCommand(string line) => Server.Commands.Execute(line, ServerPlayer);
         public TextCommandResult RunClientCommand(string line) => Client.Commands.Execute(line, ClientPlayer);
 
-        /// <summary>Mirrors the server's blocks, entities, watched attributes and the player's hotbar to the client.</summary>
+        private static bool SameAttributes(ItemStack a, ItemStack b) =>
+            a.Attributes is TreeAttribute ta && b.Attributes is TreeAttribute tb && ta.ToBytes().AsSpan().SequenceEqual(tb.ToBytes());
+
+        /// <summary>Mirrors the server's blocks, entities, watched attributes and the player's hotbar (stacks with their attributes) to the client.</summary>
         public void Sync()
         {
             var sw = Server.HostWorld;
@@ -234,7 +237,7 @@ namespace Host
                     var s = from[i].Itemstack;
                     var c = to[i].Itemstack;
                     if (s == null) to[i].Itemstack = null;
-                    else if (c == null || c.Collectible.Code != s.Collectible.Code || c.StackSize != s.StackSize)
+                    else if (c == null || c.Collectible.Code != s.Collectible.Code || c.StackSize != s.StackSize || !SameAttributes(c, s))
                     {
                         to[i].Itemstack = new ItemStack(cw.GetCollectible(s.Collectible.Code), s.StackSize) { Attributes = s.Attributes.Clone() };
                     }

@@ -1,7 +1,8 @@
 // Stand-in of the game's API (Vintagestory.GameContent.Mechanics), written from this project's
-// calls: blocks joined into a mechanical network that turns at one speed.
+// calls: blocks joined into a mechanical network that turns at one speed, and a source that turns it.
 using System;
 using Vintagestory.API.Common;
+using Vintagestory.API.Datastructures;
 using Vintagestory.API.MathTools;
 
 namespace Vintagestory.GameContent.Mechanics
@@ -21,6 +22,44 @@ namespace Vintagestory.GameContent.Mechanics
 
         public virtual void JoinNetwork(MechanicalNetwork network) { Network = network; }
         public virtual void LeaveNetwork() { Network = null; }
+
+        /// <summary>
+        /// Once placed (on each side), the block joins the network of a power block beside it, or
+        /// brings its own network to neighbours that have none; both must connect on that face.
+        /// </summary>
+        public override void Initialize(ICoreAPI api, JsonObject properties)
+        {
+            base.Initialize(api, properties);
+            foreach (var face in BlockFacing.ALLFACES)
+            {
+                var neighbour = api.World.BlockAccessor.GetBlockEntity(Pos.AddCopy(face))?.GetBehavior<BEBehaviorMPBase>();
+                if (neighbour == null || !ConnectsAt(face) || !neighbour.ConnectsAt(face.Opposite)) continue;
+                if (Network == null && neighbour.Network != null) JoinNetwork(neighbour.Network);
+                else if (Network != null && neighbour.Network == null) neighbour.JoinNetwork(Network);
+            }
+        }
+
+        /// <summary>A block of a power class says where its connectors are; any other connects everywhere.</summary>
+        public bool ConnectsAt(BlockFacing face) => Block is not BlockMPBase mp || mp.HasMechPowerConnectorAt(Api.World, Pos, face);
+    }
+
+    /// <summary>
+    /// A power source ("MPRotor"): it turns a network of its own at the speed its properties give
+    /// for the block's "speed" variant ("speeds": {"slow": 0.1, ...}), or at "speed".
+    /// </summary>
+    public class BEBehaviorMPRotor : BEBehaviorMPBase
+    {
+        public BEBehaviorMPRotor(BlockEntity blockentity) : base(blockentity) { }
+
+        public override void Initialize(ICoreAPI api, JsonObject properties)
+        {
+            float speed = properties?["speed"].AsFloat(0) ?? 0;
+            if (Block.Variant.TryGetValue("speed", out var state) && properties?["speeds"][state].Exists == true) speed = properties["speeds"][state].AsFloat(0);
+            Network = new MechanicalNetwork { Speed = speed };
+            base.Initialize(api, properties);
+        }
+
+        public override void OnBlockRemoved() => Network.Speed = 0;
     }
 
     /// <summary>A block that takes power ("MPConsumer"): it turns at its network's speed.</summary>

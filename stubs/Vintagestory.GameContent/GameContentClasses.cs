@@ -15,8 +15,11 @@ namespace Vintagestory.GameContent
             api.RegisterEntityBehaviorClass("seatable", typeof(EntityBehaviorSeatable));
             api.RegisterEntityBehaviorClass("rideableaccessories", typeof(EntityBehaviorRideableAccessories));
             api.RegisterEntityBehaviorClass("bodytemperature", typeof(EntityBehaviorBodyTemperature));
+            api.RegisterEntityBehaviorClass("passivephysics", typeof(EntityBehaviorPassivePhysics));
+            api.RegisterEntityBehaviorClass("aimingaccuracy", typeof(EntityBehaviorAimingAccuracy));
             api.RegisterBlockEntityBehaviorClass("Animatable", typeof(BEBehaviorAnimatable));
             api.RegisterBlockEntityBehaviorClass("MPConsumer", typeof(BEBehaviorMPConsumer));
+            api.RegisterBlockEntityBehaviorClass("MPRotor", typeof(BEBehaviorMPRotor));
             api.RegisterBlockClass("BlockLantern", typeof(BlockLantern));
             api.RegisterBlockClass("BlockContainer", typeof(BlockContainer));
             api.RegisterBlockClass("BlockGenericTypedContainer", typeof(BlockGenericTypedContainer));

@@ -223,7 +223,7 @@ namespace brirazo.src.common.item
                 if (entityType == null)
                 {
                     byEntity.World.Logger.Error("brirazo: No such entity - {0}", assetLocation);
-                    if (byEntity.World.Side == EnumAppSide.Client) (this as ICoreClientAPI).TriggerIngameError(this, "nosuchentity", "No such entity '{0}' loaded.");
+                    if (byEntity.World.Side == EnumAppSide.Client) (api as ICoreClientAPI)?.TriggerIngameError(this, "nosuchentity", "No such entity '{0}' loaded.");
                     return;
                 }
                 Entity entity = byEntity.World.ClassRegistry.CreateEntity(entityType);

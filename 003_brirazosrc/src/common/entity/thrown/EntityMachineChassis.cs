@@ -82,7 +82,9 @@ namespace brirazo.src.common.entity.thrown
 			// TriggeredEvent runs every tick, before the conversion check.
 			EventsVCM.TriggeredEvent();
 
-			if (WatchedAttributes.HasAttribute("vcm-frame-triggerspawn") == true)
+			// Only the server swaps the frame for the machine, as EntityMachineThrown does; the client
+			// is shown the new machine when it is mirrored.
+			if (World.Side == EnumAppSide.Server && WatchedAttributes.HasAttribute("vcm-frame-triggerspawn") == true)
 			{
 				if (WatchedAttributes.GetBool("vcm-frame-triggerspawn") == true)
 				{
@@ -122,6 +124,11 @@ namespace brirazo.src.common.entity.thrown
 					EntityTargetFinal.WatchedAttributes.SetString("a-detailingkit-texturepanel_vcm", machinePanel);
 					EntityTargetFinal.WatchedAttributes.SetString("a-detailingkit-texturemetal_vcm", machineMetal);
 					EntityTargetFinal.WatchedAttributes.SetString("a-detailingkit-texturecloth_vcm", machineCloth);
+					// The thrower who owns the frame owns the machine it becomes.
+					if (WatchedAttributes.HasAttribute("wa-machine-status-owner_vcm"))
+					{
+						EntityTargetFinal.WatchedAttributes.SetString("wa-machine-status-owner_vcm", WatchedAttributes.GetString("wa-machine-status-owner_vcm"));
+					}
 					World.SpawnEntity(EntityTargetFinal);
 
 					// Die sets off the server-side throw sound in the override below.

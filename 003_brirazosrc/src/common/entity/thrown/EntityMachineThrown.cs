@@ -211,7 +211,7 @@ namespace brirazo.src.common.entity.thrown
 					});
 					if (World.Side == EnumAppSide.Client)
 					{
-						(this as ICoreClientAPI).TriggerIngameError(this, "nosuchentity", "No such entity '{0}' loaded.");
+						(World.Api as ICoreClientAPI)?.TriggerIngameError(this, "nosuchentity", "No such entity '{0}' loaded.");
 					}
 					return;
 				}
@@ -236,6 +236,23 @@ namespace brirazo.src.common.entity.thrown
 				e.WatchedAttributes.SetBool("wa-machine-status-broken_vcm", isBroken);
 				e.WatchedAttributes.SetInt("fuel-batterycharge_vcm", fuelActive);
 				e.WatchedAttributes.SetInt("wa-systemdurability-healthcurrent_vcm", durabilityActive);
+
+				// The energy and the name the item carried go on with the machine, under the keys
+				// they were read from.
+				if (WatchedAttributes.HasAttribute("wa-systemenergy-energycurrent_vcm"))
+				{
+					e.WatchedAttributes.SetInt("wa-systemenergy-energycurrent_vcm", energyActive);
+				}
+
+				if (WatchedAttributes.HasAttribute("vcm-energy-total"))
+				{
+					e.WatchedAttributes.SetInt("vcm-energy-total", energyTotal);
+				}
+
+				if (WatchedAttributes.HasAttribute("vcm-stored-name"))
+				{
+					e.WatchedAttributes.SetString("vcm-stored-name", storedName);
+				}
 
 				// Owner and paint choices are written only if present. Otherwise the new machine
 				// keeps its own defaults.
