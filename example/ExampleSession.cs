@@ -230,7 +230,7 @@ public class ExampleSession
             var be = world.GetBlockEntity(pos);
             be?.GetBlockInfo(Host.ClientPlayer, text);
             var animations = be?.GetBehavior<BEBehaviorAnimatable>()?.animUtil?.activeAnimationsByAnimCode.Keys;
-            if (animations != null) Host.Print("animations: " + (animations.Count > 0 ? string.Join(", ", animations) : "none"));
+            if (animations != null) NewLine(text).Append("animations: " + (animations.Count > 0 ? string.Join(", ", animations) : "none"));
         }
         else
         {
@@ -241,11 +241,13 @@ public class ExampleSession
             if (world.EntityRenderers.TryGetValue(entity.EntityId, out var renderer) && renderer is EntityShapeRenderer shape)
             {
                 shape.TesselateShape();
-                if (shape.Textures.Count > 0) text.AppendLine().Append("drawn with " + string.Join(", ", shape.Textures.Select(t => $"{t.Key} {t.Value}")));
+                if (shape.Textures.Count > 0) NewLine(text).Append("drawn with " + string.Join(", ", shape.Textures.Select(t => $"{t.Key} {t.Value}")));
             }
         }
         foreach (var line in text.ToString().TrimEnd().Split('\n')) Host.Print("  " + line.TrimEnd());
     }
+
+    private static System.Text.StringBuilder NewLine(System.Text.StringBuilder text) => text.Length == 0 || text[^1] == '\n' ? text : text.AppendLine();
 
     private void SetControl(string control, bool on)
     {

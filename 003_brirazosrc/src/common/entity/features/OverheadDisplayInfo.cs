@@ -35,7 +35,7 @@ namespace brirazo.src.common.entity.features
                     sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues2));
 
 					// Lists each missing detailing part, then the parts already applied, so one
-					// part never appears in both lists.
+					// part never appears in both lists; an applied part names its texture, as below.
 					if (!chassisMachineIn.WatchedAttributes.HasAttribute(Variables.s_activeDetailingKit_PanelTexture))
 					{
                         sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues3));
@@ -53,15 +53,15 @@ namespace brirazo.src.common.entity.features
                     sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues9));
                     if (chassisMachineIn.WatchedAttributes.HasAttribute(Variables.s_activeDetailingKit_PanelTexture))
                     {
-                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues10));
+                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues10, chassisMachineIn.WatchedAttributes.GetString(Variables.s_activeDetailingKit_PanelTexture)));
                     }
                     if (chassisMachineIn.WatchedAttributes.HasAttribute(Variables.s_activeDetailingKit_MetalTexture))
                     {
-                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues11));
+                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues11, chassisMachineIn.WatchedAttributes.GetString(Variables.s_activeDetailingKit_MetalTexture)));
                     }
                     if (chassisMachineIn.WatchedAttributes.HasAttribute(Variables.s_activeDetailingKit_ClothTexture))
                     {
-                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues12));
+                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues12, chassisMachineIn.WatchedAttributes.GetString(Variables.s_activeDetailingKit_ClothTexture)));
                     }
                 }
                 else
