@@ -173,6 +173,9 @@ public class ExampleSession
                 var entity = Host.Server.HostWorld.GetEntityById(long.Parse(w[1]));
                 Host.Print(entity == null ? "no such entity" : $"{entity.EntityId} {entity.Code} at {entity.ServerPos} watched {entity.WatchedAttributes}");
                 break;
+            case "log":
+                PrintLog(w.Length > 1 ? w[1] : null);
+                break;
             case "priv":
                 Host.SetPrivilege(w[2], w[1] == "grant");
                 Host.Print($"privilege {w[2]} {(w[1] == "grant" ? "granted" : "revoked")}");
@@ -211,8 +214,23 @@ public class ExampleSession
         if (Host.Output.Count == before) Host.Print($"{(use ? "used" : "attacked")}; holding {Host.ServerPlayer.InventoryManager.ActiveHotbarSlot}");
     }
 
+    private readonly Dictionary<List<string>, int> logShown = new Dictionary<List<string>, int>();
+
+    /// <summary>log [sound|particles|animation]: the host's log lines (of that kind) since the last log.</summary>
+    private void PrintLog(string? kind)
+    {
+        foreach (var (name, log) in new[] { ("sound", Host.SoundLog), ("animation", Host.AnimationLog), ("particles", Host.ParticleLog) })
+        {
+            if (kind != null && kind != name) continue;
+            int from = logShown.TryGetValue(log, out var shown) ? shown : 0;
+            foreach (var line in log.Skip(from)) Host.Print(line);
+            logShown[log] = log.Count;
+        }
+    }
+
     private void SetControl(string control, bool on)
     {
+        Host.Client.HostInput.HoldControlKey(control, on);
         foreach (var entity in new[] { Host.ServerPlayer.Entity, Host.ClientPlayer.Entity })
         {
             var c = entity.Controls;

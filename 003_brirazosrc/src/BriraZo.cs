@@ -3,6 +3,7 @@ using brirazo.src.common;
 using brirazo.src.common.entity;
 using brirazo.src.common.entity.thrown;
 using brirazo.src.common.item;
+using brirazo.src.common.item.wipdisabled;
 using brirazo.src.client;
 using Vintagestory.API.Client;
 using Vintagestory.API.Common;
@@ -60,6 +61,8 @@ namespace brirazo.src
             api.RegisterItemClass(ItemBasicSpeedAdapterVM.NAME, typeof(ItemBasicSpeedAdapterVM));
             api.RegisterItemClass(ItemBasicEngineBatteryVM.NAME, typeof(ItemBasicEngineBatteryVM));
             api.RegisterItemClass(ItemBasicRidingSeatVM.NAME, typeof(ItemBasicRidingSeatVM));
+            // The temporal assembly that sets a machine's type from its storage's assembly slot.
+            api.RegisterItemClass(ItemTemporalAssembly.NAME, typeof(ItemTemporalAssembly));
 
             api.RegisterBlockClass(BlockMachineChargerVM.NAME, typeof(BlockMachineChargerVM));
             api.RegisterBlockEntityClass(BlockEntityMachineChargerVM.NAME, typeof(BlockEntityMachineChargerVM));

@@ -79,6 +79,11 @@ namespace Host
             if (entity != null && packet is InventoryPacket p) entity.OnReceivedClientPacket(Host.ServerPlayer, p.PacketId, p.Data);
         }
 
+        public void SendEntityPacket(long entityid, int packetid, byte[] data)
+        {
+            Host.Server.HostWorld.GetEntityById(entityid)?.OnReceivedClientPacket(Host.ServerPlayer, packetid, data);
+        }
+
         public void SendPacketClient(object packetClient)
         {
             if (packetClient is HostInventoryPacket p) Host.ServerPlayer?.InventoryManager.Apply(p);

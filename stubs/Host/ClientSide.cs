@@ -61,6 +61,19 @@ namespace Host
             HotKeys[hotkeyCode].Handler = handler;
         }
 
+        /// <summary>The keys the player's movement controls are on.</summary>
+        public static readonly Dictionary<string, GlKeys> ControlKeys = new Dictionary<string, GlKeys>
+        {
+            ["forward"] = GlKeys.W, ["backward"] = GlKeys.S, ["left"] = GlKeys.A, ["right"] = GlKeys.D,
+            ["jump"] = GlKeys.Space, ["sneak"] = GlKeys.ShiftLeft, ["sprint"] = GlKeys.ControlLeft,
+        };
+
+        /// <summary>Holds down or lets go of the key a movement control is on.</summary>
+        public void HoldControlKey(string control, bool down)
+        {
+            if (ControlKeys.TryGetValue(control, out var key)) KeyboardKeyState[(int)key] = down;
+        }
+
         /// <summary>Presses a hotkey: its handler runs; returns false for an unknown code.</summary>
         public bool Press(string hotkeyCode)
         {

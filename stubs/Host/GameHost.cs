@@ -46,6 +46,7 @@ namespace Host
         public readonly List<string> Output = new List<string>();
         public readonly List<string> SoundLog = new List<string>();
         public readonly List<string> ParticleLog = new List<string>();
+        public readonly List<string> AnimationLog = new List<string>();
         /// <summary>Called with each printed line, as it is printed.</summary>
         public Action<string> OnPrint;
         public long ElapsedMilliseconds;
@@ -83,13 +84,13 @@ namespace Host
             OnPrint?.Invoke(line);
         }
 
-        /// <summary>A sound or particle event of a side, kept in the host's logs.</summary>
+        /// <summary>A sound, particle or animation event of a side, kept in the host's logs.</summary>
         public static void Log(ICoreAPI api, string kind, string message)
         {
             var host = Current;
             if (host == null) return;
             string line = $"[{api?.Side.ToString().ToLowerInvariant() ?? "host"} {kind}] {message}";
-            (kind == "particles" ? host.ParticleLog : host.SoundLog).Add(line);
+            (kind == "particles" ? host.ParticleLog : kind == "animation" ? host.AnimationLog : host.SoundLog).Add(line);
         }
 
         public static ItemStack ResolveStack(string code, int size)

@@ -52,10 +52,17 @@ namespace Host
         /// A right click held for the seconds: the held item's use starts on the client, then on the
         /// server; an item that does not take it passes the click to the entity or the block. While
         /// held, the world goes on and the use steps each tick until it says stop; then it stops.
+        /// A player sitting on a seat who sneaks and right clicks gets off instead.
         /// </summary>
         public void Use(long entityId, int selectionBox, BlockPos blockPos, bool sneak, float seconds)
         {
             var presses = Aim(entityId, selectionBox, blockPos, sneak);
+            if (sneak && presses.Any(p => p.Player.MountedOn != null))
+            {
+                foreach (var press in presses) press.Player.TryUnmount();
+                Release(presses);
+                return;
+            }
             foreach (var press in presses)
             {
                 var handling = EnumHandHandling.NotHandled;

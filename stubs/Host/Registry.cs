@@ -100,6 +100,7 @@ namespace Host
             c.Variant = variant;
             c.Attributes = new JsonObject(json["attributes"]);
             if (json["maxstacksize"] != null) c.MaxStackSize = (int)json["maxstacksize"];
+            if (json["attackpower"] != null) c.AttackPower = (float)json["attackpower"];
         }
 
         public void CreateEntityTypes()

@@ -91,14 +91,18 @@ namespace Host
         public void RegisterEntity(string className, Type entity) => Host.Registry.EntityClasses[className] = entity;
         public void RegisterEntityBehaviorClass(string className, Type entityBehavior) => Host.Registry.EntityBehaviorClasses[className] = entityBehavior;
 
-        /// <summary>Runs the side's listeners and ticks its entities.</summary>
+        /// <summary>Runs the side's listeners and ticks its entities; the animations an entity starts or stops go to the host's log.</summary>
         public virtual void Tick(float dt)
         {
             Events.Fire();
             foreach (var entity in HostWorld.Entities.Values.ToArray())
             {
                 if (entity.State == Vintagestory.API.Common.Entities.EnumEntityState.Despawned) continue;
+                var running = entity.AnimManager?.ActiveAnimationsByAnimCode.Keys.ToList() ?? new List<string>();
                 entity.OnGameTick(dt);
+                var now = entity.AnimManager?.ActiveAnimationsByAnimCode.Keys.ToList() ?? new List<string>();
+                foreach (var code in now.Except(running)) GameHost.Log(this, "animation", $"{entity.Code} {entity.EntityId} starts {code}");
+                foreach (var code in running.Except(now)) GameHost.Log(this, "animation", $"{entity.Code} {entity.EntityId} stops {code}");
             }
         }
     }

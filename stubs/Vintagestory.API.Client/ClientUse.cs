@@ -30,6 +30,8 @@ namespace Vintagestory.API.Client
     {
         /// <summary>A packet to the server's copy of the entity.</summary>
         void SendEntityPacket(long entityid, object packet);
+        /// <summary>A packet of the entity's own (its id and bytes) to the server's copy of it.</summary>
+        void SendEntityPacket(long entityid, int packetid, byte[] data);
         /// <summary>A packet to the server about the player (opening and closing inventories).</summary>
         void SendPacketClient(object packetClient);
     }

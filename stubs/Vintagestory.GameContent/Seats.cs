@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using Vintagestory.API.Common;
 using Vintagestory.API.Common.Entities;
 using Vintagestory.API.Datastructures;
+using Vintagestory.API.MathTools;
 
 namespace Vintagestory.GameContent
 {
@@ -88,7 +89,10 @@ namespace Vintagestory.GameContent
 
     /// <summary>
     /// Slots for accessories an entity type lists under "slots" ({code}), in that order; selection
-    /// box i of the accessories is slot i.
+    /// box i of the accessories is slot i. A right click on the entity's selection box i + 1 (box 0
+    /// is its body) puts one held accessory in slot i, if the item's code names the slot's code (an
+    /// ignition key, "…-ignitionkey", goes in the "ignitionkey" slot), or takes the slot's
+    /// accessory out into an empty hand.
     /// </summary>
     public class EntityBehaviorRideableAccessories : EntityBehavior
     {
@@ -106,6 +110,26 @@ namespace Vintagestory.GameContent
         }
 
         public int GetSlotIndexFromSelectionBoxIndex(int seleBoxIndex) => seleBoxIndex >= 0 && seleBoxIndex < SlotCodes.Length ? seleBoxIndex : -1;
+
+        public override void OnInteract(EntityAgent byEntity, ItemSlot itemslot, Vec3d hitPosition, EnumInteractMode mode, ref EnumHandling handled)
+        {
+            int box = (byEntity as EntityPlayer)?.EntitySelection?.SelectionBoxIndex ?? 0;
+            int slotid = GetSlotIndexFromSelectionBoxIndex(box - 1);
+            if (mode != EnumInteractMode.Interact || itemslot == null || slotid < 0) return;
+            ItemSlot slot = Inventory[slotid];
+            if (itemslot.Empty && !slot.Empty)
+            {
+                itemslot.Itemstack = slot.TakeOutWhole();
+            }
+            else if (!itemslot.Empty && slot.Empty && itemslot.Itemstack.Collectible.Code.Path.Contains(SlotCodes[slotid]))
+            {
+                slot.Itemstack = itemslot.TakeOut(1);
+            }
+            else return;
+            slot.MarkDirty();
+            itemslot.MarkDirty();
+            handled = EnumHandling.PreventSubsequent;
+        }
     }
 
     public class EntityBehaviorBodyTemperature : EntityBehavior

@@ -130,6 +130,12 @@ namespace brirazo.src.common.entity
 			// Stop the vehicle dead in its tracks
 			this.SidedPos.Motion.Set(new Vec3d(0d, 0d, 0d));
 			this.MachineVCM.BrokenVCM.CheckIfBroken();
+			if (World.Side == EnumAppSide.Server)
+			{
+				// The temporal assembly in the storage sets the type, and the name follows it.
+				UpdateMachineType();
+				MachineVCM.NameVCM.FollowMachineState();
+			}
 			var seatable = this.GetBehavior<EntityBehaviorSeatable>();
 			// Controller is cleared every tick, before the seat and accessory checks run.
 			seatable.Controller = null;
@@ -147,7 +153,7 @@ namespace brirazo.src.common.entity
 				}
 				else
 				{
-					if (!this.MachineVCM.IsPoweredOn())
+					if (!this.MachineVCM.IsPoweredOn() && this.MachineVCM.FuelVCM.IsUsingBatteryCharge())
 					{
                         // After an idle shutdown the key alone cannot restart the engine; only a
                         // player mounting clears this latch.
@@ -468,7 +474,9 @@ namespace brirazo.src.common.entity
 		public override void OnReceivedClientPacket(IServerPlayer player, int packetid, byte[] data)
 		{
 			// Packet ids below 1000 are inventory packets. Non-owners of a locked machine have
-			// theirs dropped before they reach the inventory.
+			// theirs dropped before they reach the inventory. Every packet also reaches the base
+			// (the driver's machine keys).
+			base.OnReceivedClientPacket(player, packetid, data);
 			if (packetid < 1000)
 			{
 				if (WatchedAttributes.GetBool("wa-machine-status-locked_vcm", false)
@@ -952,10 +960,11 @@ namespace brirazo.src.common.entity
 			plrpos.Set((int)this.SidedPos.X, (int)this.SidedPos.Y, (int)this.SidedPos.Z);
 			if (World.Api.Side == EnumAppSide.Server)
 			{
-				// Charging happens only while the machine is powered off. Powering on clears both
-				// charger flags.
+				// Charging happens only while the machine is powered off. Powering on, or leaving
+				// the reach of every charger, clears both charger flags.
 				if (!WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false))
 				{
+					bool chargerInReach = false;
 					var room = World.Api.ModLoader.GetModSystem<RoomRegistry>().GetRoomForPosition(plrpos);
 					// Chargers are searched in a 5x5x5 box centred on the machine's block.
 					BlockPos plrpos1 = plrpos.AddCopy(-2, -2, -2);
@@ -965,6 +974,7 @@ namespace brirazo.src.common.entity
 					{
 						if (block is BlockMachineChargerVM)
 						{
+							chargerInReach = true;
 							if (!WatchedAttributes.GetBool("wa-systemfuel-battery-rechargefromcharger_vcm", false))
 							{
 								WatchedAttributes.SetBool("wa-systemfuel-battery-rechargefromcharger_vcm", true);
@@ -1016,6 +1026,17 @@ namespace brirazo.src.common.entity
 							}
 						}
 					}, false);
+					if (!chargerInReach)
+					{
+						if (WatchedAttributes.GetBool("wa-systemfuel-battery-rechargefromcharger_vcm", false))
+						{
+							WatchedAttributes.SetBool("wa-systemfuel-battery-rechargefromcharger_vcm", false);
+						}
+						if (WatchedAttributes.GetBool("wa-systemfuel-battery-rechargefromcharger-tooweak_vcm", false))
+						{
+							WatchedAttributes.SetBool("wa-systemfuel-battery-rechargefromcharger-tooweak_vcm", false);
+						}
+					}
 				}
 				else
 				{

@@ -193,6 +193,7 @@ namespace brirazo.src.common.entity.features
                         (EntityMachineCore.WatchedAttributes.GetBool("input-moveup_vcm", false) != pressup) |
                         (EntityMachineCore.WatchedAttributes.GetBool("input-movedown_vcm", false) != pressdown))
                     {
+                        EntityMachineCore.SendKeyInput(capi, this);
                     }
                 }
             }
@@ -239,6 +240,7 @@ namespace brirazo.src.common.entity.features
             if (EntityMachineCore.WatchedAttributes.GetBool("input-sprint_vcm", false) != presssprint |
             EntityMachineCore.WatchedAttributes.GetBool("input-ability_vcm", false) != pressability)
             {
+                EntityMachineCore.SendKeyInput(capi, this);
             }
         }
         /// <summary>

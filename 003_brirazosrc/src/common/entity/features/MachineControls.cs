@@ -67,7 +67,7 @@ namespace brirazo.src.common.entity.features
         /// <summary>
         /// Indexed by the EMachineEntityAction value, so that enum must stay below 14.
         /// </summary>
-        bool[] flags = new bool[14]; // forward, backward, left, right, upward, downward, dismount, sprint, ability1, left mouse, right mouse, rest reserved
+        bool[] flags = new bool[14]; // forward, backward, left, right, upward, downward, sprint, dismount, ability1, left mouse, right mouse, rest reserved
 
 
         /// <summary>
@@ -129,13 +129,13 @@ namespace brirazo.src.common.entity.features
 
         public virtual bool Dismount
         {
-            get { return flags[6]; }
+            get { return flags[7]; }
             set { AttemptToggleAction(EMachineEntityAction.Dismount, value); }
         }
 
         public virtual bool Sprint
         {
-            get { return flags[7]; }
+            get { return flags[6]; }
             set { AttemptToggleAction(EMachineEntityAction.Sprint, value); }
         }
 

@@ -53,6 +53,26 @@ namespace brirazo.src.common.entity.features.systems
         }
 
         /// <summary>
+        /// Runs each server tick. A machine still named after a type ("basic Machine") is renamed
+        /// after its current type; a name a player chose stays. An intact machine shows its stored
+        /// name again, so a mended machine loses the broken suffix.
+        /// </summary>
+        public void FollowMachineState()
+        {
+            string stored = EntityMachineCore.WatchedAttributes.GetString(VMReferences.STORED_NAME);
+            string typeName = System.Enum.GetName(typeof(EMachineType), EntityMachineCore.MachineType()) + " Machine";
+            if (stored != typeName && System.Array.Exists(System.Enum.GetNames(typeof(EMachineType)), name => stored == name + " Machine"))
+            {
+                stored = typeName;
+                EntityMachineCore.WatchedAttributes.SetString(VMReferences.STORED_NAME, stored);
+            }
+            if (!EntityMachineCore.MachineVCM.IsBroken() && EntityMachineCore.WatchedAttributes.GetString(SHOWN_NAME) != stored)
+            {
+                EntityMachineCore.WatchedAttributes.SetString(SHOWN_NAME, stored);
+            }
+        }
+
+        /// <summary>
         /// Only the shown name changes; the stored base name stays, so the next break builds the
         /// suffix from it again.
         /// </summary>
