@@ -209,8 +209,11 @@ public class ExampleSession
         }
         float seconds = args.Count > 0 ? (float)D(args[0]) : 0;
         int before = Host.Output.Count;
+        var seat = Host.ServerPlayer.Entity.MountedOn;
         if (use) Host.Use(entityId, box, pos, sneak, seconds);
         else Host.Attack(entityId, box);
+        var seatNow = Host.ServerPlayer.Entity.MountedOn;
+        if (seatNow != seat) Host.Print(seatNow == null ? "got off" : $"sitting on {seatNow.Entity.Code} {seatNow.Entity.EntityId}, seat {seatNow.SeatId}");
         if (Host.Output.Count == before) Host.Print($"{(use ? "used" : "attacked")}; holding {Host.ServerPlayer.InventoryManager.ActiveHotbarSlot}");
     }
 

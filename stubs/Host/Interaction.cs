@@ -21,7 +21,7 @@ namespace Host
             public bool Held;
         }
 
-        /// <summary>What the player aims at on each side: the entity (with one of its selection boxes) or the block.</summary>
+        /// <summary>What the player aims at on each side: the entity (with one of its selection boxes, hit in the middle, relative to the entity) or the block.</summary>
         private List<Press> Aim(long entityId, int selectionBox, BlockPos blockPos, bool sneak)
         {
             var presses = new List<Press>();
@@ -32,7 +32,7 @@ namespace Host
                 {
                     Player = player.Entity,
                     Slot = player.InventoryManager.ActiveHotbarSlot,
-                    EntitySel = entity == null ? null : new EntitySelection { Entity = entity, SelectionBoxIndex = selectionBox, HitPosition = entity.SidedPos.XYZ },
+                    EntitySel = entity == null ? null : new EntitySelection { Entity = entity, SelectionBoxIndex = selectionBox, HitPosition = new Vec3d(0, entity.SelectionBox.Y2 / 2, 0) },
                     BlockSel = blockPos == null ? null : new BlockSelection { Position = blockPos, HitPosition = blockPos.ToVec3d().Add(0.5, 1, 0.5) },
                 };
                 press.Player.EntitySelection = press.EntitySel;
