@@ -1,3 +1,4 @@
+using System.Linq;
 using brirazo.src;
 using brirazo.src.common;
 using Vintagestory.API.Common;
@@ -173,6 +174,12 @@ public class MachineUpkeepTests
         Assert.Equal("flyingdarter Machine", m.Client.GetName());
         Assert.Equal("gui-flying", m.Server.GetStringByTypeMachineNameType());
         Assert.Equal("gui-darter", m.Server.GetStringByTypeMachineNameMode());
+
+        // Packed into an item, it keeps its type and name.
+        m.Server.ConvertMachineToItem();
+        var packed = s.Host.Server.HostWorld.Entities.Values.OfType<EntityItem>().Single(e => e.Itemstack.Collectible.Code.Path == "machinecomplete-basic").Itemstack;
+        Assert.Equal(8, packed.Attributes.GetInt("wa-machine-status-currenttype_vcm"));
+        Assert.Equal("flyingdarter Machine", packed.Attributes.GetString("vcm-stored-name"));
     }
 
     [Fact]

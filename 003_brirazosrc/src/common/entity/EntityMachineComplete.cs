@@ -938,8 +938,8 @@ namespace brirazo.src.common.entity
 					}
 				}
 			}
-			// Owner, broken flag, durability, charge and textures are copied onto the item, so
-			// placing it again can restore them.
+			// Owner, broken flag, durability, charge, textures, type and name are copied onto the
+			// item, so placing it again can restore them.
 			var itemstack = new ItemStack(World.GetItem(new AssetLocation("brirazo", "machinecomplete-basic")), quantity: 1);
             itemstack.Attributes.SetString("wa-machine-status-owner_vcm", WatchedAttributes.GetString("wa-machine-status-owner_vcm"));
 			itemstack.Attributes.SetBool("wa-machine-status-broken_vcm", WatchedAttributes.GetBool("wa-machine-status-broken_vcm", false));
@@ -949,6 +949,8 @@ namespace brirazo.src.common.entity
 			itemstack.Attributes.SetString("a-detailingkit-texturemetal_vcm", WatchedAttributes.GetString("a-detailingkit-texturemetal_vcm"));
 			itemstack.Attributes.SetString("a-detailingkit-texturecloth_vcm", WatchedAttributes.GetString("a-detailingkit-texturecloth_vcm"));
 			itemstack.Attributes.SetString("a-detailingkit-textureframe_vcm", WatchedAttributes.GetString("a-detailingkit-textureframe_vcm"));
+			itemstack.Attributes.SetInt("wa-machine-status-currenttype_vcm", WA_MachineStatusTypeCurrent);
+			itemstack.Attributes.SetString("vcm-stored-name", WatchedAttributes.GetString("vcm-stored-name"));
 			World.SpawnItemEntity(itemstack, this.SidedPos.XYZ);
 			// Storage contents are dropped at the machine's position rather than stored in the
 			// item.

@@ -35,10 +35,10 @@ namespace brirazo.src.common.entity.features.systems
             }
             if (EntityMachineCore.WatchedAttributes.HasAttribute("wa-machine-status-verybroken_vcm") == false)
             {/// 0 = system not very broken  
-                EntityMachineCore.WatchedAttributes.SetBool("wa-machine-status-verybroken_vcm", false);
+                EntityMachineCore.WatchedAttributes.SetInt("wa-machine-status-verybroken_vcm", 0);
             }
             // Matches the previous check's key, already set above, so on a fresh machine this
-            // branch is skipped and the count starts from a bool.
+            // branch is skipped.
             if (EntityMachineCore.WatchedAttributes.HasAttribute("wa-machine-status-verybroken_vcm") == false)
             {/// 0 = not very broken 
                 EntityMachineCore.WatchedAttributes.SetInt("wa-machine-status-verybroken_vcm", 0);
