@@ -95,6 +95,9 @@ public class ExampleSession
                         foreach (var element in kv.Value.Elements) Host.Print($"  {kv.Key}: {element}");
                 }
                 break;
+            case "log":
+                PrintLog(w.Length > 1 ? w[1] : null);
+                break;
             case "configlib":
                 Host.Print(ConfigLibScreen(w[1], w.Length > 2 ? w[2] : null));
                 break;
@@ -173,9 +176,6 @@ public class ExampleSession
                 var entity = Host.Server.HostWorld.GetEntityById(long.Parse(w[1]));
                 Host.Print(entity == null ? "no such entity" : $"{entity.EntityId} {entity.Code} at {entity.ServerPos} watched {entity.WatchedAttributes}");
                 break;
-            case "log":
-                PrintLog(w.Length > 1 ? w[1] : null);
-                break;
             case "priv":
                 Host.SetPrivilege(w[2], w[1] == "grant");
                 Host.Print($"privilege {w[2]} {(w[1] == "grant" ? "granted" : "revoked")}");
@@ -215,20 +215,6 @@ public class ExampleSession
         var seatNow = Host.ServerPlayer.Entity.MountedOn;
         if (seatNow != seat) Host.Print(seatNow == null ? "got off" : $"sitting on {seatNow.Entity.Code} {seatNow.Entity.EntityId}, seat {seatNow.SeatId}");
         if (Host.Output.Count == before) Host.Print($"{(use ? "used" : "attacked")}; holding {Host.ServerPlayer.InventoryManager.ActiveHotbarSlot}");
-    }
-
-    private readonly Dictionary<List<string>, int> logShown = new Dictionary<List<string>, int>();
-
-    /// <summary>log [sound|particles|animation]: the host's log lines (of that kind) since the last log.</summary>
-    private void PrintLog(string? kind)
-    {
-        foreach (var (name, log) in new[] { ("sound", Host.SoundLog), ("animation", Host.AnimationLog), ("particles", Host.ParticleLog) })
-        {
-            if (kind != null && kind != name) continue;
-            int from = logShown.TryGetValue(log, out var shown) ? shown : 0;
-            foreach (var line in log.Skip(from)) Host.Print(line);
-            logShown[log] = log.Count;
-        }
     }
 
     private void SetControl(string control, bool on)
@@ -285,5 +271,19 @@ public class ExampleSession
                     Host.Print($"hud {kv.Key}: \"{element.Text}\"");
         var info = Host.Client.BlockInfoHud?.Bounds;
         if (info != null) Host.Print($"block info hud at y {info.fixedY:0.##}");
+    }
+
+    private readonly Dictionary<List<string>, int> logShown = new Dictionary<List<string>, int>();
+
+    /// <summary>log [sound|particles|animation]: the host's log lines (of that kind) since the last log.</summary>
+    private void PrintLog(string? kind)
+    {
+        foreach (var (name, log) in new[] { ("sound", Host.SoundLog), ("animation", Host.AnimationLog), ("particles", Host.ParticleLog) })
+        {
+            if (kind != null && kind != name) continue;
+            int from = logShown.TryGetValue(log, out var shown) ? shown : 0;
+            foreach (var line in log.Skip(from)) Host.Print(line);
+            logShown[log] = log.Count;
+        }
     }
 }

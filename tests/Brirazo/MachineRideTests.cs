@@ -139,6 +139,7 @@ public class MachineRideTests
         m.PowerOn();
         s.Run("hold forward", "tick 1", "release forward", "hold jump", "tick 1", "release jump");
         Assert.Equal(100, m.Position.Y, 3);
+        Assert.False(m.Server.ApplyGravity);
 
         m.Store(m.Server.StorageVCM.InventorySlotAssembly, "brirazo:temporalassembly-flying-darter");
         s.Run("hold jump", "tick 1", "release jump");
