@@ -127,8 +127,13 @@ public class MachineUpkeepTests
         Assert.Equal(17, m.Health);
         Assert.Contains(s.Host.SoundLog, l => l.StartsWith("[server sound] game:sounds/block/anvil1"));
 
-        for (int i = 0; i < 6; i++) s.Run($"attack {m.Id}:1");
+        for (int i = 0; i < 5; i++) s.Run($"attack {m.Id}:1");
         s.Run("tick 1.5");
+        Assert.Equal(2, m.Health);
+        Assert.False(m.Server.WatchedAttributes.GetBool("wa-machine-status-broken_vcm"));
+
+        // The last hit goes below zero; health is held at zero, and at zero it breaks.
+        s.Run($"attack {m.Id}:1", "tick 1.5");
         Assert.Equal(0, m.Health);
         Assert.True(m.Server.WatchedAttributes.GetBool("wa-machine-status-broken_vcm"));
         Assert.False(m.Powered);
