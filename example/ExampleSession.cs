@@ -95,6 +95,9 @@ public class ExampleSession
                         foreach (var element in kv.Value.Elements) Host.Print($"  {kv.Key}: {element}");
                 }
                 break;
+            case "log":
+                PrintLog(w.Length > 1 ? w[1] : null);
+                break;
             case "configlib":
                 Host.Print(ConfigLibScreen(w[1], w.Length > 2 ? w[2] : null));
                 break;
@@ -213,8 +216,11 @@ public class ExampleSession
         }
         float seconds = args.Count > 0 ? (float)D(args[0]) : 0;
         int before = Host.Output.Count;
+        var seat = Host.ServerPlayer.Entity.MountedOn;
         if (use) Host.Use(entityId, box, pos, sneak, seconds);
         else Host.Attack(entityId, box);
+        var seatNow = Host.ServerPlayer.Entity.MountedOn;
+        if (seatNow != seat) Host.Print(seatNow == null ? "got off" : $"sitting on {seatNow.Entity.Code} {seatNow.Entity.EntityId}, seat {seatNow.SeatId}");
         if (Host.Output.Count == before) Host.Print($"{(use ? "used" : "attacked")}; holding {Host.ServerPlayer.InventoryManager.ActiveHotbarSlot}");
     }
 
@@ -251,6 +257,7 @@ public class ExampleSession
 
     private void SetControl(string control, bool on)
     {
+        Host.Client.HostInput.HoldControlKey(control, on);
         foreach (var entity in new[] { Host.ServerPlayer.Entity, Host.ClientPlayer.Entity })
         {
             var c = entity.Controls;
@@ -302,5 +309,19 @@ public class ExampleSession
                     Host.Print($"hud {kv.Key}: \"{element.Text}\"");
         var info = Host.Client.BlockInfoHud?.Bounds;
         if (info != null) Host.Print($"block info hud at y {info.fixedY:0.##}");
+    }
+
+    private readonly Dictionary<List<string>, int> logShown = new Dictionary<List<string>, int>();
+
+    /// <summary>log [sound|particles|animation]: the host's log lines (of that kind) since the last log.</summary>
+    private void PrintLog(string? kind)
+    {
+        foreach (var (name, log) in new[] { ("sound", Host.SoundLog), ("animation", Host.AnimationLog), ("particles", Host.ParticleLog) })
+        {
+            if (kind != null && kind != name) continue;
+            int from = logShown.TryGetValue(log, out var shown) ? shown : 0;
+            foreach (var line in log.Skip(from)) Host.Print(line);
+            logShown[log] = log.Count;
+        }
     }
 }

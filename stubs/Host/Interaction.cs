@@ -21,7 +21,7 @@ namespace Host
             public bool Held;
         }
 
-        /// <summary>What the player aims at on each side: the entity (with one of its selection boxes) or the block.</summary>
+        /// <summary>What the player aims at on each side: the entity (with one of its selection boxes, hit in the middle, relative to the entity) or the block.</summary>
         private List<Press> Aim(long entityId, int selectionBox, BlockPos blockPos, bool sneak)
         {
             var presses = new List<Press>();
@@ -32,7 +32,7 @@ namespace Host
                 {
                     Player = player.Entity,
                     Slot = player.InventoryManager.ActiveHotbarSlot,
-                    EntitySel = entity == null ? null : new EntitySelection { Entity = entity, SelectionBoxIndex = selectionBox, HitPosition = entity.SidedPos.XYZ },
+                    EntitySel = entity == null ? null : new EntitySelection { Entity = entity, SelectionBoxIndex = selectionBox, HitPosition = new Vec3d(0, entity.SelectionBox.Y2 / 2, 0) },
                     BlockSel = blockPos == null ? null : new BlockSelection { Position = blockPos, HitPosition = blockPos.ToVec3d().Add(0.5, 1, 0.5) },
                 };
                 press.Player.EntitySelection = press.EntitySel;
@@ -52,10 +52,17 @@ namespace Host
         /// A right click held for the seconds: the held item's use starts on the client, then on the
         /// server; an item that does not take it passes the click to the entity or the block. While
         /// held, the world goes on and the use steps each tick until it says stop; then it stops.
+        /// A player sitting on a seat who sneaks and right clicks gets off instead.
         /// </summary>
         public void Use(long entityId, int selectionBox, BlockPos blockPos, bool sneak, float seconds)
         {
             var presses = Aim(entityId, selectionBox, blockPos, sneak);
+            if (sneak && presses.Any(p => p.Player.MountedOn != null))
+            {
+                foreach (var press in presses) press.Player.TryUnmount();
+                Release(presses);
+                return;
+            }
             foreach (var press in presses)
             {
                 var handling = EnumHandHandling.NotHandled;

@@ -130,6 +130,12 @@ namespace brirazo.src.common.entity
 			// Stop the vehicle dead in its tracks
 			this.SidedPos.Motion.Set(new Vec3d(0d, 0d, 0d));
 			this.MachineVCM.BrokenVCM.CheckIfBroken();
+			if (World.Side == EnumAppSide.Server)
+			{
+				// The temporal assembly in the storage sets the type, and the name follows it.
+				UpdateMachineType();
+				MachineVCM.NameVCM.FollowMachineState();
+			}
 			var seatable = this.GetBehavior<EntityBehaviorSeatable>();
 			// Controller is cleared every tick, before the seat and accessory checks run.
 			seatable.Controller = null;
@@ -147,7 +153,7 @@ namespace brirazo.src.common.entity
 				}
 				else
 				{
-					if (!this.MachineVCM.IsPoweredOn())
+					if (!this.MachineVCM.IsPoweredOn() && this.MachineVCM.FuelVCM.IsUsingBatteryCharge())
 					{
                         // After an idle shutdown the key alone cannot restart the engine; only a
                         // player mounting clears this latch.
@@ -468,7 +474,9 @@ namespace brirazo.src.common.entity
 		public override void OnReceivedClientPacket(IServerPlayer player, int packetid, byte[] data)
 		{
 			// Packet ids below 1000 are inventory packets. Non-owners of a locked machine have
-			// theirs dropped before they reach the inventory.
+			// theirs dropped before they reach the inventory. Every packet also reaches the base
+			// (the driver's machine keys).
+			base.OnReceivedClientPacket(player, packetid, data);
 			if (packetid < 1000)
 			{
 				if (WatchedAttributes.GetBool("wa-machine-status-locked_vcm", false)
@@ -930,8 +938,8 @@ namespace brirazo.src.common.entity
 					}
 				}
 			}
-			// Owner, broken flag, durability, charge and textures are copied onto the item, so
-			// placing it again can restore them.
+			// Owner, broken flag, durability, charge, textures, type and name are copied onto the
+			// item, so placing it again can restore them.
 			var itemstack = new ItemStack(World.GetItem(new AssetLocation("brirazo", "machinecomplete-basic")), quantity: 1);
             itemstack.Attributes.SetString("wa-machine-status-owner_vcm", WatchedAttributes.GetString("wa-machine-status-owner_vcm"));
 			itemstack.Attributes.SetBool("wa-machine-status-broken_vcm", WatchedAttributes.GetBool("wa-machine-status-broken_vcm", false));
@@ -941,6 +949,8 @@ namespace brirazo.src.common.entity
 			itemstack.Attributes.SetString("a-detailingkit-texturemetal_vcm", WatchedAttributes.GetString("a-detailingkit-texturemetal_vcm"));
 			itemstack.Attributes.SetString("a-detailingkit-texturecloth_vcm", WatchedAttributes.GetString("a-detailingkit-texturecloth_vcm"));
 			itemstack.Attributes.SetString("a-detailingkit-textureframe_vcm", WatchedAttributes.GetString("a-detailingkit-textureframe_vcm"));
+			itemstack.Attributes.SetInt("wa-machine-status-currenttype_vcm", WA_MachineStatusTypeCurrent);
+			itemstack.Attributes.SetString("vcm-stored-name", WatchedAttributes.GetString("vcm-stored-name"));
 			World.SpawnItemEntity(itemstack, this.SidedPos.XYZ);
 			// Storage contents are dropped at the machine's position rather than stored in the
 			// item.
@@ -952,10 +962,11 @@ namespace brirazo.src.common.entity
 			plrpos.Set((int)this.SidedPos.X, (int)this.SidedPos.Y, (int)this.SidedPos.Z);
 			if (World.Api.Side == EnumAppSide.Server)
 			{
-				// Charging happens only while the machine is powered off. Powering on clears both
-				// charger flags.
+				// Charging happens only while the machine is powered off. Powering on, or leaving
+				// the reach of every charger, clears both charger flags.
 				if (!WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false))
 				{
+					bool chargerInReach = false;
 					var room = World.Api.ModLoader.GetModSystem<RoomRegistry>().GetRoomForPosition(plrpos);
 					// Chargers are searched in a 5x5x5 box centred on the machine's block.
 					BlockPos plrpos1 = plrpos.AddCopy(-2, -2, -2);
@@ -965,6 +976,7 @@ namespace brirazo.src.common.entity
 					{
 						if (block is BlockMachineChargerVM)
 						{
+							chargerInReach = true;
 							if (!WatchedAttributes.GetBool("wa-systemfuel-battery-rechargefromcharger_vcm", false))
 							{
 								WatchedAttributes.SetBool("wa-systemfuel-battery-rechargefromcharger_vcm", true);
@@ -1016,6 +1028,17 @@ namespace brirazo.src.common.entity
 							}
 						}
 					}, false);
+					if (!chargerInReach)
+					{
+						if (WatchedAttributes.GetBool("wa-systemfuel-battery-rechargefromcharger_vcm", false))
+						{
+							WatchedAttributes.SetBool("wa-systemfuel-battery-rechargefromcharger_vcm", false);
+						}
+						if (WatchedAttributes.GetBool("wa-systemfuel-battery-rechargefromcharger-tooweak_vcm", false))
+						{
+							WatchedAttributes.SetBool("wa-systemfuel-battery-rechargefromcharger-tooweak_vcm", false);
+						}
+					}
 				}
 				else
 				{
