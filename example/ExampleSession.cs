@@ -164,14 +164,24 @@ public class ExampleSession
                 UseOrAttack(w, false);
                 break;
             case "click":
-                if (!Host.Click(w[1])) Host.Print("no button " + w[1] + " in an open dialog");
+                int printed = Host.Output.Count;
+                if (!Host.Click(w[1], w.Length > 2 ? int.Parse(w[2]) : 0)) Host.Print("no button or slot " + w[1] + " in an open dialog");
+                else if (Host.Output.Count == printed) Host.Print($"clicked; holding {Host.ServerPlayer.InventoryManager.ActiveHotbarSlot}");
+                break;
+            case "close":
+                var closed = Host.CloseDialog();
+                Host.Print(closed == null ? "no dialog to close" : "closed " + closed.GetType().Name);
                 break;
             case "entities":
                 foreach (var e in Host.Server.HostWorld.Entities.Values) Host.Print($"{e.EntityId} {e.Code} at {e.ServerPos}");
                 break;
             case "dump":
                 var entity = Host.Server.HostWorld.GetEntityById(long.Parse(w[1]));
-                Host.Print(entity == null ? "no such entity" : $"{entity.EntityId} {entity.Code} at {entity.ServerPos} watched {entity.WatchedAttributes}");
+                Host.Print(entity == null ? "no such entity" : $"{entity.EntityId} {entity.Code} at {entity.ServerPos} watched {entity.WatchedAttributes}"
+                    + (entity is EntityItem lying ? $" stack attributes {lying.Itemstack?.Attributes}" : ""));
+                break;
+            case "pickup":
+                PickUp(long.Parse(w[1]));
                 break;
             case "priv":
                 Host.SetPrivilege(w[2], w[1] == "grant");
@@ -245,6 +255,19 @@ public class ExampleSession
         clientSlot.Itemstack.Collectible.GetHeldItemInfo(clientSlot, info, Host.Client.HostWorld, false);
         Host.Print($"gave {quantity}x {clientSlot.Itemstack.GetName()} ({code}) in slot {inv.Hotbar.GetSlotId(slot)}");
         if (info.Length > 0) Host.Print(info.ToString().TrimEnd());
+    }
+
+    /// <summary>The stack of an item lying in the world goes into the hotbar, as when the player walks over it.</summary>
+    private void PickUp(long entityId)
+    {
+        if (Host.Server.HostWorld.GetEntityById(entityId) is not EntityItem lying || lying.Itemstack == null) { Host.Print("no item lying there"); return; }
+        var inv = Host.ServerPlayer.InventoryManager;
+        var slot = inv.ActiveHotbarSlot.Empty ? inv.ActiveHotbarSlot : inv.Hotbar.FirstOrDefault(s => s.Empty);
+        if (slot == null) { Host.Print("hotbar is full"); return; }
+        slot.Itemstack = lying.Itemstack;
+        Host.Server.HostWorld.DespawnEntity(lying, new Vintagestory.API.Common.Entities.EntityDespawnData { Reason = Vintagestory.API.Common.Entities.EnumDespawnReason.PickedUp });
+        Host.Sync();
+        Host.Print($"picked up {slot.Itemstack} in slot {inv.Hotbar.GetSlotId(slot)}");
     }
 
     private string ConfigLibScreen(string domain, string? button)

@@ -192,7 +192,7 @@ namespace Host
         public TextCommandResult RunServerCommand(string line) => Server.Commands.Execute(line, ServerPlayer);
         public TextCommandResult RunClientCommand(string line) => Client.Commands.Execute(line, ClientPlayer);
 
-        /// <summary>Mirrors the server's blocks, entities, watched attributes and the player's hotbar to the client.</summary>
+        /// <summary>Mirrors the server's blocks, entities, watched attributes, the player's hotbar and open inventories to the client.</summary>
         public void Sync()
         {
             var sw = Server.HostWorld;
@@ -240,6 +240,7 @@ namespace Host
                     }
                 }
             }
+            HostInventories.Mirror(this);
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in of the game's host machinery, written from this project's calls: the player's right
 // and left clicks with the held item on an entity or a block, on both sides, and a click on a
-// dialog's element.
+// dialog's element (a button or a slot) or its title bar's close button.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -93,8 +93,11 @@ namespace Host
             Release(presses);
         }
 
-        /// <summary>Presses the element with that key in an open dialog; false when there is none.</summary>
-        public bool Click(string key)
+        /// <summary>
+        /// Presses the element with that key in an open dialog: a button, or the slot at that place
+        /// of a slot grid; false when there is none.
+        /// </summary>
+        public bool Click(string key, int slotIndex = 0)
         {
             foreach (var dialog in Client.HostGui.OpenedGuis.ToArray())
                 foreach (var composer in dialog.Composers.Values)
@@ -105,12 +108,39 @@ namespace Host
                     {
                         case ActionConsumable onClick: onClick(); break;
                         case Action onClose: onClose(); break;
+                        case Action<object> sendPacket when element is GuiElementItemSlotGrid grid: ClickSlot(grid, grid.SlotIndexes[slotIndex], sendPacket); break;
                         default: return false;
                     }
                     Sync();
                     return true;
                 }
             return false;
+        }
+
+        /// <summary>Presses the close button in the title bar of the last opened dialog that has one.</summary>
+        public GuiDialog CloseDialog()
+        {
+            foreach (var dialog in Client.HostGui.OpenedGuis.AsEnumerable().Reverse().ToArray())
+            {
+                var titleBar = dialog.Composers.Values.SelectMany(c => c.Elements).FirstOrDefault(e => e.Kind == "titlebar" && e.Handler is Action);
+                if (titleBar == null) continue;
+                ((Action)titleBar.Handler)();
+                Sync();
+                return dialog;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A click on a slot of a grid with the held stack: the move is made on the client's copy of
+        /// the inventory, and the grid sends the packet that makes it on the server's.
+        /// </summary>
+        private void ClickSlot(GuiElementItemSlotGrid grid, int slotId, Action<object> sendPacket)
+        {
+            var inventory = (InventoryBase)grid.Inventory;
+            var op = new ItemStackMoveOperation(Client.HostWorld) { ActingPlayer = ClientPlayer };
+            inventory[slotId].ActivateSlot(ClientPlayer.InventoryManager.ActiveHotbarSlot, ref op);
+            sendPacket(inventory.InvNetworkUtil.GetActivateSlotPacket(slotId));
         }
     }
 }

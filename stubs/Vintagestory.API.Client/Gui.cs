@@ -30,7 +30,7 @@ namespace Vintagestory.API.Client
         }
         public ElementBounds FlatCopy() => (ElementBounds)MemberwiseClone();
 
-        public override string ToString() => $"{fixedX:0.##},{fixedY:0.##} {fixedWidth:0.##}x{fixedHeight:0.##}";
+        public override string ToString() => $"{fixedX:0.##},{fixedY:0.##} {fixedWidth:0.##}x{fixedHeight:0.##}" + (fixedPaddingX != 0 || fixedPaddingY != 0 ? $" padding {fixedPaddingX:0.##},{fixedPaddingY:0.##}" : "");
     }
 
     public static partial class ElementStdBounds

@@ -112,6 +112,7 @@ namespace Vintagestory.API.Client
         public GuiElementCustomDraw(ICoreClientAPI capi, ElementBounds bounds, DrawDelegateWithBounds onDraw) : base(capi, bounds)
         {
             Kind = "customdraw";
+            Text = onDraw.Method.Name;
             Handler = onDraw;
         }
 

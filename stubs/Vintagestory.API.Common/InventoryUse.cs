@@ -84,14 +84,20 @@ namespace Vintagestory.API.Common
         /// <summary>Handles the slot clicks a client sends for this inventory.</summary>
         public InventoryNetworkUtil InvNetworkUtil => invNetworkUtil ??= new InventoryNetworkUtil(this);
 
-        /// <summary>Gives the inventory its id and api once its owner knows them.</summary>
+        /// <summary>Gives the inventory its id and api once its owner knows them; its side then knows it by that id.</summary>
         public virtual void LateInitialize(string inventoryID, ICoreAPI api)
         {
             InventoryID = inventoryID;
             Api = api;
+            if (api is Host.SideApi side) side.Inventories[inventoryID] = this;
         }
 
-        public void MarkSlotDirty(int slotId) => DidModifyItemSlot(this[slotId]);
+        /// <summary>
+        /// Marks the slot to be sent to the players who have the inventory open; it raises no
+        /// SlotModified (a handler of that event calls it). The host sends open inventories on
+        /// each sync, so there is nothing to keep.
+        /// </summary>
+        public void MarkSlotDirty(int slotId) { }
 
         /// <summary>Writes every slot's stack under "slots", keyed by slot number.</summary>
         public virtual void ToTreeAttributes(ITreeAttribute tree)
