@@ -1,6 +1,7 @@
 using brirazo.src.common.item.rideableaccessories.basic;
 using brirazo.src.common;
 using brirazo.src.common.entity;
+using brirazo.src.common.entity.features.systems;
 using brirazo.src.common.entity.thrown;
 using brirazo.src.common.item;
 using brirazo.src.client;
@@ -88,6 +89,7 @@ namespace brirazo.src
             // The code string identifies the hotkey for handlers and key binding. It defaults to
             // R, and the shown label comes from the language file.
             api.Input.RegisterHotKey("hotkey-opendialog_vcm", Lang.Get("brirazo:hotkey-opendialog"), GlKeys.R, HotkeyType.CharacterControls);
+            api.Input.SetHotKeyHandler("hotkey-opendialog_vcm", (KeyCombination _) => SystemMachineGUI.OpenForRider(api));
 
             // The driving and skill keys KeyInput reads while a player drives a machine. Reading a
             // code that was never registered throws, so all of them are registered here.

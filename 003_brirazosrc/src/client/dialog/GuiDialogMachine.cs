@@ -66,16 +66,48 @@ namespace brirazo.src.client.dialog
         }
 
         /// <summary>
-        /// Clears every composer and rebuilds only the main one. The overlay reappears on the next
-        /// frame through OnBeforeRenderFrame3D. No shown path composes the storage or inventory
-        /// composers.
+        /// Clears every composer and rebuilds the screens the machine's state calls for: anyone but
+        /// the owner of a locked machine gets the locked screen; with the assembly slot empty the
+        /// no-assembly screen takes the main one's place; otherwise the main screen, with the
+        /// carrier's or hauler's storage boxes and the storage rows their filled boxes give. The
+        /// overlay reappears on the next frame through OnBeforeRenderFrame3D.
         /// </summary>
         private void SetupDialogCompleteData()
         {
             // Without this clear, composers from an earlier layout would stay registered under
             // their keys next to the new one.
             ClearComposers();
+            if (OwningEntity.WatchedAttributes.GetBool("wa-machine-status-locked_vcm", false) && !IsInteractingPlayerNotOwner())
+            {
+                SetupDialogLockedNotOwner();
+                return;
+            }
+            if (((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Empty)
+            {
+                SetupDialogNoAssembly();
+                return;
+            }
             SetupDialogMain();
+            if (ItemslotHasCarrier)
+            {
+                SetupDialogStorageBoxCarrier();
+                if (ShouldShowInventory1 || ShouldShowInventory2 || ShouldShowInventory3 || ShouldShowInventory4) { SetupDialogStorageCarrierInventory(); }
+            }
+            if (ItemslotHasHauler)
+            {
+                SetupDialogStorageBoxHauler();
+                if (ShouldShowInventory1) { SetupDialogStorageBoxInventory1(); }
+                if (ShouldShowInventory2) { SetupDialogStorageBoxInventory2(); }
+                if (ShouldShowInventory3) { SetupDialogStorageBoxInventory3(); }
+                if (ShouldShowInventory4) { SetupDialogStorageBoxInventory4(); }
+            }
+        }
+        /// <summary>
+        /// The storage flags as one number, so the frame handler can tell when they change.
+        /// </summary>
+        private int StorageScreensShown()
+        {
+            return (ItemslotHasCarrier ? 1 : 0) | (ItemslotHasHauler ? 2 : 0) | (ShouldShowInventory1 ? 4 : 0) | (ShouldShowInventory2 ? 8 : 0) | (ShouldShowInventory3 ? 16 : 0) | (ShouldShowInventory4 ? 32 : 0);
         }
         private void SetupDialogMainOverlay()
         {
@@ -578,6 +610,7 @@ namespace brirazo.src.client.dialog
             // happens only when the machine has an owner attribute and it matches this player's
             // UID. A machine with no owner attribute therefore closes the dialog as well.
             if(IsInteractingPlayerNotOwner() != true) { TryClose(); }
+            int storageScreensBefore = StorageScreensShown();
             // The same carrier/hauler detection as OnInventorySlotModified runs here every frame.
             // Both places must be kept in step if the item naming changes.
             if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Empty)
@@ -644,6 +677,8 @@ namespace brirazo.src.client.dialog
                 ItemslotHasHauler = false;
                 ShouldShowInventory1 = false; ShouldShowInventory2 = false; ShouldShowInventory3 = false; ShouldShowInventory4 = false;
             }
+            // The storage screens follow the flags above, so a change rebuilds the dialog.
+            if (StorageScreensShown() != storageScreensBefore) { SetupDialogCompleteData(); }
             // The overlay composer is rebuilt on every rendered frame so the health, charge and
             // timer bars follow the watched attributes live. Any cost added to
             // SetupDialogMainOverlay is paid once per frame.
@@ -1004,7 +1039,7 @@ namespace brirazo.src.client.dialog
             {
                 NetworkHandler.clientChannel.SendPacket(new NetworkMessageSendMessgeToPlayer()//FOR SERVER INFO
                 {
-                    inputMessage = Lang.Get("brirazo:msg-entitymachinecomplete-nobatterychargeunabletopoweron")
+                    inputMessage = "msg-entitymachinecomplete-nobatterychargeunabletopoweron"
                 });
                 return false;
             }
@@ -1032,7 +1067,7 @@ namespace brirazo.src.client.dialog
             {
                 NetworkHandler.clientChannel.SendPacket(new NetworkMessageSendMessgeToPlayer()//FOR SERVER INFO
                 {
-                    inputMessage = Lang.Get("brirazo:msg-entitymachinecomplete-nobatterychargeunabletopoweron")
+                    inputMessage = "msg-entitymachinecomplete-nobatterychargeunabletopoweron"
                 });
                 return false;
             }
