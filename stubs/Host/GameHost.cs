@@ -196,7 +196,7 @@ namespace Host
         private static bool SameAttributes(ItemStack a, ItemStack b) =>
             a.Attributes is TreeAttribute ta && b.Attributes is TreeAttribute tb && ta.ToBytes().AsSpan().SequenceEqual(tb.ToBytes());
 
-        /// <summary>Mirrors the server's blocks, entities, watched attributes and the player's hotbar (stacks with their attributes) to the client.</summary>
+        /// <summary>Mirrors the server's blocks, entities, watched attributes, the player's hotbar (stacks with their attributes) and open inventories to the client.</summary>
         public void Sync()
         {
             var sw = Server.HostWorld;
@@ -244,6 +244,7 @@ namespace Host
                     }
                 }
             }
+            HostInventories.Mirror(this);
         }
     }
 }
