@@ -1,5 +1,5 @@
 // Stand-in of the game's content (Vintagestory.GameContent), written from this project's calls:
-// the game's own blocks, block entities and behaviours that the mods meet, and their registration.
+// the game's own blocks, block entities and behaviours that the smoke meets.
 using Vintagestory.API.Common;
 using Vintagestory.API.Common.Entities;
 using Vintagestory.API.Datastructures;
@@ -45,20 +45,5 @@ namespace Vintagestory.GameContent
         public bool HasAir { get; set; } = true;
 
         public override string PropertyName() => "breathe";
-    }
-
-    /// <summary>The game's own registrations of the classes above.</summary>
-    public class GameContentModSystem : ModSystem
-    {
-        public override double ExecuteOrder() => 0;
-
-        public override void Start(ICoreAPI api)
-        {
-            api.RegisterBlockEntityClass("Generic", typeof(BlockEntityGeneric));
-            api.RegisterBlockEntityClass("TorchHolder", typeof(BlockEntityTorchHolder));
-            api.RegisterBlockEntityBehaviorClass("Burning", typeof(BEBehaviorBurning));
-            api.RegisterBlockClass("BlockTorchHolder", typeof(BlockTorchHolder));
-            api.RegisterEntityBehaviorClass("breathe", typeof(EntityBehaviorBreathe));
-        }
     }
 }

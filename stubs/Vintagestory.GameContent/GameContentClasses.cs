@@ -12,6 +12,11 @@ namespace Vintagestory.GameContent
         public override void Start(ICoreAPI api)
         {
             api.RegisterEntity("EntityItem", typeof(EntityItem));
+            api.RegisterBlockEntityClass("Generic", typeof(BlockEntityGeneric));
+            api.RegisterBlockEntityClass("TorchHolder", typeof(BlockEntityTorchHolder));
+            api.RegisterBlockEntityBehaviorClass("Burning", typeof(BEBehaviorBurning));
+            api.RegisterBlockClass("BlockTorchHolder", typeof(BlockTorchHolder));
+            api.RegisterEntityBehaviorClass("breathe", typeof(EntityBehaviorBreathe));
             api.RegisterEntityBehaviorClass("seatable", typeof(EntityBehaviorSeatable));
             api.RegisterEntityBehaviorClass("rideableaccessories", typeof(EntityBehaviorRideableAccessories));
             api.RegisterEntityBehaviorClass("bodytemperature", typeof(EntityBehaviorBodyTemperature));
