@@ -108,6 +108,22 @@ public class MachineRideTests
     }
 
     [Fact]
+    public void EachTypeDrivesAtItsOwnConfiguredSpeed()
+    {
+        using var s = new Session();
+        var m = new Machine(s);
+        m.Mount();
+        m.PowerOn();
+        m.Store(m.Server.StorageVCM.InventorySlotAssembly, "brirazo:temporalassembly-ground-darter");
+        s.Run("tick 0.1", "hold forward", "tick 1", "release forward");
+        Assert.InRange(m.Position.Z, 6.5, 7.5);
+
+        m.Store(m.Server.StorageVCM.InventorySlotAssembly, "brirazo:temporalassembly-flying-hauler");
+        s.Run("tick 0.1", "hold forward", "tick 1", "release forward");
+        Assert.InRange(m.Position.Z, 7.5, 8.5);
+    }
+
+    [Fact]
     public void UnpoweredEmptyOrBrokenItDoesNotMove()
     {
         using var s = new Session();
@@ -143,9 +159,9 @@ public class MachineRideTests
 
         m.Store(m.Server.StorageVCM.InventorySlotAssembly, "brirazo:temporalassembly-flying-darter");
         s.Run("hold jump", "tick 1", "release jump");
-        Assert.InRange(m.Position.Y, 102.5, 103.5);
+        Assert.InRange(m.Position.Y, 100.8, 101.2);
         s.Run("hold sneak", "tick 0.5", "release sneak");
-        Assert.InRange(m.Position.Y, 101, 102);
+        Assert.InRange(m.Position.Y, 100.3, 100.7);
 
         s.Run($"use {m.Id}:6", "tick 0.1");
         Assert.True(m.Server.ApplyGravity);

@@ -54,8 +54,8 @@ namespace brirazo.src.common.entity
         public int RideableAccessoriesSlotUtilitySlot = 1;
         public int RideableAccessoriesSlotTemporalAssemblySlot = 2;
 
-        // Top speeds per 1/60 s: 3 blocks a second forward, a quarter turn in two seconds, 3
-        // blocks a second up or down.
+        // The basic machine's top speeds per 1/60 s: 3 blocks a second forward, a quarter turn in
+        // two seconds, 3 blocks a second up or down.
         protected const double MaxForwardSpeed = 0.05;
         protected const double MaxAngularSpeed = Math.PI / 2 / 120;
         protected const double MaxVerticalSpeed = 0.05;
@@ -172,7 +172,30 @@ namespace brirazo.src.common.entity
             double forward = (controls.Forward || keys.Forward ? 1 : 0) - (controls.Backward || keys.Backward ? 1 : 0);
             double turn = (controls.Left || keys.Left ? 1 : 0) - (controls.Right || keys.Right ? 1 : 0);
             double vertical = !IsMachineTypeFlying() ? 0 : (controls.Jump || keys.Upward ? 1 : 0) - (controls.Sneak || keys.Downward ? 1 : 0);
-            return new Vec4d(forward * MaxForwardSpeed, turn * MaxAngularSpeed, vertical * MaxVerticalSpeed, 0);
+            Vec3d max = GetMaxSpeedsByType();
+            return new Vec4d(forward * max.X, turn * max.Y, vertical * max.Z, 0);
+        }
+
+        /// <summary>
+        /// The current type's top speeds per 1/60 s (X forward, Y turning, Z vertical), from its
+        /// settings in blocks a second forward and up or down and radians a second turning. The
+        /// basic machine, and the types without settings here, keep the fixed speeds.
+        /// </summary>
+        public Vec3d GetMaxSpeedsByType()
+        {
+            VMModConfig c = BriraZo.config;
+            float[] speeds = null;
+            if (IsMachineTypeFlying() && IsMachineTypeDarter()) speeds = new[] { c.Machine_Flying_Darter_MaxSpeedHorizontal, c.Machine_Flying_Darter_MaxSpeedAngular, c.Machine_Flying_Darter_MaxSpeedVertical };
+            if (IsMachineTypeFlying() && IsMachineTypeCarrier()) speeds = new[] { c.Machine_Flying_Carrier_MaxSpeedHorizontal, c.Machine_Flying_Carrier_MaxSpeedAngular, c.Machine_Flying_Carrier_MaxSpeedVertical };
+            if (IsMachineTypeFlying() && IsMachineTypeHauler()) speeds = new[] { c.Machine_Flying_Hauler_MaxSpeedHorizontal, c.Machine_Flying_Hauler_MaxSpeedAngular, c.Machine_Flying_Hauler_MaxSpeedVertical };
+            if (IsMachineTypeGround() && IsMachineTypeDarter()) speeds = new[] { c.Machine_Ground_Darter_MaxSpeedHorizontal, c.Machine_Ground_Darter_MaxSpeedAngular, c.Machine_Ground_Darter_MaxSpeedVertical };
+            if (IsMachineTypeGround() && IsMachineTypeCarrier()) speeds = new[] { c.Machine_Ground_Carrier_MaxSpeedHorizontal, c.Machine_Ground_Carrier_MaxSpeedAngular, c.Machine_Ground_Carrier_MaxSpeedVertical };
+            if (IsMachineTypeGround() && IsMachineTypeHauler()) speeds = new[] { c.Machine_Ground_Hauler_MaxSpeedHorizontal, c.Machine_Ground_Hauler_MaxSpeedAngular, c.Machine_Ground_Hauler_MaxSpeedVertical };
+            if (IsMachineTypeSea() && IsMachineTypeDarter()) speeds = new[] { c.Machine_Sea_Darter_MaxSpeedHorizontal, c.Machine_Sea_Darter_MaxSpeedAngular, c.Machine_Sea_Darter_MaxSpeedVertical };
+            if (IsMachineTypeSea() && IsMachineTypeCarrier()) speeds = new[] { c.Machine_Sea_Carrier_MaxSpeedHorizontal, c.Machine_Sea_Carrier_MaxSpeedAngular, c.Machine_Sea_Carrier_MaxSpeedVertical };
+            if (IsMachineTypeSea() && IsMachineTypeHauler()) speeds = new[] { c.Machine_Sea_Hauler_MaxSpeedHorizontal, c.Machine_Sea_Hauler_MaxSpeedAngular, c.Machine_Sea_Hauler_MaxSpeedVertical };
+            if (speeds == null) return new Vec3d(MaxForwardSpeed, MaxAngularSpeed, MaxVerticalSpeed);
+            return new Vec3d(speeds[0] / 60.0, speeds[1] / 60.0, speeds[2] / 60.0);
         }
 
         /// <summary>
