@@ -112,12 +112,14 @@ public class ExampleSession
             case "tp":
                 player.Entity.TeleportTo(new Vec3d(D(w[1]), D(w[2]), D(w[3])));
                 Host.Sync();
+                client.LookedAtChanged();
                 Host.Print($"at {player.Entity.ServerPos}");
                 break;
             case "look":
                 float yaw = (float)(D(w[1]) * GameMath.DEG2RAD);
                 Host.ClientPlayer.CameraYaw = yaw;
                 player.Entity.ServerPos.Yaw = yaw;
+                client.LookedAtChanged();
                 Host.Print($"looking at yaw {w[1]}");
                 break;
             case "waypoint":
@@ -191,6 +193,7 @@ public class ExampleSession
                 PickUp(long.Parse(w[1]));
                 break;
             case "info":
+                client.LookedAtChanged();
                 Info(w);
                 break;
             case "priv":

@@ -659,6 +659,7 @@ namespace MinimalCompass
                     break;
                 case "load":
                     settingsManager.LoadServerSettings();
+                    this.BroadcastConfig();
                     break;
             }
         }

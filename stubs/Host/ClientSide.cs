@@ -128,6 +128,12 @@ namespace Host
             HostSettings.Bool.AddWatcher("showBlockInfoHud", on => { if (on) BlockInfoHud.ComposeBlockInfoHud(); });
         }
 
+        /// <summary>The block or entity the player looks at has changed: the shown block-info HUD is composed again.</summary>
+        public void LookedAtChanged()
+        {
+            if (HostSettings.Bool["showBlockInfoHud"]) BlockInfoHud?.ComposeBlockInfoHud();
+        }
+
         /// <summary>A chat line typed by the player: the server runs it as a command or as chat.</summary>
         public void SendChatMessage(string message)
         {

@@ -1,5 +1,6 @@
 // Stand-in of the game's client (Vintagestory.Client.NoObf), written from this project's calls:
-// the block-info HUD, which the client composes when it starts and when the HUD is switched on.
+// the block-info HUD, which the client composes when it starts, when the HUD is switched on and
+// when the block or entity the player looks at changes.
 using System.Runtime.CompilerServices;
 using Vintagestory.API.Client;
 

@@ -96,6 +96,10 @@ public class CompassTests
         Assert.True(Server(s).settingsManager.serverSettings.requiresItem);
         client.clientChannel.SendPacket(new ServerInternalCommand { command = "save" });
         Assert.Contains("\"requiresItem\": true", s.ConfigFile("minimalcompass.server.json"));
+        client.settingsManager.serverSettings.requiresItem = false;
+        client.SendServerSettings();
+        client.clientChannel.SendPacket(new ServerInternalCommand { command = "load" });
+        Assert.True(client.settingsManager.serverSettings.requiresItem);
         s.Run("priv revoke controlserver");
         client.clientChannel.SendPacket(new ServerInternalCommand { command = "load" });
         Assert.Equal("[chat] you're not a server operator, you can't do that!", s.Host.Output.Last());
