@@ -38,6 +38,7 @@ public class ExampleSession
     public List<string> Run(string line)
     {
         int before = Host.Output.Count;
+        if (line.Contains(" #")) line = line.Substring(0, line.IndexOf(" #"));
         line = line.Trim();
         if (line.Length > 0 && !line.StartsWith("#"))
         {
@@ -189,12 +190,23 @@ public class ExampleSession
                 Host.Print(entity == null ? "no such entity" : $"{entity.EntityId} {entity.Code} at {entity.ServerPos} watched {entity.WatchedAttributes}"
                     + (entity is EntityItem lying ? $" stack attributes {lying.Itemstack?.Attributes}" : ""));
                 break;
+            case "reload":
+                var unloaded = Host.Server.HostWorld.GetEntityById(long.Parse(w[1]));
+                if (unloaded == null) { Host.Print("no such entity"); break; }
+                var reloaded = Host.UnloadAndLoad(unloaded);
+                Host.Print($"unloaded and loaded {reloaded.Code} with id {reloaded.EntityId}");
+                break;
             case "pickup":
                 PickUp(long.Parse(w[1]));
                 break;
             case "info":
                 client.LookedAtChanged();
                 Info(w);
+                break;
+            case "bodytemp":
+                var body = player.Entity.GetBehavior<EntityBehaviorBodyTemperature>();
+                if (w.Length > 1) body.CurBodyTemperature = (float)D(w[1]);
+                Host.Print($"body temperature {body.CurBodyTemperature:0.##}");
                 break;
             case "priv":
                 Host.SetPrivilege(w[2], w[1] == "grant");

@@ -177,6 +177,27 @@ namespace Host
             }
         }
 
+        /// <summary>
+        /// What the game does when an entity's chunk is unloaded and loaded again: the server entity
+        /// is written and removed, and a new one of its type, id and position is read from what was
+        /// written and spawned.
+        /// </summary>
+        public Entity UnloadAndLoad(Entity entity)
+        {
+            var saved = new MemoryStream();
+            entity.ToBytes(new BinaryWriter(saved), false);
+            Server.HostWorld.DespawnEntity(entity, new EntityDespawnData { Reason = EnumDespawnReason.Unload });
+            Sync();
+            var loaded = Registry.CreateEntity(entity.Properties);
+            loaded.EntityId = entity.EntityId;
+            loaded.ServerPos.SetFrom(entity.ServerPos);
+            saved.Position = 0;
+            loaded.FromBytes(new BinaryReader(saved), false);
+            Server.HostWorld.SpawnEntity(loaded);
+            Sync();
+            return loaded;
+        }
+
         /// <summary>Lets the given game time pass, in ticks of 50 ms on both sides.</summary>
         public void Tick(float seconds)
         {

@@ -102,14 +102,18 @@ namespace Host
 
         /// <summary>
         /// Presses the element with that key in an open dialog: a button, or the slot at that place
-        /// of a slot grid; false when there is none.
+        /// of a slot grid; false when there is none. "composer/key" looks only in the composer with
+        /// that key, where several composers hold elements of the same key.
         /// </summary>
         public bool Click(string key, int slotIndex = 0)
         {
+            string composerKey = key.Contains('/') ? key.Substring(0, key.IndexOf('/')) : null;
+            key = key.Substring(key.IndexOf('/') + 1);
             foreach (var dialog in Client.HostGui.OpenedGuis.ToArray())
-                foreach (var composer in dialog.Composers.Values)
+                foreach (var kv in dialog.Composers)
                 {
-                    var element = composer.GetElement(key);
+                    if (composerKey != null && kv.Key != composerKey) continue;
+                    var element = kv.Value.GetElement(key);
                     if (element == null) continue;
                     switch (element.Handler)
                     {
