@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using brirazo.src.client.dialog;
@@ -245,12 +244,7 @@ public class DialogTests
         Assert.Equal("5x brirazo:pellets", machine.StorageVCM.Inventory[0].ToString());
         Assert.True(s.Host.ServerPlayer.InventoryManager.ActiveHotbarSlot.Empty);
 
-        var saved = new MemoryStream();
-        machine.ToBytes(new BinaryWriter(saved), false);
-        var loaded = (EntityMachineComplete)s.Host.Registry.CreateEntity(machine.Properties);
-        saved.Position = 0;
-        loaded.FromBytes(new BinaryReader(saved), false);
-        s.Host.Server.HostWorld.SpawnEntity(loaded);
+        var loaded = (EntityMachineComplete)s.Host.UnloadAndLoad(machine);
         Assert.Equal("5x brirazo:pellets", loaded.StorageVCM.Inventory[0].ToString());
     }
 
