@@ -433,9 +433,8 @@ or load the settings from such fille (will ovewrite current settings)")
           break;
         case "addHeld":
           var slot = MinimalCompassModSystem.CurrentSlot(args.Caller.Player);
-          // With nothing held this breaks with an empty message but still broadcasts and returns
-          // success.
-          if (slot == null) break;
+          // With nothing held there is no code to add.
+          if (slot?.Itemstack == null) return TextCommandResult.Error("you need to hold an item");
           string code2 = MinimalCompassModSystem.SlotItemTrueName(slot);
           // Duplicates and unknown codes are not checked; the list stores whatever is given.
           parent.settingsManager.serverSettings.requiredItems.Add(code2);

@@ -329,9 +329,9 @@ namespace MinimalCompass
 
                 ImGui.SameLine();
 
-                // Every row uses the same "remove" label. ImGui tells widgets apart by their
-                // label, so this can affect which row responds.
-                if (ImGui.Button("remove"))
+                // Every row shows the same "remove" label. ImGui tells widgets apart by their
+                // label, so the item after "##" gives each row's button its own ID.
+                if (ImGui.Button($"remove##{item}"))
                 {
                     parent.settingsManager.serverSettings.requiredItems.Remove(item);
                     parent.SendServerSettings();
@@ -347,10 +347,10 @@ namespace MinimalCompass
 
             if (ImGui.Button("add item"))
             {
-                // The code is stored untrimmed. A blank or whitespace-only entry is ignored.
+                // The code is stored trimmed. A blank or whitespace-only entry is ignored.
                 if (itemToAdd.Trim().Length > 0)
                 {
-                    parent.settingsManager.serverSettings.requiredItems.Add(itemToAdd);
+                    parent.settingsManager.serverSettings.requiredItems.Add(itemToAdd.Trim());
                     parent.SendServerSettings();
                     itemToAdd = "";
                 }
@@ -360,10 +360,13 @@ namespace MinimalCompass
 
             if (ImGui.Button("add held"))
             {
-                // With an empty hand this adds "".
+                // An empty hand gives "", which is not added.
                 string item = MinimalCompassModSystem.SlotItemTrueName(capi.World.Player.InventoryManager.ActiveHotbarSlot);
-                parent.settingsManager.serverSettings.requiredItems.Add(item);
-                parent.SendServerSettings();
+                if (item.Length > 0)
+                {
+                    parent.settingsManager.serverSettings.requiredItems.Add(item);
+                    parent.SendServerSettings();
+                }
             }
 
             ImGui.TextWrapped("(use '.edi' to toggle displaying the item codes when hovering them on the inventory, they are in the 'modId:itemId' format)");
@@ -617,10 +620,11 @@ namespace MinimalCompass
 
         public static bool CheckVersion(ICoreClientAPI api, string mod, System.Version version)
         {
-            // Throws if the mod's version string cannot be parsed by System.Version.
+            // A pre-release or build suffix ("-rc.1", "+abc") is left out; the numbers before it
+            // are compared. Throws if those cannot be parsed by System.Version.
             return api.ModLoader.Mods
                 .Where((m) => { return m.Info.ModID == mod; })
-                .Where((m) => { return new System.Version(m.Info.Version) >= version; })
+                .Where((m) => { return new System.Version(m.Info.Version.Split('-', '+')[0]) >= version; })
                 .Any();
         }
 

@@ -31,7 +31,9 @@ namespace Host
         private static string StubsFolder(string root) => Path.Combine(root, "stubs");
         public static ModSource Game(string root) => new ModSource { Folder = StubsFolder(root), Assembly = typeof(GameHost).Assembly, Namespace = "Vintagestory.GameContent", Info = new ModInfo { ModID = "game", Name = "Game", Version = "1.0.0" } };
         public static ModSource ConfigLib(string root) => new ModSource { Folder = null, Assembly = typeof(GameHost).Assembly, Namespace = "ConfigLib", Info = new ModInfo { ModID = "configlib", Name = "Config lib", Version = "1.0.0" } };
-        public static ModSource Cartographer(string root) => new ModSource { Folder = null, Assembly = typeof(GameHost).Assembly, Namespace = "NB.Cartographer", Info = new ModInfo { ModID = "nbcartographer", Name = "Cartographer", Version = "2.0.11" } };
+        /// <summary>The version of the installed Cartographer, a plain setting read when the host is made.</summary>
+        public static string CartographerVersion = "2.0.11";
+        public static ModSource Cartographer(string root) => new ModSource { Folder = null, Assembly = typeof(GameHost).Assembly, Namespace = "NB.Cartographer", Info = new ModInfo { ModID = "nbcartographer", Name = "Cartographer", Version = CartographerVersion } };
     }
 
     public partial class GameHost

@@ -1,4 +1,5 @@
 using System.Linq;
+using Host;
 using MinimalCompass;
 using Vintagestory.API.Client;
 using Xunit;
@@ -152,7 +153,7 @@ public class CompassTests
     public void RequiredItemInTheHotbarShowsTheCompass()
     {
         using var s = new Session();
-        s.Run("/minimalcompass requiredItems add game:stick", "/minimalcompass set requiresItem on", "tick 0.5");
+        s.Run("/minimalcompass requiredItems addHeld", "/minimalcompass requiredItems add game:stick", "/minimalcompass set requiresItem on", "tick 0.5");
         Assert.DoesNotContain("drawn:", s.Run("frame"));
         s.Run("slot 3", "give game:stick", "slot 0", "tick 0.5");
         Assert.Contains("drawn:", s.Run("frame"));
@@ -193,6 +194,19 @@ public class CompassTests
         s.Run(".minimalcompass set sharedWaypointOwner off");
         s.Run("tick 0.5");
         Assert.Contains("hud compasstext: \"Tower  /  40m\"", s.Run("frame"));
+        // A pre-release of a newer Cartographer is new enough too.
+        string version = ModSource.CartographerVersion;
+        ModSource.CartographerVersion = "2.1.0-rc.1";
+        try
+        {
+            using var s2 = new Session();
+            s2.Run("look 180", ".minimalcompass set showUnpinned on", "sharedwaypoint 0 100 -40 alice Tower", "tick 0.5");
+            Assert.Contains("hud compasstext: \"(alice) Tower  /  40m\"", s2.Run("frame"));
+        }
+        finally
+        {
+            ModSource.CartographerVersion = version;
+        }
     }
 
     [ImGuiFact]
