@@ -14,9 +14,9 @@ public class CompassText : HudElement {
 
 	public CompassText(ICoreClientAPI capi, float yOffset, double textSize) : base(capi) {
 		this.capi = capi;
-		// The constructor uses base 25, while SetTopMargin uses topMarginBase (28) scaled by
+		// The constructor uses topMarginBase (28) unscaled, while SetTopMargin scales it by
 		// iconScale.
-		topMargin = 25 + (int)yOffset;
+		topMargin = topMarginBase + (int)yOffset;
 		this.textSize = textSize;
 		Setup();
 	}

@@ -59,10 +59,12 @@ public class HudRenderer : IRenderer, IDisposable {
 		IAsset simplePath = capi.Assets.Get(new AssetLocation("minimalcompass:textures/background/simple.png"));
 		BitmapExternal simpleBg = capi.Render.BitmapCreateFromPng(simplePath.Data);
 		capi.Render.LoadTexture(simpleBg, ref backgroundTextureSimple);
+		simpleBg.Dispose();
 
 		IAsset solidPath = capi.Assets.Get(new AssetLocation("minimalcompass:textures/background/solid.png"));
 		BitmapExternal solidBg = capi.Render.BitmapCreateFromPng(solidPath.Data);
 		capi.Render.LoadTexture(solidBg, ref backgroundTextureSolid);
+		solidBg.Dispose();
 
 		centerLineMesh = capi.Render.UploadMesh(QuadMeshUtil.GetQuad());
 
@@ -321,6 +323,8 @@ public class HudRenderer : IRenderer, IDisposable {
 		backgroundMesh.Dispose();
 		backgroundTextureSimple.Dispose();
 		backgroundTextureSolid.Dispose();
+		centerLineMesh.Dispose();
+		capi.Event.ReloadShader -= LoadShader;
 		shader!.Dispose();
 	}
 

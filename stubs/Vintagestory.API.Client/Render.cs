@@ -25,11 +25,12 @@ namespace Vintagestory.API.Client
     }
 
     /// <summary>A decoded image; the stand-in keeps only where it came from and its size.</summary>
-    public class BitmapExternal : IBitmap
+    public class BitmapExternal : IBitmap, IDisposable
     {
         public string Source;
         public int Width { get; set; }
         public int Height { get; set; }
+        public void Dispose() { }
     }
 
     public class MeshData
