@@ -181,6 +181,13 @@ public class DialogTests
     {
         using var s = new Session();
         long id = RiddenMachine(s);
+        // Anyone but its owner is refused.
+        Machine(s, id).WatchedAttributes.SetString(Owner, "uid-someoneelse");
+        s.Run("click button-converttoitem");
+        Assert.NotNull(s.Host.Server.HostWorld.GetEntityById(id));
+        Machine(s, id).WatchedAttributes.SetString(Owner, "uid-player");
+        s.Run("tick 0.1", "key hotkey-opendialog_vcm");
+
         Machine(s, id).WatchedAttributes.SetInt(Health, 15);
         Machine(s, id).WatchedAttributes.SetInt(Charge, 120);
         s.Run("give brirazo:pellets 3", "click slot-fuel", "click button-converttoitem");
@@ -208,6 +215,13 @@ public class DialogTests
         long id = RiddenMachine(s);
         s.Run("click button-locking");
         Assert.True(Machine(s, id).WatchedAttributes.GetBool(Locked));
+        // Anyone but its owner is refused.
+        Machine(s, id).WatchedAttributes.SetString(Owner, "uid-someoneelse");
+        s.Host.Sync();
+        s.Run("click button-locking");
+        Assert.True(Machine(s, id).WatchedAttributes.GetBool(Locked));
+        Machine(s, id).WatchedAttributes.SetString(Owner, "uid-player");
+        s.Host.Sync();
 
         // No button shows the power toggles; they are pressed as the dialog would.
         Press(Dialog(s)!, "OnTogglePowerOn");

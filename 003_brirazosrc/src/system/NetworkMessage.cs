@@ -12,7 +12,11 @@ namespace brirazo.src.system
         // Start of machine controls
         public static void ServerPacketToggleMachinePower(IPlayer fromPlayer, NetworkMessageMachinePower networkMessage)
         {
-            EntityMountable stackedInTree = (EntityMountable)fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID);
+            EntityMountable stackedInTree = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMountable;
+            if (stackedInTree == null)
+            {
+                return;
+            }
             stackedInTree.WatchedAttributes.SetBool(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_POWERED, networkMessage.togglepower);
             stackedInTree.WatchedAttributes.MarkPathDirty(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_POWERED);
         }
@@ -25,7 +29,12 @@ namespace brirazo.src.system
         // Start of machine controls
         public static void ServerPacketToggleMachineLocked(IPlayer fromPlayer, NetworkMessageMachineLocked networkMessage)
         {
-            EntityMountable stackedInTree = (EntityMountable)fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID);
+            EntityMountable stackedInTree = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMountable;
+            // Only the machine's owner may lock or unlock it.
+            if (stackedInTree == null || !stackedInTree.WatchedAttributes.GetString(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_OWNER, "noowner").Equals(fromPlayer.PlayerUID))
+            {
+                return;
+            }
             stackedInTree.WatchedAttributes.SetBool(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_LOCKED, networkMessage.togglelocked);
         }
         public static void ClientPacketToggleMachineLocked(NetworkMessageMachineLocked networkMessage)
@@ -37,8 +46,13 @@ namespace brirazo.src.system
         // Start smack machine controls
         public static void ServerPacketMachineConvertToItem(IPlayer fromPlayer, NetworkMessageMachineConvertToItem networkMessage)
         {
-            EntityMountable stackedInTree = (EntityMountable)fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID);
-            EntityMachineComplete EntityInvalid = (EntityMachineComplete)stackedInTree;
+            EntityMountable stackedInTree = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMountable;
+            EntityMachineComplete EntityInvalid = stackedInTree as EntityMachineComplete;
+            // Only the machine's owner may pack it into an item.
+            if (EntityInvalid == null || !EntityInvalid.WatchedAttributes.GetString(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_OWNER, "noowner").Equals(fromPlayer.PlayerUID))
+            {
+                return;
+            }
             EntityInvalid.ConvertMachineToItem();
         }
         public static void ClientPacketMachineConvertToItem(NetworkMessageMachineConvertToItem networkMessage)
@@ -50,7 +64,11 @@ namespace brirazo.src.system
         // Application of construction kits on frames
         public static void ServerPacketApplyConstructionKit(IPlayer fromPlayer, NetworkMessageApplyConstructionKit networkMessage)
         {
-            EntityMachineChassis stackedInTree = (EntityMachineChassis)fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID);
+            EntityMachineChassis stackedInTree = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMachineChassis;
+            if (stackedInTree == null)
+            {
+                return;
+            }
 
             if (networkMessage.inputWatchedAttribute == VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREPANEL)
             {
@@ -80,7 +98,7 @@ namespace brirazo.src.system
         // Start naming machines in the frames
         public static void ServerPacketItemNameChanger(IPlayer fromPlayer, NetworkMessageItemNameChanger networkMessage)
         {
-            fromPlayer.Entity.RightHandItemSlot.Itemstack.Attributes.SetString(VMReferences.STORED_NAME, networkMessage.inputMessage);
+            fromPlayer.Entity.RightHandItemSlot.Itemstack?.Attributes.SetString(VMReferences.STORED_NAME, networkMessage.inputMessage);
         }
         public static void ClientPacketItemNameChanger(NetworkMessageItemNameChanger networkMessage)
         {
@@ -90,6 +108,11 @@ namespace brirazo.src.system
         // Start saving detailing kit texture choices
         public static void ServerPacketItemDetailingKit(IPlayer fromPlayer, NetworkMessageItemDetailingKit networkMessage)
         {
+            Item heldKit = fromPlayer.Entity.RightHandItemSlot.Itemstack?.Item;
+            if (!(heldKit is ItemPanelDetailingKit || heldKit is ItemMetalDetailingKit || heldKit is ItemClothDetailingKit || heldKit is ItemFrameDetailingKit))
+            {
+                return;
+            }
             if (fromPlayer.Entity.RightHandItemSlot.Itemstack.Item is ItemPanelDetailingKit)
             {
                 fromPlayer.Entity.RightHandItemSlot.Itemstack.Attributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TYPEPANEL, networkMessage.inputMessageType);
@@ -131,7 +154,11 @@ namespace brirazo.src.system
         // Application of detailing kits on machines
         public static void ServerPacketApplyDetailingKit(IPlayer fromPlayer, NetworkMessageApplyDetailingKit networkMessage)
         {
-            EntityMachineComplete stackedInTree = (EntityMachineComplete)fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID);
+            EntityMachineComplete stackedInTree = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMachineComplete;
+            if (stackedInTree == null)
+            {
+                return;
+            }
 
             if (networkMessage.inputWatchedAttribute == VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREPANEL)
             {

@@ -261,7 +261,11 @@ namespace brirazo.src.common.entity.features
         /// <param name="action"></param>
         public virtual void UpdateFromPacket(bool pressed, int action)
         {
-            // The index comes from a packet and is not range checked; values 14 and above throw.
+            // The index comes from a packet; one outside the flags is ignored.
+            if (action < 0 || action >= flags.Length)
+            {
+                return;
+            }
             if (flags[action] != pressed)
             {
                 AttemptToggleAction((EMachineEntityAction)action, pressed);
