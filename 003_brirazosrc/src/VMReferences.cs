@@ -179,7 +179,7 @@ namespace brirazo.src
         public const string WATCHEDATTRIBUTE_MACHINE_STATUS_OWNER = "wa-machine-status-owner_vcm";
         public const string WATCHEDATTRIBUTE_MACHINE_STATUS_BROKEN = "wa-machine-status-broken_vcm";
         public const string WATCHEDATTRIBUTE_MACHINE_STATUS_VERYBROKEN = "wa-machine-status-verybroken_vcm";
-        public const string WATCHEDATTRIBUTE_MACHINE_STATUS_VERYBROKENCOUNTER = "wa-machine-status-verybroken_vcm";
+        public const string WATCHEDATTRIBUTE_MACHINE_STATUS_VERYBROKENCOUNTER = "wa-machine-status-verybrokencounter_vcm";
         public const string WATCHEDATTRIBUTE_MACHINE_STATUS_POWERED = "wa-machine-status-powered_vcm";
 
         public const string WATCHEDATTRIBUTE_MACHINE_STATUS_LOCKED = "wa-machine-status-locked_vcm";

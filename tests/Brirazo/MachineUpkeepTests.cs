@@ -137,13 +137,15 @@ public class MachineUpkeepTests
         Assert.Equal(0, m.Health);
         Assert.True(m.Server.WatchedAttributes.GetBool("wa-machine-status-broken_vcm"));
         Assert.False(m.Powered);
-        Assert.Equal(1, m.Server.WatchedAttributes.GetInt("wa-machine-status-verybroken_vcm"));
+        Assert.Equal(1, m.Server.WatchedAttributes.GetInt("wa-machine-status-verybrokencounter_vcm"));
+        Assert.False(m.Server.WatchedAttributes.GetBool("wa-machine-status-verybroken_vcm", true));
         Assert.Equal("basic Machine (broken)", m.Client.GetName());
         Assert.Contains(s.Host.ParticleLog, l => l.StartsWith("[client particles] ParticlesBrokenSmoke"));
 
         s.Run("slot 6", "give brirazo:admintool-maxmaintenance", $"use {m.Id} sneak 0.2", "tick 1.5");
         Assert.False(m.Server.WatchedAttributes.GetBool("wa-machine-status-broken_vcm"));
         Assert.Equal(20, m.Health);
+        Assert.Equal(0, m.Server.WatchedAttributes.GetInt("wa-machine-status-verybrokencounter_vcm", -1));
         Assert.Equal("basic Machine", m.Client.GetName());
     }
 

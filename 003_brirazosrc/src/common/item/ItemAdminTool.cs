@@ -188,10 +188,10 @@ public class ItemAdminTool : Item
         }
         else if (self_name == "maxmaintenance")
         {
-            // Broken, very-broken and current health are all reset together; leaving out any one
-            // of them would leave the machine only partly repaired.
+            // Broken, the very-broken count and current health are all reset together; leaving out
+            // any one of them would leave the machine only partly repaired.
             machine.WatchedAttributes.SetBool("wa-machine-status-broken_vcm", false);
-            machine.WatchedAttributes.SetInt("wa-machine-status-verybroken_vcm", 0);
+            machine.WatchedAttributes.SetInt("wa-machine-status-verybrokencounter_vcm", 0);
             machine.WatchedAttributes.SetInt("wa-systemdurability-healthcurrent_vcm", 999);
             if (byEntity.Api.Side == EnumAppSide.Server && (byEntity as EntityPlayer) != null)
             {

@@ -35,13 +35,12 @@ namespace brirazo.src.common.entity.features.systems
             }
             if (EntityMachineCore.WatchedAttributes.HasAttribute("wa-machine-status-verybroken_vcm") == false)
             {/// 0 = system not very broken  
-                EntityMachineCore.WatchedAttributes.SetInt("wa-machine-status-verybroken_vcm", 0);
+                EntityMachineCore.WatchedAttributes.SetBool("wa-machine-status-verybroken_vcm", false);
             }
-            // Matches the previous check's key, already set above, so on a fresh machine this
-            // branch is skipped.
-            if (EntityMachineCore.WatchedAttributes.HasAttribute("wa-machine-status-verybroken_vcm") == false)
+            // The break count has a key of its own beside the very-broken flag.
+            if (EntityMachineCore.WatchedAttributes.HasAttribute("wa-machine-status-verybrokencounter_vcm") == false)
             {/// 0 = not very broken 
-                EntityMachineCore.WatchedAttributes.SetInt("wa-machine-status-verybroken_vcm", 0);
+                EntityMachineCore.WatchedAttributes.SetInt("wa-machine-status-verybrokencounter_vcm", 0);
             }
         }
         /// <summary>
@@ -80,7 +79,7 @@ namespace brirazo.src.common.entity.features.systems
                     EntityMachineCore.WatchedAttributes.SetBool("wa-machine-status-powered_vcm", false);
                     // Adds one per break, so the value counts how many times the machine has
                     // broken.
-                    EntityMachineCore.WatchedAttributes.SetInt("wa-machine-status-verybroken_vcm", EntityMachineCore.WatchedAttributes.GetInt("wa-machine-status-verybroken_vcm", 0) + 1); /// add to counting broken count
+                    EntityMachineCore.WatchedAttributes.SetInt("wa-machine-status-verybrokencounter_vcm", EntityMachineCore.WatchedAttributes.GetInt("wa-machine-status-verybrokencounter_vcm", 0) + 1); /// add to counting broken count
                     // Builds the name from the stored base name, so repeated breaks never stack
                     // the broken suffix.
                     EntityMachineCore.MachineVCM.NameVCM.SetBrokenMachineName(EntityMachineCore.WatchedAttributes.GetString("vcm-stored-name") + " (" + Lang.Get("brirazo:broken") + ")"); /// // set as name
