@@ -260,6 +260,8 @@ public class DialogTests
 
         var loaded = (EntityMachineComplete)s.Host.UnloadAndLoad(machine);
         Assert.Equal("5x brirazo:pellets", loaded.StorageVCM.Inventory[0].ToString());
+        // The rider gets off the machine that went away.
+        Assert.Null(s.Host.ServerPlayer.Entity.MountedOn);
     }
 
     [Fact]

@@ -150,6 +150,22 @@ public class MachineUpkeepTests
     }
 
     [Fact]
+    public void UnloadedAndLoadedOnlyTheLoadedMachineKeepsTicking()
+    {
+        using var s = new Session();
+        var m = new Machine(s);
+        m.PowerOn();
+        var unloaded = m.Server;
+        s.Run($"reload {m.Id}");
+        int charge = unloaded.WatchedAttributes.GetInt("fuel-batterycharge_vcm");
+        BriraZo.config.Machine_Basic_MaxDurability = 10;
+        s.Run("tick 5");
+        Assert.Equal(charge, unloaded.WatchedAttributes.GetInt("fuel-batterycharge_vcm"));
+        Assert.Equal(20, unloaded.WatchedAttributes.GetInt("wa-systemdurability-healthcurrent_vcm"));
+        Assert.Equal(10, m.Health);
+    }
+
+    [Fact]
     public void BareHandsAndTheConfigSwitchLeaveItsHealth()
     {
         using var s = new Session();

@@ -516,7 +516,6 @@ namespace brirazo.src.common.entity
 			{
 				this.MachineVCM.BrokenVCM.CheckIfBroken();
 			}
-			base.ReceiveDamage(damageSource, damage);
 			// Entity damage is only passed on to the behaviours when the machine is already broken
 			// and not invulnerable, or when the source is a heal. Everything else returns false.
 			if ((WatchedAttributes.GetBool("wa-machine-status-broken_vcm", false) && !IsActivityRunning("invulnerable")) || damageSource.Type == EnumDamageType.Heal)
@@ -547,6 +546,11 @@ namespace brirazo.src.common.entity
 		}
 		public override void OnEntityDespawn(EntityDespawnData despawn)
 		{
+			base.OnEntityDespawn(despawn);
+			// The tick listeners started in Initialize stop with the machine.
+			MachineVCM.FuelVCM.UnregisterGameTickListener(Api);
+			MachineVCM.DurabilityVCM.UnregisterGameTickListener(Api);
+			MachineVCM.HeaterVCM.UnregisterGameTickListener(Api);
 			// The caching accessor comes from Initialize; it is disposed and nulled here so it is
 			// not reused after despawn.
 			blockAccess?.Dispose();
@@ -757,7 +761,7 @@ namespace brirazo.src.common.entity
 			var behavior = GetBehavior<EntityBehaviorRideableAccessories>();
 			if (behavior != null)
 			{
-				if (!behavior.Inventory[this.RideableAccessoriesSlotTemporalAssemblySlot].Empty)
+				if (behavior.Inventory[this.RideableAccessoriesSlotTemporalAssemblySlot].Empty)
 				{
 					if (WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false))
 					{

@@ -18,6 +18,7 @@ namespace brirazo.src.common.entity.features
         public EntityMachineComplete EntityMachineCore;
         public SystemFuel FuelVCM;
         public int basetick { get; set; }
+        private long tickListenerId;
         public HeatingSystem(EntityMachineComplete entityMachine)
         {
             this.EntityMachineCore = entityMachine;
@@ -27,7 +28,14 @@ namespace brirazo.src.common.entity.features
         public void InitializeGameTickListener(ICoreAPI api)
         {
             // Runs the heater every 5000 ms, so each warming step is at most one per five seconds.
-            api.World.RegisterGameTickListener(MainHeaterLogic, 5000, 0);
+            tickListenerId = api.World.RegisterGameTickListener(MainHeaterLogic, 5000, 0);
+        }
+        /// <summary>
+        /// Stops the tick started above; the machine calls it when it despawns.
+        /// </summary>
+        public void UnregisterGameTickListener(ICoreAPI api)
+        {
+            api.World.UnregisterGameTickListener(tickListenerId);
         }
         public int GetBaseTick()
         {

@@ -12,6 +12,7 @@ public class SystemDurability : IWatchedAttributes, ITickingEntity
     public SetupMachine MachineVCM;
     private int basetick { get; set; }
     private int applydurability { get; set; }
+    private long tickListenerId;
 
     public SystemDurability(EntityMachineComplete entityMachine, SetupMachine machineSystem)
     {
@@ -24,7 +25,15 @@ public class SystemDurability : IWatchedAttributes, ITickingEntity
     public void InitializeGameTickListener(ICoreAPI api)
     {
         // Runs every 1000 ms.
-        api.World.RegisterGameTickListener(MainDurabilityLogic, 1000);
+        tickListenerId = api.World.RegisterGameTickListener(MainDurabilityLogic, 1000);
+    }
+
+    /// <summary>
+    /// Stops the tick started above; the machine calls it when it despawns.
+    /// </summary>
+    public void UnregisterGameTickListener(ICoreAPI api)
+    {
+        api.World.UnregisterGameTickListener(tickListenerId);
     }
 
     public void SetWatchedAttributes()

@@ -13,6 +13,7 @@ public class SystemEnergy : IWatchedAttributes, ITickingEntity
     public SetupMachine MachineVCM;
     private int basetick { get; set; }
     private int applyenergy { get; set; }
+    private long tickListenerId;
 
     public SystemEnergy(EntityMachineComplete entityMachine, SetupMachine machinesystem)
     {
@@ -24,7 +25,15 @@ public class SystemEnergy : IWatchedAttributes, ITickingEntity
 
     public void InitializeGameTickListener(ICoreAPI api)
     {
-        api.World.RegisterGameTickListener(MainEnergyLogic, 1000);
+        tickListenerId = api.World.RegisterGameTickListener(MainEnergyLogic, 1000);
+    }
+
+    /// <summary>
+    /// Stops the tick started above; the machine calls it when it despawns.
+    /// </summary>
+    public void UnregisterGameTickListener(ICoreAPI api)
+    {
+        api.World.UnregisterGameTickListener(tickListenerId);
     }
 
     public void SetWatchedAttributes()

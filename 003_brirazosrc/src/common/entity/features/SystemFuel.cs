@@ -18,6 +18,7 @@ public class SystemFuel : IWatchedAttributes, ITickingEntity, IFuel
     private long lastCanConsumeItemTotalMs;
     private long lastBatteryChargeTotalMs;
     private long lastCountSecondToConsumeItemTotalMs;
+    private long tickListenerId;
 
     public SystemFuel(EntityMachineComplete entityMachine, SetupMachine machinesystem)
     {
@@ -41,7 +42,18 @@ public class SystemFuel : IWatchedAttributes, ITickingEntity, IFuel
         {
             // Only the server runs fuel logic and writes charge. Clients only read the synced
             // watched attributes.
-            api.World.RegisterGameTickListener(MainFuelLogic, 500);
+            tickListenerId = api.World.RegisterGameTickListener(MainFuelLogic, 500);
+        }
+    }
+
+    /// <summary>
+    /// Stops the tick started above; the machine calls it when it despawns.
+    /// </summary>
+    public void UnregisterGameTickListener(ICoreAPI api)
+    {
+        if (api.World.Side.IsServer())
+        {
+            api.World.UnregisterGameTickListener(tickListenerId);
         }
     }
 
