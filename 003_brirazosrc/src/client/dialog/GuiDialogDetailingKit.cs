@@ -14,7 +14,7 @@ namespace brirazo.src.client.dialog
     /// Texture picker of a detailing kit. It lists the looks of the kit's kind (planks for the
     /// panel kit, metals, cloths or frames), rows x cols to a page. A pick is stored on the kit in
     /// hand, on this side at once and on the server through NetworkMessageItemDetailingKit, and the
-    /// picker closes. The kits build it on both sides; without a client api it never opens.
+    /// picker closes. The kits build it on the client only.
     /// </summary>
     public class GuiDialogDetailingKit : GuiDialogGeneric
     {
@@ -62,15 +62,6 @@ namespace brirazo.src.client.dialog
                 KitTextureAttribute = VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREPANEL;
             }
             Textures = Enum.GetNames(typeof(EMachineTextureVariant)).Where(name => name.StartsWith(KitKind + "_")).ToList();
-        }
-
-        /// <summary>
-        /// The kits also build the picker on the server, where there is nothing to open.
-        /// </summary>
-        public override bool TryOpen()
-        {
-            if (capi == null) return false;
-            return base.TryOpen();
         }
 
         public override void OnGuiOpened()

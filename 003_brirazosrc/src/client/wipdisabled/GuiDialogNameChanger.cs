@@ -8,7 +8,7 @@ namespace brirazo.src.client.wipdisabled
     /// <summary>
     /// Name picker of the name changer: a text field and a save button. The name is stored on the
     /// changer in hand, on this side at once and on the server through
-    /// NetworkMessageItemNameChanger. Without a client api (on the server) it never opens.
+    /// NetworkMessageItemNameChanger. The name changer builds it on the client only.
     /// </summary>
     public class GuiDialogNameChanger : GuiDialogGeneric
     {
@@ -17,12 +17,6 @@ namespace brirazo.src.client.wipdisabled
         public GuiDialogNameChanger(EntityPlayer playerIn, ItemStack changerStackIn, ICoreClientAPI capi) : base("namechanger-dialog", capi)
         {
             ChangerStack = changerStackIn;
-        }
-
-        public override bool TryOpen()
-        {
-            if (capi == null) return false;
-            return base.TryOpen();
         }
 
         public override void OnGuiOpened()

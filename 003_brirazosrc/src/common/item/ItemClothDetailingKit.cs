@@ -68,14 +68,13 @@ namespace brirazo.src.common.item
             // dialog takes an EntityPlayer.
             if (!byEntity.Controls.Sneak && byEntity is EntityPlayer)
             {   
-                // The 'as' cast gives null on the server side, and that null is what reaches the
-                // dialog there.
+                // The 'as' cast gives null on the server side, where there is no dialog to open.
                 ICoreClientAPI capi = byEntity.World.Api as ICoreClientAPI;
 
                 // A null dlg counts as not open, so the first click creates one. One Item instance
                 // serves every stack of this type, so this field allows one dialog at a time for
                 // all cloth kits.
-                if (dlg?.IsOpened() != true)
+                if (capi != null && dlg?.IsOpened() != true)
                 {
                     //Display GUI
                     dlg = new GuiDialogDetailingKit((EntityPlayer)byEntity, itemslot.Itemstack, capi, 4, 4);

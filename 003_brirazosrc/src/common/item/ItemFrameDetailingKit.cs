@@ -69,12 +69,13 @@ namespace brirazo.src.common.item
             // built around an EntityPlayer.
             if (!byEntity.Controls.Sneak && byEntity is EntityPlayer)
             {   
-                // This is null on the server because of the 'as' cast.
+                // This is null on the server because of the 'as' cast, and the server opens no
+                // dialog.
                 ICoreClientAPI capi = byEntity.World.Api as ICoreClientAPI;
 
                 // One Item instance serves all frame kit stacks, so this single field limits them
                 // to one open dialog. A null dlg counts as closed.
-                if (dlg?.IsOpened() != true)
+                if (capi != null && dlg?.IsOpened() != true)
                 {
                     //Display GUI
                     dlg = new GuiDialogDetailingKit((EntityPlayer)byEntity, itemslot.Itemstack, capi, 4, 4);

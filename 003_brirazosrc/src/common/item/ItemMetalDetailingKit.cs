@@ -67,12 +67,13 @@ namespace brirazo.src.common.item
             // takes an EntityPlayer.
             if (!byEntity.Controls.Sneak && byEntity is EntityPlayer)
             {   
-                // This is null on the server because of the 'as' cast.
+                // This is null on the server because of the 'as' cast, and the server opens no
+                // dialog.
                 ICoreClientAPI capi = byEntity.World.Api as ICoreClientAPI;
 
                 // All metal kit stacks share this Item instance, so only one dialog can be open at
                 // a time. A null dlg counts as closed.
-                if (dlg?.IsOpened() != true)
+                if (capi != null && dlg?.IsOpened() != true)
                 {
                     //Display GUI
                     dlg = new GuiDialogDetailingKit((EntityPlayer)byEntity, itemslot.Itemstack, capi, 4, 4);

@@ -32,11 +32,11 @@ public class ItemPanelDetailingKit : Item
         //Verify
         if (!byEntity.Controls.Sneak && byEntity is EntityPlayer)
         {
-            // On the server this cast yields null, so the dialog is only usable on the client.
+            // On the server this cast yields null, so the dialog is only built on the client.
             ICoreClientAPI capi = byEntity.World.Api as ICoreClientAPI;
             // A new dialog is built only if none exists or the previous one was closed, so
             // repeated clicks do not stack windows.
-            if (dlg == null || dlg.IsOpened() != true)
+            if (capi != null && (dlg == null || dlg.IsOpened() != true))
             {
                 dlg = new GuiDialogDetailingKit((EntityPlayer)byEntity, itemslot.Itemstack, capi);
                 dlg.TryOpen();

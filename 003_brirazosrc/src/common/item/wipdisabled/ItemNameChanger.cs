@@ -33,9 +33,9 @@ public class ItemNameChanger : Item
         if (!byEntity.Controls.Sneak && byEntity is EntityPlayer)
         {
             ICoreClientAPI capi = byEntity.World.Api as ICoreClientAPI;
-            // A new dialog is built only when none is open, so repeated clicks do not stack
-            // windows.
-            if (dlg == null || dlg.IsOpened() != true)
+            // A new dialog is built only on the client (the cast gives null on the server) and
+            // only when none is open, so repeated clicks do not stack windows.
+            if (capi != null && (dlg == null || dlg.IsOpened() != true))
             {
                 dlg = new GuiDialogNameChanger((EntityPlayer)byEntity, slot.Itemstack, capi);
                 dlg.TryOpen();
