@@ -177,6 +177,15 @@ public class ItemTests
 
         machine.WatchedAttributes.SetString(Owner, "uid-player");
         s.Host.Sync();
+        // The machine breaks while the kit is held on it: nothing is painted and the kit is kept.
+        s.Host.Server.HostWorld.RegisterCallback(_ => machine.WatchedAttributes.SetBool("wa-machine-status-broken_vcm", true), 200);
+        s.Run($"use {machine.EntityId} sneak 0.5");
+        Assert.Equal("metal_basic", machine.WatchedAttributes.GetString(Metal));
+        Assert.NotNull(Held(s).Itemstack);
+        Assert.NotNull(Held(s, client: true).Itemstack);
+
+        machine.WatchedAttributes.SetBool("wa-machine-status-broken_vcm", false);
+        s.Host.Sync();
         Assert.Equal("[chat] Detailing kit applied.", s.Run($"use {machine.EntityId} sneak 0.5"));
         Assert.Equal("metal_copper", machine.WatchedAttributes.GetString(Metal));
         Assert.Equal("metal_copper", Single<EntityMachineComplete>(s, client: true).WatchedAttributes.GetString(Metal));

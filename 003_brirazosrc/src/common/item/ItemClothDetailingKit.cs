@@ -150,7 +150,7 @@ namespace brirazo.src.common.item
         public override bool OnHeldInteractStep(float secondsUsed, ItemSlot slot, EntityAgent byEntity, BlockSelection blockSel, EntitySelection entitySel)
         {
             // The hold continues while sneaking at any complete machine. Ownership and the broken
-            // flag are checked only in OnHeldInteractStart.
+            // flag are checked in OnHeldInteractStart and again in OnHeldInteractStop.
             if (!byEntity.Controls.Sneak) return false;
             if (entitySel == null) return false;
             Entity entity = entitySel.Entity;
@@ -178,12 +178,13 @@ namespace brirazo.src.common.item
         /// <param name="entitySel">Entity selection data (target machine)</param>
         public override void OnHeldInteractStop(float secondsUsed, ItemSlot slot, EntityAgent byEntity, BlockSelection blockSel, EntitySelection entitySel)
         {
-            // Stop repeats the sneak and target checks, because the player may have let go of
-            // sneak or looked away during the hold.
+            // Stop repeats the sneak, target, broken and owner checks, because the player may have
+            // let go of sneak or looked at another machine during the hold.
             if (entitySel == null) return;
             if (!byEntity.Controls.Sneak) return;
             Entity entity = entitySel.Entity;
-            if (entity is EntityMachineComplete)
+            if (entity is EntityMachineComplete && !entity.WatchedAttributes.GetBool("wa-machine-status-broken_vcm")
+                && byEntity is EntityPlayer entityPlayer && entity.WatchedAttributes.GetString("wa-machine-status-owner_vcm") == entityPlayer.PlayerUID)
             {   
 
                 // The packet names the texture attribute and its value, so the receiving side
@@ -204,8 +205,8 @@ namespace brirazo.src.common.item
                 {
                     entity.World.PlaySoundAt(new AssetLocation("sounds/tool/reinforce"), entity.SidedPos.XYZ.X, entity.SidedPos.XYZ.Y, entity.SidedPos.XYZ.Z, null, false, 16f, 1f);
                 }
-                // This runs on both sides whenever a complete machine is targeted, with or without
-                // a texture attribute on the kit.
+                // This runs on both sides whenever the player's own unbroken machine is targeted,
+                // with or without a texture attribute on the kit.
                 slot.TakeOut(1);
                 slot.MarkDirty();
                 

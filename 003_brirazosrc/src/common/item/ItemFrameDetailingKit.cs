@@ -146,7 +146,7 @@ namespace brirazo.src.common.item
         public override bool OnHeldInteractStep(float secondsUsed, ItemSlot slot, EntityAgent byEntity, BlockSelection blockSel, EntitySelection entitySel)
         {
             // The hold continues while sneaking at any complete machine. Owner and broken checks
-            // happen only at start.
+            // happen at start and again at stop.
             if (!byEntity.Controls.Sneak) return false;
             if (entitySel == null) return false;
             Entity entity = entitySel.Entity;
@@ -174,11 +174,13 @@ namespace brirazo.src.common.item
         /// <param name="entitySel">Entity selection data (target machine)</param>
         public override void OnHeldInteractStop(float secondsUsed, ItemSlot slot, EntityAgent byEntity, BlockSelection blockSel, EntitySelection entitySel)
         {
-            // The sneak and target are checked again, since either can change during the hold.
+            // The sneak, target, broken flag and owner are checked again, since the player may let
+            // go of sneak or look at another machine during the hold.
             if (entitySel == null) return;
             if (!byEntity.Controls.Sneak) return;
             Entity entity = entitySel.Entity;
-            if (entity is EntityMachineComplete)
+            if (entity is EntityMachineComplete && !entity.WatchedAttributes.GetBool("wa-machine-status-broken_vcm")
+                && byEntity is EntityPlayer entityPlayer && entity.WatchedAttributes.GetString("wa-machine-status-owner_vcm") == entityPlayer.PlayerUID)
             {   
 
                 // The request is sent only if the kit carries a frame texture.
@@ -200,7 +202,7 @@ namespace brirazo.src.common.item
                 {
                     entity.World.PlaySoundAt(new AssetLocation("sounds/tool/reinforce"), entity.SidedPos.XYZ.X, entity.SidedPos.XYZ.Y, entity.SidedPos.XYZ.Z, null, false, 16f, 1f);
                 }
-                // This runs on both sides for any complete-machine target, whether or not a
+                // This runs on both sides for the player's own unbroken machine, whether or not a
                 // texture was picked.
                 slot.TakeOut(1);
                 slot.MarkDirty();

@@ -143,7 +143,7 @@ namespace brirazo.src.common.item
         public override bool OnHeldInteractStep(float secondsUsed, ItemSlot slot, EntityAgent byEntity, BlockSelection blockSel, EntitySelection entitySel)
         {
             // The hold continues for any complete machine while sneaking. Owner and broken checks
-            // are not repeated.
+            // are repeated at stop.
             if (!byEntity.Controls.Sneak) return false;
             if (entitySel == null) return false;
             Entity entity = entitySel.Entity;
@@ -171,11 +171,13 @@ namespace brirazo.src.common.item
         /// <param name="entitySel">Entity selection data (target machine)</param>
         public override void OnHeldInteractStop(float secondsUsed, ItemSlot slot, EntityAgent byEntity, BlockSelection blockSel, EntitySelection entitySel)
         {
-            // Sneak and target are checked again, since they can change while the button is held.
+            // Sneak, target, broken flag and owner are checked again, since the player may let go of
+            // sneak or look at another machine while the button is held.
             if (entitySel == null) return;
             if (!byEntity.Controls.Sneak) return;
             Entity entity = entitySel.Entity;
-            if (entity is EntityMachineComplete)
+            if (entity is EntityMachineComplete && !entity.WatchedAttributes.GetBool("wa-machine-status-broken_vcm")
+                && byEntity is EntityPlayer entityPlayer && entity.WatchedAttributes.GetString("wa-machine-status-owner_vcm") == entityPlayer.PlayerUID)
             {   
 
                 // A request is made only when the kit carries a metal texture.
@@ -198,7 +200,7 @@ namespace brirazo.src.common.item
                 {
                     entity.World.PlaySoundAt(new AssetLocation("sounds/tool/reinforce"), entity.SidedPos.XYZ.X, entity.SidedPos.XYZ.Y, entity.SidedPos.XYZ.Z, null, false, 16f, 1f);
                 }
-                // This runs on both sides for any complete-machine target, whether or not a
+                // This runs on both sides for the player's own unbroken machine, whether or not a
                 // texture was picked.
                 slot.TakeOut(1);
                 slot.MarkDirty();

@@ -92,8 +92,9 @@ public class ItemPanelDetailingKit : Item
         if (!byEntity.Controls.Sneak) return;
         //Get entity
         Entity targetEntity = entitySel.Entity;
-        //Filter by target entity
-        if (targetEntity is EntityMachineComplete mme)
+        //Filter by target entity, again broken or not and the owner, since the aim may have moved
+        if (targetEntity is EntityMachineComplete mme && !mme.WatchedAttributes.GetBool("wa-machine-status-broken_vcm")
+            && byEntity is EntityPlayer playerEntity && mme.WatchedAttributes.GetString("wa-machine-status-owner_vcm") == playerEntity.PlayerUID)
         {//Apply texture.
             // Without a chosen texture nothing is sent, but the kit is still consumed below.
             if (slot.Itemstack.Attributes.HasAttribute("a-detailingkit-texturepanel_vcm"))
@@ -115,7 +116,7 @@ public class ItemPanelDetailingKit : Item
                 targetEntity.World.PlaySoundAt(new AssetLocation("sounds/tool/reinforce"), 
                     targetEntity.SidedPos.XYZ.X, targetEntity.SidedPos.XYZ.Y, targetEntity.SidedPos.XYZ.Z, null, false, 16, 1);
             }
-            // The kit is used up on both sides after a finished vehicle is targeted.
+            // The kit is used up on both sides after the player's own unbroken vehicle is targeted.
             slot.TakeOut(1);
             slot.MarkDirty();
         }return;

@@ -67,8 +67,9 @@ public class ItemLockKey : Item
         if (!byEntity.Controls.Sneak) return;
         //Get entity
         Entity targetEntity = entitySel.Entity;
-        //Filter by target entity
-        if (targetEntity is EntityMachineComplete machineEntityComplete)
+        //Filter by target entity, again broken or not and the owner, since the aim may have moved
+        if (targetEntity is EntityMachineComplete machineEntityComplete && !machineEntityComplete.WatchedAttributes.GetBool("wa-machine-status-broken_vcm")
+            && byEntity is EntityPlayer playerEntity && machineEntityComplete.WatchedAttributes.GetString("wa-machine-status-owner_vcm") == playerEntity.PlayerUID)
         {//Storage the data into the item
             // The owner is looked up again here; this stores the owner's display name, not the
             // UID.

@@ -70,8 +70,8 @@ public class ItemNameChanger : Item
         if (!byEntity.Controls.Sneak) return;
         //Get entity
         Entity targetEntity = entitySel.Entity;
-        //Filter by target entity
-        if (targetEntity is EntityMachineComplete entityMachineCompleteTarget)
+        //Filter by target entity, again broken or not, since the aim may have moved
+        if (targetEntity is EntityMachineComplete entityMachineCompleteTarget && !entityMachineCompleteTarget.MachineVCM.IsBroken())
         {
             // Runs on both sides, so the name is set locally and on the server.
             RunningEntityMachineInstructions(entityMachineCompleteTarget, (EntityPlayer)byEntity, slot);
