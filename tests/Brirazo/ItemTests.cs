@@ -2,8 +2,10 @@ using System.Linq;
 using brirazo.src.client.dialog;
 using brirazo.src.common.entity;
 using brirazo.src.common.entity.thrown;
+using Newtonsoft.Json.Linq;
 using Vintagestory.API.Common;
 using Vintagestory.API.Common.Entities;
+using Vintagestory.API.Datastructures;
 using Vintagestory.API.MathTools;
 using Vintagestory.GameContent;
 using Xunit;
@@ -110,6 +112,15 @@ public class ItemTests
         ApplyKits(s, chassis.EntityId, "panel", "metal", "cloth");
         Assert.Equal("cloth_basic", chassis.WatchedAttributes.GetString("a-detailingkit-texturecloth_vcm"));
         Assert.Contains("All construction kits applied.", s.Run($"info {chassis.EntityId}"));
+
+        // Kits whose type names another variant fit that variant.
+        foreach (var (kit, variant) in new[] { ("panel", "oak"), ("metal", "copper"), ("cloth", "red") })
+            s.Host.Client.HostWorld.GetItem(new AssetLocation("brirazo:constructionkit-" + kit)).Attributes = new JsonObject(new JObject { ["kitVariant"] = variant });
+        s.Run("slot 0", "give brirazo:machinechassis-basic", "use 1.0", "tick 1");
+        var next = s.Host.Server.HostWorld.Entities.Values.OfType<EntityMachineChassis>().Single(c => c != chassis);
+        ApplyKits(s, next.EntityId, "panel", "metal", "cloth");
+        Assert.Equal(("plank_oak", "metal_copper", "cloth_red"),
+            (next.WatchedAttributes.GetString(Panel), next.WatchedAttributes.GetString(Metal), next.WatchedAttributes.GetString("a-detailingkit-texturecloth_vcm")));
     }
 
     [Fact]

@@ -65,7 +65,7 @@ public class ItemClothConstructionKit: Item
             //If the target not has the attributes 
             if(!machineEntityChasis.WatchedAttributes.HasAttribute("a-detailingkit-texturecloth_vcm"))
             {//Sets the detailing texture kit
-                // Read as the siblings do; like theirs, the packet always carries cloth_basic.
+                // Read as the siblings do; the packet carries the kit's cloth variant.
                 kitVariant = "basic";
                 JsonObject kitVar = slot.Itemstack.Collectible.Attributes;
                 if (kitVar != null && kitVar["kitVariant"].Exists)
@@ -80,7 +80,7 @@ public class ItemClothConstructionKit: Item
                     NetworkHandler.clientChannel.SendPacket(new NetworkMessageApplyConstructionKit {
                         inputEntityID = machineEntityChasis.EntityId, 
                         inputWatchedAttribute = "a-detailingkit-texturecloth_vcm",
-                        inputKitType = EMachineTextureVariant.cloth_basic.ToString()
+                        inputKitType = "cloth_" + kitVariant
                     });
                 }   
             }

@@ -37,8 +37,8 @@ namespace brirazo.src.common.item
         public static string NAME { get; } = "ItemMetalConstructionKit"; // Name of metal ConstructionKit Item
 
         /// <summary>
-        /// This is set on every apply. One Item instance serves all stacks, so its value is shared,
-        /// and it is not part of the packet.
+        /// This is set on every apply and names the metal in the packet. One Item instance serves
+        /// all stacks, so its value is shared.
         /// </summary>
         private string kitVariant;
         /// <summary>
@@ -143,14 +143,14 @@ namespace brirazo.src.common.item
                         kitVariant = ctsItemStackAttributes["kitVariant"].AsString();
                     }
 
-                    // Only the client sends. The kit type in the packet is always
-                    // EMachineTextureVariant.metal_basic.
+                    // Only the client sends. The kit type in the packet is the kit's metal variant,
+                    // metal_basic by default.
                     if (byEntity.World.Side == EnumAppSide.Client)
                     {   
                         NetworkHandler.clientChannel.SendPacket(new NetworkMessageApplyConstructionKit { 
                             inputEntityID = entity.EntityId, 
                             inputWatchedAttribute = "a-detailingkit-texturemetal_vcm", 
-                            inputKitType = EMachineTextureVariant.metal_basic.ToString(),
+                            inputKitType = "metal_" + kitVariant,
                         });
                     }
                 }

@@ -86,7 +86,7 @@ public class ItemPanelConstructionKit: Item
                     NetworkHandler.clientChannel.SendPacket(new NetworkMessageApplyConstructionKit {
                         inputEntityID = machineEntityChasis.EntityId, 
                         inputWatchedAttribute = "a-detailingkit-texturepanel_vcm",
-                        inputKitType = EMachineTextureVariant.plank_basic.ToString()
+                        inputKitType = "plank_" + kitVariant
                     });
                 }   
             }
