@@ -24,6 +24,7 @@ namespace brirazo.src.common
         public override bool TryPlaceBlock(IWorldAccessor world, IPlayer byPlayer, ItemStack itemstack, BlockSelection blockSel, ref string failureCode)
         {
             bool result = base.TryPlaceBlock(world, byPlayer, itemstack, blockSel, ref failureCode);
+            if (!result) return result;
             // Tries a connection on all six faces, matching the connector check that accepts every
             // face.
             tryConnect(world, byPlayer, blockSel.Position, BlockFacing.UP);

@@ -1101,17 +1101,17 @@ namespace brirazo.src.client.dialog
         }
         /// <summary>
         /// The shift for the live charge time follows the same unit scheme as
-        /// CalcFuelMaxTimePosition, based on the current battery charge. Hours are a TimeSpan
-        /// component, so 25 hours still reports Hours = 1 and gets the hours offset.
+        /// CalcFuelMaxTimePosition, based on the current battery charge. Hours are counted in
+        /// whole, days included, so 24 hours gets the hours offset.
         /// </summary>
         private int CalcFuelTimePosition()
         {
             int yesss;
             int time = OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0);
-            // A negative charge gives negative TimeSpan components. None of the "> 0" tests pass
+            // A negative charge gives negative TimeSpan components. None of the tests below pass
             // then, so the widest offset, 36, is used.
             TimeSpan ts = TimeSpan.FromSeconds(time);
-            if(ts.Hours > 0)
+            if(ts.TotalHours >= 1)
             {
                 yesss = 003;
             } else if (ts.Minutes > 0)
@@ -1131,8 +1131,8 @@ namespace brirazo.src.client.dialog
         }
         /// <summary>
         /// Formats seconds as "hh h:mm m:ss s", "mm m:ss s" or "ss s" depending on the largest
-        /// non-zero unit. For example, 3725 gives "01h:02m:05s" and 65 gives "01m:05s". Days are
-        /// dropped, so 90000 s shows "01h:00m:00s". The two color arguments are not read.
+        /// non-zero unit. For example, 3725 gives "01h:02m:05s" and 65 gives "01m:05s". Days count
+        /// as hours, so 90000 s shows "25h:00m:00s". The two color arguments are not read.
         /// </summary>
         private string CalcFuelTime(string fronttimecolor1In, string backtimecolor1In, int numberIn)
         {
@@ -1142,9 +1142,9 @@ namespace brirazo.src.client.dialog
             {
                 int time = numberIn;
                 TimeSpan ts = TimeSpan.FromSeconds(time);
-                if (ts.Hours > 0)
+                if (ts.TotalHours >= 1)
                 {
-                    firstTime1 = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", ts.Hours, ts.Minutes, ts.Seconds);
+                    firstTime1 = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
                 }
                 else if (ts.Minutes > 0)
                 {
@@ -1159,9 +1159,9 @@ namespace brirazo.src.client.dialog
             {
                 int time = numberIn;
                 TimeSpan ts = TimeSpan.FromSeconds(time);
-                if (ts.Hours > 0)
+                if (ts.TotalHours >= 1)
                 {
-                    firstTime1 = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", ts.Hours, ts.Minutes, ts.Seconds);
+                    firstTime1 = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
                 }
                 else if (ts.Minutes > 0)
                 {
@@ -1174,8 +1174,7 @@ namespace brirazo.src.client.dialog
             }
 
 
-            // Zero, or any whole number of days with no remainder, formats as "00s" and is shown
-            // as "---".
+            // Zero formats as "00s" and is shown as "---".
             if (firstTime1 == "00s")
             {
                 firstTime1 = $"---";
@@ -1187,7 +1186,7 @@ namespace brirazo.src.client.dialog
             int yesss;
             int time = numberIn;
             TimeSpan ts = TimeSpan.FromSeconds(time);
-            if (ts.Hours > 0)
+            if (ts.TotalHours >= 1)
             {
                 yesss = 003;
             }

@@ -312,7 +312,7 @@ namespace brirazo.src.common.entity.thrown
 				// Brightness 100 to 109 out of 255 with zero saturation gives a mid grey.
 				int hue = 100 + world.Rand.Next(10);
 
-				particlesSmoke1.MinPos = pos.Add(-0.25, 0, -0.25);
+				particlesSmoke1.MinPos = pos.AddCopy(-0.25, 0, -0.25);
 				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(0, (byte)0, (byte)hue, (byte)255));
 				particlesSmoke1.MinSize = 0.2f;
 				particlesSmoke1.ParticleModel = EnumParticleModel.Cube;
@@ -331,7 +331,7 @@ namespace brirazo.src.common.entity.thrown
 			{
 				int hue2 = 100 + world.Rand.Next(10);
 
-				particlesSmoke2.MinPos = pos.Add(-0.25, 0, -0.25);
+				particlesSmoke2.MinPos = pos.AddCopy(-0.25, 0, -0.25);
 				// Same as the first smoke, but with saturation above zero, so this smoke is tinted
 				// rather than grey.
 				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba((byte)25, (byte)225, (byte)hue2, (byte)255));

@@ -92,8 +92,8 @@ public class ItemLockKey : Item
     // Get to shows the info from the item
     public override void GetHeldItemInfo(ItemSlot inSlot, StringBuilder dsc, IWorldAccessor world, bool withDebugInfo) {
         string itemType = inSlot.Itemstack.Collectible.FirstCodePart();
-        // The key is built from "tooltip-item" and the first code part joined without a separator.
-        dsc.AppendLine(Lang.Get("brirazo:" + "tooltip-item" + itemType + "-ignitionkey" + "-" + 2));
+        // The key is built from "tooltip-item-" and the first code part.
+        dsc.AppendLine(Lang.Get("brirazo:" + "tooltip-item-" + itemType + "-ignitionkey" + "-" + 2));
         // Line 1 with id and owner shows once the key is bound, line 3 before that.
         if (inSlot.Itemstack.Attributes.HasAttribute("wa-machine-status-owner_vcm"))
         {

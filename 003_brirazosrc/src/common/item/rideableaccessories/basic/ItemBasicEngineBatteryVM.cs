@@ -53,9 +53,8 @@ namespace brirazo.src.common.item.rideableaccessories.basic
         }
 
         /// <summary>
-        /// Formats a count of seconds, e.g. 3725 gives "01h:02m:05s" and 125 gives "02m:05s". Hours
-        /// only reads the hour component, so 90000 seconds (one day and one hour) shows
-        /// "01h:00m:00s".
+        /// Formats a count of seconds, e.g. 3725 gives "01h:02m:05s" and 125 gives "02m:05s". Days
+        /// count as hours, so 90000 seconds (one day and one hour) shows "25h:00m:00s".
         /// </summary>
         private string CalcFuelTime(int numberIn)
         {
@@ -63,9 +62,9 @@ namespace brirazo.src.common.item.rideableaccessories.basic
             int num = numberIn;
             TimeSpan time = TimeSpan.FromSeconds(num);
 
-            if (time.Hours > 0)
+            if (time.TotalHours >= 1)
             {
-                buildTime = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", time.Hours, time.Minutes, time.Seconds);
+                buildTime = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)time.TotalHours, time.Minutes, time.Seconds);
             }
             else if (time.Minutes > 0)
             {
@@ -75,7 +74,7 @@ namespace brirazo.src.common.item.rideableaccessories.basic
             {
                 buildTime = string.Format("{0:D2}s", time.Seconds);
             }
-            // Zero capacity, or an exact multiple of a whole day, shows "---".
+            // Zero capacity shows "---".
             if (buildTime == "00s")
             {
                 buildTime = "---";
