@@ -67,8 +67,9 @@ public class ItemLockKey : Item
         if (!byEntity.Controls.Sneak) return;
         //Get entity
         Entity targetEntity = entitySel.Entity;
-        //Filter by target entity
-        if (targetEntity is EntityMachineComplete machineEntityComplete)
+        //Filter by target entity, again broken or not and the owner, since the aim may have moved
+        if (targetEntity is EntityMachineComplete machineEntityComplete && !machineEntityComplete.WatchedAttributes.GetBool("wa-machine-status-broken_vcm")
+            && byEntity is EntityPlayer playerEntity && machineEntityComplete.WatchedAttributes.GetString("wa-machine-status-owner_vcm") == playerEntity.PlayerUID)
         {//Storage the data into the item
             // The owner is looked up again here; this stores the owner's display name, not the
             // UID.
@@ -91,8 +92,8 @@ public class ItemLockKey : Item
     // Get to shows the info from the item
     public override void GetHeldItemInfo(ItemSlot inSlot, StringBuilder dsc, IWorldAccessor world, bool withDebugInfo) {
         string itemType = inSlot.Itemstack.Collectible.FirstCodePart();
-        // The key is built from "tooltip-item" and the first code part joined without a separator.
-        dsc.AppendLine(Lang.Get("brirazo:" + "tooltip-item" + itemType + "-ignitionkey" + "-" + 2));
+        // The key is built from "tooltip-item-" and the first code part.
+        dsc.AppendLine(Lang.Get("brirazo:" + "tooltip-item-" + itemType + "-ignitionkey" + "-" + 2));
         // Line 1 with id and owner shows once the key is bound, line 3 before that.
         if (inSlot.Itemstack.Attributes.HasAttribute("wa-machine-status-owner_vcm"))
         {
