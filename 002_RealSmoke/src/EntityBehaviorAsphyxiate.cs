@@ -81,8 +81,9 @@ public class EntityBehaviorAsphyxiate : EntityBehavior
             totalAmount += entityGas.Amount;
         }
 
-        // Up to 4 units of gas count as clean air. After 0.5 s steps add up past 3 s out of gas,
-        // everything resets and the air comes back.
+        // Up to 4 units of gas count as clean air, and a clean reading disarms a pending second
+        // check. After 0.5 s steps add up past 3 s out of gas, everything resets and the air comes
+        // back.
         if (totalAmount <= 4)
         {
             if (_isInGas)
@@ -94,6 +95,7 @@ public class EntityBehaviorAsphyxiate : EntityBehavior
                 }
             }
 
+            _secondCheck = false;
             return;
         }
 
