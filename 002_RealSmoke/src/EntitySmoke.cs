@@ -135,12 +135,13 @@ namespace RealSmoke
 					return;
 				}
 
-				// The accumulated step is added to every timer before resetting. Lifetime
-				// therefore grows by about 0.5 per logic tick, which the client uses as a
-				// heartbeat.
+				// The accumulated step is added to every timer, and kept for the heat exchange,
+				// before resetting. Lifetime therefore grows by about 0.5 per logic tick, which
+				// the client uses as a heartbeat.
 				sinceLastDissipation += sinceLastTick;
 				sinceLastSpread += sinceLastTick;
 				Lifetime += sinceLastTick;
+				float elapsed = sinceLastTick;
 				sinceLastTick = 0f;
 
 				// True only when the cloud was despawned for being too thin, so nothing after this
@@ -155,7 +156,7 @@ namespace RealSmoke
 				{
 					EnvironmentTemperature = climate.Temperature;
 				}
-				ApplyEnvironmentalHeatOrCold(sinceLastTick);
+				ApplyEnvironmentalHeatOrCold(elapsed);
 
 				AffectOtherSmoke();
 				// While paired with a neighbour, the split timer restarts, so a cloud cannot split
