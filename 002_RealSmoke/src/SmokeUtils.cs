@@ -178,6 +178,7 @@ namespace RealSmoke
 				smoke.ServerPos.Motion = (targetBlockPosition.ToVec3d() - sourcePosition.ToVec3d()) * 0.5f;
 
 				sapi.World.SpawnEntity(smoke);
+				return true;
 			}
 			return false;
 		}
