@@ -303,7 +303,7 @@ public class EntityBehaviorGasPhysics : PhysicsBehaviorBase, IPhysicsTickable
             change += 0.1 + Math.Abs(motion.X);
             // A side counts as truly blocked only when both its top and bottom probes hit; motion
             // into it then turns back at 20 % strength, with at least 0.05.
-            if (totalSolidVector.X > 1 || totalSolidVector.X < -1)
+            if ((totalSolidVector.X > 1 || totalSolidVector.X < -1) && motion.X * totalSolidVector.X > 0)
             {
                 motion.X = motion.X > 0 ? Math.Min(-motion.X * 0.20f, -0.05) : Math.Max(-motion.X * 0.20f, 0.05);
             }
@@ -312,9 +312,9 @@ public class EntityBehaviorGasPhysics : PhysicsBehaviorBase, IPhysicsTickable
         if (totalSolidVector.Y != 0)
         {
             change += 0.1 + Math.Abs(motion.Y);
-            // Vertical motion flips only at a difference of 3 or more, meaning most edges on one
-            // face are blocked.
-            if (totalSolidVector.Y > 2 || totalSolidVector.Y < -2)
+            // Vertical motion into a face flips only at a difference of 3 or more, meaning most
+            // edges on that face are blocked.
+            if ((totalSolidVector.Y > 2 || totalSolidVector.Y < -2) && motion.Y * totalSolidVector.Y > 0)
             {
                 motion.Y = motion.Y > 0 ? -0.05 : 0.05;
             }
@@ -323,7 +323,7 @@ public class EntityBehaviorGasPhysics : PhysicsBehaviorBase, IPhysicsTickable
         if (totalSolidVector.Z != 0)
         {
             change += 0.1 + Math.Abs(motion.Z);
-            if (totalSolidVector.Z > 1 || totalSolidVector.Z < -1)
+            if ((totalSolidVector.Z > 1 || totalSolidVector.Z < -1) && motion.Z * totalSolidVector.Z > 0)
             {
                 motion.Z = motion.Z > 0 ? Math.Min(-motion.Z * 0.20f, -0.05) : Math.Max(-motion.Z * 0.20f, 0.05);
             }
