@@ -167,7 +167,7 @@ public class EntityBehaviorGasPhysics : PhysicsBehaviorBase, IPhysicsTickable
         double drag = Math.Min(((EntityGasBase)entity).DragCoefficient * velocity * velocity * deltaTime, velocity);
 
         double newVelocity = velocity - drag;
-        motion.Mul(newVelocity / velocity);
+        motion *= newVelocity / velocity;
     }
 
     private void ApplyWind(ref Vec3d currentMotion, float deltaTime)
