@@ -435,10 +435,10 @@ or load the settings from such fille (will ovewrite current settings)")
           var slot = MinimalCompassModSystem.CurrentSlot(args.Caller.Player);
           // With nothing held there is no code to add.
           if (slot?.Itemstack == null) return TextCommandResult.Error("you need to hold an item");
-          string code2 = MinimalCompassModSystem.SlotItemTrueName(slot);
+          string heldCode = MinimalCompassModSystem.SlotItemTrueName(slot);
           // Duplicates and unknown codes are not checked; the list stores whatever is given.
-          parent.settingsManager.serverSettings.requiredItems.Add(code2);
-          message = $"added {code2} as an item required to show the compass hud";
+          parent.settingsManager.serverSettings.requiredItems.Add(heldCode);
+          message = $"added {heldCode} as an item required to show the compass hud";
           break;
         case "add":
           if (code == "") return TextCommandResult.Error("you need to give an item code");

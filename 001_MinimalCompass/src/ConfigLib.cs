@@ -114,9 +114,9 @@ namespace MinimalCompass
                 parent.text.Clear();
             }
 
-            bool showCenterLinewp = settings.showCenterLine;
-            ImGui.Checkbox("show center line", ref showCenterLinewp);
-            parent.settingsManager.clientSettings.showCenterLine = showCenterLinewp;
+            bool showCenterLine = settings.showCenterLine;
+            ImGui.Checkbox("show center line", ref showCenterLine);
+            parent.settingsManager.clientSettings.showCenterLine = showCenterLine;
 
             bool showText = settings.showText;
             ImGui.Checkbox("show focused waypoint name / distance", ref showText);
@@ -152,15 +152,15 @@ namespace MinimalCompass
 
             ImGui.NewLine();
 
-            string[] lol = new string[] { "black", "white" };
+            string[] shadowColors = new string[] { "black", "white" };
             string waypointShadowColor = settings.waypointShadowColor;
             if (ImGui.BeginCombo("waypoint shadow color", waypointShadowColor))
             {
-                for (int i = 0; i < lol.Length; i++)
+                for (int i = 0; i < shadowColors.Length; i++)
                 {
-                    if (ImGui.Selectable(lol[i]))
+                    if (ImGui.Selectable(shadowColors[i]))
                     {
-                        waypointShadowColor = lol[i];
+                        waypointShadowColor = shadowColors[i];
                     }
                 }
 
@@ -308,12 +308,12 @@ namespace MinimalCompass
 
             ImGui.TextWrapped("");
 
-            bool rwd = settings.requiresItem;
-            bool prev = rwd;
-            ImGui.Checkbox("requires item to show compass", ref rwd);
-            if (prev != rwd)
+            bool requiresItem = settings.requiresItem;
+            bool prev = requiresItem;
+            ImGui.Checkbox("requires item to show compass", ref requiresItem);
+            if (prev != requiresItem)
             {
-                parent.settingsManager.serverSettings.requiresItem = rwd;
+                parent.settingsManager.serverSettings.requiresItem = requiresItem;
                 parent.SendServerSettings();
             }
 
@@ -534,7 +534,7 @@ namespace MinimalCompass
             this.clientChannel.SendPacket(new UpdateServerConfig { settings = this.settingsManager.serverSettings });
         }
 
-        private void PopulateWaypointLayer(float m)
+        private void PopulateWaypointLayer(float dt)
         {
             if (capi.Settings.Bool["showMinimapHud"])
             {
@@ -547,13 +547,13 @@ namespace MinimalCompass
             capi.Settings.Bool["showMinimapHud"] = false;
         }
 
-        private void UpdateWaypointLayer(float m)
+        private void UpdateWaypointLayer(float dt)
         {
             this.renderer.UpdateWaypoints();
             this.renderer.DebugInfo();
         }
 
-        private bool ToggleCompass(KeyCombination m)
+        private bool ToggleCompass(KeyCombination keys)
         {
             this.settingsManager.clientSettings.hideCompass = !this.settingsManager.clientSettings.hideCompass;
             if (this.settingsManager.clientSettings.hideCompass)
@@ -563,7 +563,7 @@ namespace MinimalCompass
             return true;
         }
 
-        private bool ToggleWaypoints(KeyCombination m)
+        private bool ToggleWaypoints(KeyCombination keys)
         {
             settingsManager.clientSettings.showWaypoints = !settingsManager.clientSettings.showWaypoints;
             if (!settingsManager.clientSettings.showWaypoints)
@@ -727,7 +727,7 @@ namespace MinimalCompass
         [ProtoBuf.ProtoMember(1)]
         public string command;
         /// <summary>
-        /// These argument lists travel with the command, but the shown handlers do not read them.
+        /// These argument lists travel with the command, but the handlers do not read them.
         /// </summary>
         [ProtoBuf.ProtoMember(2)]
         public List<string> stringArgs;

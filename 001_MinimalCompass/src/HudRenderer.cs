@@ -42,7 +42,7 @@ public class HudRenderer : IRenderer, IDisposable {
 	/// <summary>
 	/// Largest tilt of a marker, pi/30 (6 degrees), reached at the edges of the mapped angle range.
 	/// </summary>
-	private readonly float lmnsMaxRot = (float)Math.PI / 30f; /// less magic number
+	private readonly float maxRotation = (float)Math.PI / 30f;
 	public double RenderOrder => 0;
 	public int RenderRange => 10;
 	public HudRenderer(ICoreClientAPI capi, MinimalCompassModSystem parent) {
@@ -194,9 +194,9 @@ public class HudRenderer : IRenderer, IDisposable {
 		float dirOpacity = MapFromAngle(MathF.Abs(diff), 1f, .15f, fov);
 		dirOpacity *= directionOpacity;
 
-		// Markers drop by one icon height as they move from the left edge to the right.
+		// Markers sit half an icon height lower at either edge than at the centre.
 		float yPosition = MapFromAngle(MathF.Abs(diff), margins.top, margins.top + iconSize / 2 + iconSize / 2, fov);
-		float rotationZ = MapFromAngle(diff, -lmnsMaxRot, lmnsMaxRot, fov);
+		float rotationZ = MapFromAngle(diff, -maxRotation, maxRotation, fov);
 		RenderItem(mark.mesh, mark.texture.TextureId, dirOpacity, colorWhite, xPosition - iconSize / 2, yPosition - iconSize / 2, iconSize, iconSize, rotationZ);
 	}
 
@@ -238,7 +238,7 @@ public class HudRenderer : IRenderer, IDisposable {
 		wpOpacity *= waypointOpacity;
 
 		float yPosition = MapFromAngle(MathF.Abs(diff), margins.top, margins.top + iconSize / 2 + iconSize / 2, fov);
-		float rotationZ = MapFromAngle(diff, -lmnsMaxRot, lmnsMaxRot, fov);
+		float rotationZ = MapFromAngle(diff, -maxRotation, maxRotation, fov);
 
 		float offsetX = 0; // renderSwayAmount
 		float shadowScale = 1.23f;
