@@ -49,7 +49,7 @@ public class CompassText : HudElement {
 	}
 
 	public void SetTopMargin(float yOffset, float iconScale = 1) {
-		topMargin = (int)((float)topMarginBase * iconScale + (int)yOffset);
+		topMargin = (int)(topMarginBase * iconScale + (int)yOffset);
 		Setup();
 	}
 

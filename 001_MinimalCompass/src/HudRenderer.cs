@@ -429,7 +429,7 @@ public class HudRenderer : IRenderer, IDisposable {
 	}
 
 	public static string GetFragShader() {
-		string frag = @"#version 330 core
+		return @"#version 330 core
 
 in vec2 uv;
 in vec4 color;
@@ -453,11 +453,10 @@ void main() {
 
     outColor = vec4(blendedColor, finalAlpha);
 }";
-		return frag;
 	}
 
 	public static string GetVertShader() {
-		string vert = @"#version 330 core
+		return @"#version 330 core
 #extension GL_ARB_explicit_attrib_location: enable
 
 layout(location = 0) in vec3 vertexPositionIn;
@@ -478,7 +477,6 @@ void main(void)
     clipPos = gl_Position.xy;
     color = colorIn;
 }";
-		return vert;
 	}
 }
 }
