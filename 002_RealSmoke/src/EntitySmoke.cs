@@ -438,17 +438,17 @@ namespace RealSmoke
 
 			// Linear from 80 at SINK_THRESHOLD to 180 at MAX_TEMP. For example, brightness 185
 			// gives 130.
-			int alpha = GameMath.Clamp(80 + (brightness - SINK_THRESHOLD) * (180 - 80) / (MAX_TEMP - SINK_THRESHOLD), 80, 180);
+			int smokeBrightness = GameMath.Clamp(80 + (brightness - SINK_THRESHOLD) * (180 - 80) / (MAX_TEMP - SINK_THRESHOLD), 80, 180);
 			// Example: brightness 220 with amount 5 gives 40, the floor. Cooler and larger clouds
 			// rise toward 130.
-			int quantity = (int)GameMath.Clamp(0.5 * (VHIGH_TEMP - brightness) + (8 * amount), 40, 130);
+			int smokeAlpha = (int)GameMath.Clamp(0.5 * (VHIGH_TEMP - brightness) + (8 * amount), 40, 130);
 
 			// Make the particles loop no faster than 3 times as quick with relative smoke size
 			float smokeRatio = (float)Math.Pow((float)amount / EntityGasBase.MaxAmount, 1f / 1.5f);
 
 			// How smoke looks
 			var embers = Particles.CreateEmberParticles(motion, buoyancy, emberRedness, emberQuantity);
-			var particleComponents = Particles.CreateSmokeParticles(motion, SizeModifier, SizeEvolveModifier, alpha, quantity, windSpeed, buoyancy, embers);
+			var particleComponents = Particles.CreateSmokeParticles(motion, SizeModifier, SizeEvolveModifier, smokeBrightness, smokeAlpha, windSpeed, buoyancy, embers);
 
 			// Tested a bit; works the best apparently
 			int smokingTimeScaler = (int)(0.6 + 3 * smokeRatio);
