@@ -57,10 +57,10 @@ public class BlockEntityBehaviorRealGasPump : BlockEntityBehavior
 
         Vec3d abovePosVec = abovePos.ToVec3d() + offeset;
 
-        var isIntersecting = _sapi.World.GetNearestEntity(abovePosVec, 0.5f, 0.5f,
+        var gasAbove = _sapi.World.GetNearestEntity(abovePosVec, 0.5f, 0.5f,
             (e) => e is EntityGasBase);
 
-        if (isIntersecting != null) return;
+        if (gasAbove != null) return;
 
         foreach (var entity in entities)
         {

@@ -62,8 +62,8 @@ public class EntityBehaviorGasPhysics : PhysicsBehaviorBase, IPhysicsTickable
 
         // Motion is copied before any anti-trapping or wind change, so the vertical speed can be
         // put back after collision below.
-        Vec3d loadMotion = new Vec3d();
-        loadMotion.Set(motion.X, motion.Y, motion.Z);
+        Vec3d savedMotion = new Vec3d();
+        savedMotion.Set(motion.X, motion.Y, motion.Z);
         
         // A cloud that moved less than 0.04 since the last tick counts as stuck and is shaken
         // harder; below 0.02 its vertical motion is replaced by noise.
@@ -100,9 +100,9 @@ public class EntityBehaviorGasPhysics : PhysicsBehaviorBase, IPhysicsTickable
         pos.Motion.Set(motion);
         // If collision or anti-trapping weakened the vertical motion, the earlier value comes
         // back, clamped to -0.5..1, so rising is not lost.
-        if (Math.Abs(motion.Y) < Math.Abs(loadMotion.Y))
+        if (Math.Abs(motion.Y) < Math.Abs(savedMotion.Y))
         {
-            pos.Motion.Y = GameMath.Clamp(loadMotion.Y, -0.5, 1);
+            pos.Motion.Y = GameMath.Clamp(savedMotion.Y, -0.5, 1);
         }
 
         pos.SetPos(newPos);

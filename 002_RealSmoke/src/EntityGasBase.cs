@@ -56,14 +56,14 @@ public abstract class EntityGasBase : Entity
     /// Kelvin value; for 10 units at specific heat 1 and 2931.5 energy, this gives 293.15 K, which
     /// is 20 °C.
     /// </summary>
-    protected float _temperature =>
+    protected float TemperatureKelvin =>
         Amount > 0
             ? (Energy / (Amount * SpecificHeat))
             : 0.0001f;
     
     public float Temperature 
     {
-        get => FromKelvin(_temperature);
+        get => FromKelvin(TemperatureKelvin);
         set => Energy = ToKelvin(value) * Amount * SpecificHeat;
     }
     
@@ -77,7 +77,7 @@ public abstract class EntityGasBase : Entity
     /// Pressure exists only while the volume is below 1; for example amount 10 at 300 K with volume
     /// 0.5 gives 6000.
     /// </summary>
-    protected float _pressure => Volume < 1f ? ((Amount * _temperature) / (1f - Volume)) : 0f;
+    protected float _pressure => Volume < 1f ? ((Amount * TemperatureKelvin) / (1f - Volume)) : 0f;
     public float Pressure => _pressure;
 
     public void Decompress()
@@ -147,7 +147,7 @@ public abstract class EntityGasBase : Entity
         int removed = Math.Min(Amount, amount);
         
         // Energy leaves at the current temperature, so the gas that stays keeps its temperature.
-        Energy -= (removed * _temperature * SpecificHeat);
+        Energy -= (removed * TemperatureKelvin * SpecificHeat);
         Amount -= removed;
     }
 
@@ -237,8 +237,8 @@ public abstract class EntityGasBase : Entity
 
         // Squared distance is held at least 0.1, so clouds on top of each other do not produce a
         // huge force.
-        float tempLenSq = (float)Math.Max(0.1, distance.LengthSq());
-        float tempLen = MathF.Sqrt(tempLenSq);
+        float lengthSq = (float)Math.Max(0.1, distance.LengthSq());
+        float length = MathF.Sqrt(lengthSq);
 
         // The smaller cloud, or the lower one when both are equal, is pushed along its buoyancy
         // and the other against it, so stacked clouds separate vertically.
@@ -255,23 +255,23 @@ public abstract class EntityGasBase : Entity
             if (Math.Abs(distance.Z) < 0.1) distance.Z = -0.1;
         }
         
-        Vec3d normalDistance = distance / tempLen;
+        Vec3d normalDistance = distance / length;
 
-        float forceFactor = (Amount * other.Amount * 0.002f) / tempLenSq;
+        float forceFactor = (Amount * other.Amount * 0.002f) / lengthSq;
 
         Vec3d force = normalDistance * forceFactor;
 
-        double xTheoreticalItemChange = GameMath.Clamp(force.X / Amount, -0.25, 0.25);
-        double yTheoreticalItemChange = GameMath.Clamp(force.Y / Amount, -0.15, 0.5);
-        double zTheoreticalItemChange = GameMath.Clamp(force.Z / Amount, -0.25, 0.25);
+        double xTheoreticalOwnChange = GameMath.Clamp(force.X / Amount, -0.25, 0.25);
+        double yTheoreticalOwnChange = GameMath.Clamp(force.Y / Amount, -0.15, 0.5);
+        double zTheoreticalOwnChange = GameMath.Clamp(force.Z / Amount, -0.25, 0.25);
 
         double xTheoreticalOtherChange = GameMath.Clamp(force.X / other.Amount, -0.25, 0.25);
         double yTheoreticalOtherChange = GameMath.Clamp(force.Y / other.Amount, -0.5, 0.15);
         double zTheoreticalOtherChange = GameMath.Clamp(force.Z / other.Amount, -0.25, 0.25);
 
-        AddLimitedMotion(ref ServerPos.Motion.X, -xTheoreticalItemChange);
-        AddLimitedMotion(ref ServerPos.Motion.Y, -yTheoreticalItemChange);
-        AddLimitedMotion(ref ServerPos.Motion.Z, -zTheoreticalItemChange);
+        AddLimitedMotion(ref ServerPos.Motion.X, -xTheoreticalOwnChange);
+        AddLimitedMotion(ref ServerPos.Motion.Y, -yTheoreticalOwnChange);
+        AddLimitedMotion(ref ServerPos.Motion.Z, -zTheoreticalOwnChange);
 
         AddLimitedMotion(ref other.ServerPos.Motion.X, xTheoreticalOtherChange);
         AddLimitedMotion(ref other.ServerPos.Motion.Y, yTheoreticalOtherChange);

@@ -67,7 +67,7 @@ namespace RealSmoke
 			int bzmax = (int)((position.Z + horRange) / GlobalConstants.ChunkSize);
 
 			// InRangeOf takes a squared horizontal distance, but a plain vertical one.
-			float range = horRange * horRange;
+			float horRangeSquared = horRange * horRange;
 
 			if (matches == null)
 			{
@@ -101,7 +101,7 @@ namespace RealSmoke
 							if (e.State == EnumEntityState.Despawned || !matches(e)) continue;
 
 							// Returns the first match found, not the nearest one.
-							if (e.SidedPos.InRangeOf(position, range, vertRange))
+							if (e.SidedPos.InRangeOf(position, horRangeSquared, vertRange))
 							{
 								return e;
 							}
@@ -136,15 +136,15 @@ namespace RealSmoke
 			if (ba.GetBlock(targetBlockPosition).Code?.Path == "air")
 			{
 				Vec3d pos = targetBlockPosition.ToVec3d();
-				Vec3d vec3d = targetBlockPosition.ToVec3d();
+				Vec3d targetCenter = targetBlockPosition.ToVec3d();
 
 				// Centered on the smallest bit of air it can flow into, rather than ~0 as it would be
-				vec3d.X += 0.5f;
-				vec3d.Y += 0.5f;
-				vec3d.Z += 0.5f;
+				targetCenter.X += 0.5f;
+				targetCenter.Y += 0.5f;
+				targetCenter.Z += 0.5f;
 
 				// Merge if it's in the way - will essentially disrupt the spawn to affect air flow in a sort of "tunnelling effect"
-				EntitySmoke nearby = (EntitySmoke)SmokeUtils.GetNearbySmokeEntity(sapi.World, vec3d, 0.615f, 0.615f, (e) => e is EntitySmoke);
+				EntitySmoke nearby = (EntitySmoke)SmokeUtils.GetNearbySmokeEntity(sapi.World, targetCenter, 0.615f, 0.615f, (e) => e is EntitySmoke);
 
 				if (nearby != null)
 				{
