@@ -43,8 +43,8 @@ public class BlockEntityBehaviorRealGasPump : BlockEntityBehavior
 
     public void PumpGas()
     {
-        Vec3d offeset = new Vec3d(0.5, 0.5, 0.5);
-        Vec3d around = Pos.DownCopy().ToVec3d() + offeset;
+        Vec3d offset = new Vec3d(0.5, 0.5, 0.5);
+        Vec3d around = Pos.DownCopy().ToVec3d() + offset;
         Entity[] entities = _sapi.World.GetEntitiesAround(around, 0.5f, 0.5f,
             (e) => e is EntityGasBase);
 
@@ -55,7 +55,7 @@ public class BlockEntityBehaviorRealGasPump : BlockEntityBehavior
         // clouds do not stack inside the pump's output.
         if (_ba.GetBlock(abovePos).Code?.Path != "air") return;
 
-        Vec3d abovePosVec = abovePos.ToVec3d() + offeset;
+        Vec3d abovePosVec = abovePos.ToVec3d() + offset;
 
         var gasAbove = _sapi.World.GetNearestEntity(abovePosVec, 0.5f, 0.5f,
             (e) => e is EntityGasBase);

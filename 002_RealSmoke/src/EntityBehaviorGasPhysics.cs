@@ -293,9 +293,9 @@ public class EntityBehaviorGasPhysics : PhysicsBehaviorBase, IPhysicsTickable
         
         // Hits that cancel out, such as a cloud squeezed between equal walls, add no push.
         if (totalSolidVector.LengthSq() < 0.001) return;
-        Vec3d normaliszedSolidVector = totalSolidVector.Clone();
-        normaliszedSolidVector.Normalize();
-        Vec3d oppositeVector = new Vec3d(-normaliszedSolidVector.X, -normaliszedSolidVector.Y, -normaliszedSolidVector.Z);
+        Vec3d normalizedSolidVector = totalSolidVector.Clone();
+        normalizedSolidVector.Normalize();
+        Vec3d oppositeVector = new Vec3d(-normalizedSolidVector.X, -normalizedSolidVector.Y, -normalizedSolidVector.Z);
         double change = 0.0;
         
         if (totalSolidVector.X != 0)
