@@ -64,8 +64,6 @@ public class BlockEntityBehaviorRealGasPump : BlockEntityBehavior
 
         foreach (var entity in entities)
         {
-            EntityGasBase gas = (EntityGasBase)entity;
-
             Vec3d pos = Pos.UpCopy().ToVec3d();
             // Each cloud is spread randomly by up to 0.25 either way around the centre of the
             // block above, so moved clouds do not start in the same spot.
@@ -75,7 +73,7 @@ public class BlockEntityBehaviorRealGasPump : BlockEntityBehavior
             pos.Y += _sapi.World.Rand.NextDouble() * 0.5 - 0.5 + 0.5;
             pos.Z += (_sapi.World.Rand.NextDouble() - 0.5) * 0.5 + 0.5;
             
-            gas.ServerPos = new EntityPos().SetFrom(pos);
+            entity.ServerPos = new EntityPos().SetFrom(pos);
         }
     }
 }

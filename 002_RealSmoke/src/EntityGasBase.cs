@@ -191,13 +191,13 @@ public abstract class EntityGasBase : Entity
         // merged cloud sits at x=0.75.
         ServerPos.Motion =
             (ServerPos.Motion *
-             (float)Amount + other.ServerPos.Motion *
-             (float)other.Amount) /
-            (float)combinedAmount;
+             Amount + other.ServerPos.Motion *
+             other.Amount) /
+            combinedAmount;
         ServerPos.SetFrom(
             (ServerPos.XYZ *
-             (float)Amount + other.ServerPos.XYZ *
-             (float)other.Amount) / (float)combinedAmount);
+             Amount + other.ServerPos.XYZ *
+             other.Amount) / combinedAmount);
 
         Amount += other.Amount;
         Energy += other.Energy;

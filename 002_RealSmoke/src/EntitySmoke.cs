@@ -62,8 +62,7 @@ namespace RealSmoke
 		{
 			get
 			{
-				float lifetime = WatchedAttributes.GetFloat("lifetime", 0);
-				return lifetime;
+				return WatchedAttributes.GetFloat("lifetime", 0);
 			}
 			protected set
 			{
@@ -275,7 +274,7 @@ namespace RealSmoke
 				return;
 			}
 
-			if (!this.GetBehavior<EntityBehaviorGasPhysics>().outside)
+			if (!GetBehavior<EntityBehaviorGasPhysics>().outside)
 			{
 				// Not allowed to spread if indoors/in a cave
 				// This helps create longer plumes, since they are likely to stay inside (in a kitchen, underground)
@@ -363,7 +362,7 @@ namespace RealSmoke
 		public bool AllowedToMerge()
 		{
 			// Keep small amounts of smoke as small smoke
-			return Amount < 32 && sinceLastSpread > 3 && !this.GetBehavior<EntityBehaviorGasPhysics>().outside;
+			return Amount < 32 && sinceLastSpread > 3 && !GetBehavior<EntityBehaviorGasPhysics>().outside;
 		}
 
 		public override void OnEntityLoaded()
@@ -430,7 +429,7 @@ namespace RealSmoke
 			NatFloat emberQuantity = NatFloat.createUniform((float)(-0.2 + (0.002 * (brightness - VHIGH_TEMP))), 0.18f);
 			Vec3d windSpeed = GetBehavior<EntityBehaviorGasPhysics>().lastWindSpeed;
 
-			if (!this.GetBehavior<EntityBehaviorGasPhysics>().outside)
+			if (!GetBehavior<EntityBehaviorGasPhysics>().outside)
 			{
 				// In enclosed/non-weathered areas like inside, the wind is far less noticeable
 				SizeEvolveModifier = Math.Min(0.6f, SizeEvolveModifier);

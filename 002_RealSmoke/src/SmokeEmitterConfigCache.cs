@@ -43,7 +43,7 @@ namespace RealSmoke
             
             return new CompiledSmokeConfig
             {
-                SmokeProduction = (int)Math.Ceiling((double)jsonConfig.SmokeProduction),
+                SmokeProduction = jsonConfig.SmokeProduction,
                 VentAboveHeight = jsonConfig.VentAboveHeight,
                 CanVentSideways = jsonConfig.CanVentSideways,
                 CanVentFront = jsonConfig.CanVentFront,

@@ -39,9 +39,8 @@ namespace RealSmoke
             {
                 // Lookup happens per target when the factory runs, so a missing member fails at
                 // block initialize, not at config compile.
-                var smokingGetter = ReflectionHelper.CreateBoolGetter(target, attributeName) ??
+                return ReflectionHelper.CreateBoolGetter(target, attributeName) ??
                     throw new InvalidOperationException($"Cannot find isSmoking attribute '{attributeName}' on {target.GetType().Name} or its behaviors");
-                return smokingGetter;
             };
         }
 
