@@ -43,8 +43,8 @@ public class BlockEntityBehaviorRealGasPump : BlockEntityBehavior
 
     public void PumpGas()
     {
-        Vec3d offeset = new Vec3d(0.5, 0.5, 0.5);
-        Vec3d around = Pos.DownCopy().ToVec3d() + offeset;
+        Vec3d offset = new Vec3d(0.5, 0.5, 0.5);
+        Vec3d around = Pos.DownCopy().ToVec3d() + offset;
         Entity[] entities = _sapi.World.GetEntitiesAround(around, 0.5f, 0.5f,
             (e) => e is EntityGasBase);
 
@@ -55,17 +55,15 @@ public class BlockEntityBehaviorRealGasPump : BlockEntityBehavior
         // clouds do not stack inside the pump's output.
         if (_ba.GetBlock(abovePos).Code?.Path != "air") return;
 
-        Vec3d abovePosVec = abovePos.ToVec3d() + offeset;
+        Vec3d abovePosVec = abovePos.ToVec3d() + offset;
 
-        var isIntersecting = _sapi.World.GetNearestEntity(abovePosVec, 0.5f, 0.5f,
+        var gasAbove = _sapi.World.GetNearestEntity(abovePosVec, 0.5f, 0.5f,
             (e) => e is EntityGasBase);
 
-        if (isIntersecting != null) return;
+        if (gasAbove != null) return;
 
         foreach (var entity in entities)
         {
-            EntityGasBase gas = (EntityGasBase)entity;
-
             Vec3d pos = Pos.UpCopy().ToVec3d();
             // Each cloud is spread randomly by up to 0.25 either way around the centre of the
             // block above, so moved clouds do not start in the same spot.
@@ -75,7 +73,7 @@ public class BlockEntityBehaviorRealGasPump : BlockEntityBehavior
             pos.Y += _sapi.World.Rand.NextDouble() * 0.5 - 0.5 + 0.5;
             pos.Z += (_sapi.World.Rand.NextDouble() - 0.5) * 0.5 + 0.5;
             
-            gas.ServerPos = new EntityPos().SetFrom(pos);
+            entity.ServerPos = new EntityPos().SetFrom(pos);
         }
     }
 }
