@@ -203,24 +203,24 @@ namespace brirazo.src.common
         {
             if (CanStartChargingMachineBatteries())
             {
-                String[] animations = new String[] { Lang.Get("brirazo:blockinfo-machinecharger-recharging-1"), Lang.Get("brirazo:blockinfo-machinecharger-recharging-2"), Lang.Get("brirazo:blockinfo-machinecharger-recharging-3") };
+                String[] lines = new String[] { Lang.Get("brirazo:blockinfo-machinecharger-recharging-1"), Lang.Get("brirazo:blockinfo-machinecharger-recharging-2"), Lang.Get("brirazo:blockinfo-machinecharger-recharging-3") };
                 // Shown interval is fuel tick time scaled down by speed; with tick time 1000 and
                 // TrueSpeed 0.4 it reads 1000 - 400 = 600.
-                int trueSpeedMilli = (int)(BriraZo.config.MACHINE_FUELTICKTIME - (this.mpc.TrueSpeed * (float)BriraZo.config.MACHINE_FUELTICKTIME));
+                int rechargeSeconds = (int)(BriraZo.config.MACHINE_FUELTICKTIME - (this.mpc.TrueSpeed * (float)BriraZo.config.MACHINE_FUELTICKTIME));
 
                 // Elapsed seconds modulo 3 picks one of three lines, so the text cycles once per
                 // second while the info is refreshed.
-                dsc.AppendLine(animations[(int)(Api.World.ElapsedMilliseconds / 1000) % 3]);
+                dsc.AppendLine(lines[(int)(Api.World.ElapsedMilliseconds / 1000) % 3]);
                 dsc.AppendLine(Lang.Get(""));
                 dsc.AppendLine(Lang.Get("brirazo:blockinfo-machinecharger-poweroffmachinenearbytorechargebatteries"));
                 dsc.AppendLine(Lang.Get(""));
-                dsc.AppendLine(Lang.Get("brirazo:blockinfo-machinecharger-addsxchargeeveryx", BriraZo.config.MACHINE_FUELAMOUNT, trueSpeedMilli));
+                dsc.AppendLine(Lang.Get("brirazo:blockinfo-machinecharger-addsxchargeeveryx", BriraZo.config.MACHINE_FUELAMOUNT, rechargeSeconds));
             }
             else
             {
-                String[] animations = new String[] { Lang.Get("brirazo:blockinfo-machinecharger-off-1"), Lang.Get("brirazo:blockinfo-machinecharger-off-2"), Lang.Get("brirazo:blockinfo-machinecharger-off-3") };
+                String[] lines = new String[] { Lang.Get("brirazo:blockinfo-machinecharger-off-1"), Lang.Get("brirazo:blockinfo-machinecharger-off-2"), Lang.Get("brirazo:blockinfo-machinecharger-off-3") };
 
-                dsc.AppendLine(animations[(int)(Api.World.ElapsedMilliseconds / 1000) % 3]);
+                dsc.AppendLine(lines[(int)(Api.World.ElapsedMilliseconds / 1000) % 3]);
                 dsc.AppendLine(Lang.Get(""));
                 dsc.AppendLine(Lang.Get("brirazo:blockinfo-machinecharger-unabletorechargemachines"));
                 dsc.AppendLine(Lang.Get(""));

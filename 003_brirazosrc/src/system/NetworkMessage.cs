@@ -12,13 +12,13 @@ namespace brirazo.src.system
         // Start of machine controls
         public static void ServerPacketToggleMachinePower(IPlayer fromPlayer, NetworkMessageMachinePower networkMessage)
         {
-            EntityMountable stackedInTree = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMountable;
-            if (stackedInTree == null)
+            EntityMountable machine = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMountable;
+            if (machine == null)
             {
                 return;
             }
-            stackedInTree.WatchedAttributes.SetBool(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_POWERED, networkMessage.togglepower);
-            stackedInTree.WatchedAttributes.MarkPathDirty(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_POWERED);
+            machine.WatchedAttributes.SetBool(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_POWERED, networkMessage.togglepower);
+            machine.WatchedAttributes.MarkPathDirty(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_POWERED);
         }
         public static void ClientPacketToggleMachinePower(NetworkMessageMachinePower networkMessage)
         {
@@ -29,13 +29,13 @@ namespace brirazo.src.system
         // Start of machine controls
         public static void ServerPacketToggleMachineLocked(IPlayer fromPlayer, NetworkMessageMachineLocked networkMessage)
         {
-            EntityMountable stackedInTree = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMountable;
+            EntityMountable machine = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMountable;
             // Only the machine's owner may lock or unlock it.
-            if (stackedInTree == null || !stackedInTree.WatchedAttributes.GetString(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_OWNER, "noowner").Equals(fromPlayer.PlayerUID))
+            if (machine == null || !machine.WatchedAttributes.GetString(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_OWNER, "noowner").Equals(fromPlayer.PlayerUID))
             {
                 return;
             }
-            stackedInTree.WatchedAttributes.SetBool(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_LOCKED, networkMessage.togglelocked);
+            machine.WatchedAttributes.SetBool(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_LOCKED, networkMessage.togglelocked);
         }
         public static void ClientPacketToggleMachineLocked(NetworkMessageMachineLocked networkMessage)
         {
@@ -46,14 +46,14 @@ namespace brirazo.src.system
         // Start smack machine controls
         public static void ServerPacketMachineConvertToItem(IPlayer fromPlayer, NetworkMessageMachineConvertToItem networkMessage)
         {
-            EntityMountable stackedInTree = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMountable;
-            EntityMachineComplete EntityInvalid = stackedInTree as EntityMachineComplete;
+            EntityMountable mountable = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMountable;
+            EntityMachineComplete machine = mountable as EntityMachineComplete;
             // Only the machine's owner may pack it into an item.
-            if (EntityInvalid == null || !EntityInvalid.WatchedAttributes.GetString(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_OWNER, "noowner").Equals(fromPlayer.PlayerUID))
+            if (machine == null || !machine.WatchedAttributes.GetString(VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_OWNER, "noowner").Equals(fromPlayer.PlayerUID))
             {
                 return;
             }
-            EntityInvalid.ConvertMachineToItem();
+            machine.ConvertMachineToItem();
         }
         public static void ClientPacketMachineConvertToItem(NetworkMessageMachineConvertToItem networkMessage)
         {
@@ -64,25 +64,25 @@ namespace brirazo.src.system
         // Application of construction kits on frames
         public static void ServerPacketApplyConstructionKit(IPlayer fromPlayer, NetworkMessageApplyConstructionKit networkMessage)
         {
-            EntityMachineChassis stackedInTree = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMachineChassis;
-            if (stackedInTree == null)
+            EntityMachineChassis chassis = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMachineChassis;
+            if (chassis == null)
             {
                 return;
             }
 
             if (networkMessage.inputWatchedAttribute == VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREPANEL)
             {
-                stackedInTree.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREPANEL, networkMessage.inputKitType);
+                chassis.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREPANEL, networkMessage.inputKitType);
                 NetworkMessage.SendServerToPlayerMessage(fromPlayer, "msg-constructionkit-success");
             }
             if (networkMessage.inputWatchedAttribute == VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREMETAL)
             {
-                stackedInTree.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREMETAL, networkMessage.inputKitType);
+                chassis.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREMETAL, networkMessage.inputKitType);
                 NetworkMessage.SendServerToPlayerMessage(fromPlayer, "msg-constructionkit-success");
             }
             if (networkMessage.inputWatchedAttribute == VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTURECLOTH)
             {
-                stackedInTree.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTURECLOTH, networkMessage.inputKitType);
+                chassis.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTURECLOTH, networkMessage.inputKitType);
                 NetworkMessage.SendServerToPlayerMessage(fromPlayer, "msg-constructionkit-success");
             }
             if (networkMessage.inputWatchedAttribute != VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREPANEL && networkMessage.inputWatchedAttribute != VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREMETAL && networkMessage.inputWatchedAttribute != VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTURECLOTH)
@@ -154,27 +154,27 @@ namespace brirazo.src.system
         // Application of detailing kits on machines
         public static void ServerPacketApplyDetailingKit(IPlayer fromPlayer, NetworkMessageApplyDetailingKit networkMessage)
         {
-            EntityMachineComplete stackedInTree = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMachineComplete;
-            if (stackedInTree == null)
+            EntityMachineComplete machine = fromPlayer.Entity.World.GetEntityById(networkMessage.inputEntityID) as EntityMachineComplete;
+            if (machine == null)
             {
                 return;
             }
 
             if (networkMessage.inputWatchedAttribute == VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREPANEL)
             {
-                stackedInTree.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREPANEL, networkMessage.inputKit);
+                machine.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREPANEL, networkMessage.inputKit);
             }
             if (networkMessage.inputWatchedAttribute == VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREMETAL)
             {
-                stackedInTree.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREMETAL, networkMessage.inputKit);
+                machine.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREMETAL, networkMessage.inputKit);
             }
             if (networkMessage.inputWatchedAttribute == VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTURECLOTH)
             {
-                stackedInTree.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTURECLOTH, networkMessage.inputKit);
+                machine.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTURECLOTH, networkMessage.inputKit);
             }
             if (networkMessage.inputWatchedAttribute == VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREFRAME)
             {
-                stackedInTree.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREFRAME, networkMessage.inputKit);
+                machine.WatchedAttributes.SetString(VMReferences.ATTRIBUTE_DETAILINGKIT_TEXTUREFRAME, networkMessage.inputKit);
             }
             
             NetworkMessage.SendServerToPlayerMessage(fromPlayer, "msg-detailingkit-success");

@@ -77,7 +77,7 @@ namespace brirazo.src.client.dialog
             // Without this clear, composers from an earlier layout would stay registered under
             // their keys next to the new one.
             ClearComposers();
-            if (OwningEntity.WatchedAttributes.GetBool("wa-machine-status-locked_vcm", false) && !IsInteractingPlayerNotOwner())
+            if (OwningEntity.WatchedAttributes.GetBool("wa-machine-status-locked_vcm", false) && !IsInteractingPlayerOwner())
             {
                 SetupDialogLockedNotOwner();
                 return;
@@ -127,18 +127,18 @@ namespace brirazo.src.client.dialog
             // The health bar width is scaled into 48 units, which is 58 minus the margin of 10.
             // For example, 75 of 100 health gives 36. A maximum durability of 0 produces an
             // infinite or NaN width, because float division does not throw.
-            float width = (((float)curhealth / (float)OwningEntity.GetIntByTypeMaxDurability()) * (58 - healthbarmargin));
+            float healthBarWidth = (((float)curhealth / (float)OwningEntity.GetIntByTypeMaxDurability()) * (58 - healthbarmargin));
             // The charge bar is scaled to 55 units of the stored-energy cap. For example, a charge
             // of 300 with a cap of 600 gives 27.5. A charge above the cap gives a width above 55.
-            float width2 = ((float)OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) / OwningEntity.UpdateMaxStoredEnergyCapByBattery()) * 55f;
+            float chargeBarWidth = ((float)OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) / OwningEntity.UpdateMaxStoredEnergyCapByBattery()) * 55f;
             // The cover height is the recharge timer as a fraction of BatteryBarOverlayTimer,
             // times 20. For example, a timer of 10 with a scale of 19 gives about 10.5.
-            float width3 = ((float)OwningEntity.WatchedAttributes.GetInt("fuel-batterychargetimer_vcm", 0) / BatteryBarOverlayTimer) * 20;
+            float rechargeCoverHeight = ((float)OwningEntity.WatchedAttributes.GetInt("fuel-batterychargetimer_vcm", 0) / BatteryBarOverlayTimer) * 20;
 
             int xposition = -280;
             int yposition = 122 - 20 + 0;
-            string frontfueltimthe = "";
-            string backtimecolor1 = "";
+            string fronttimecolor = "";
+            string backtimecolor = "";
 
             ElementBounds healthtextBounds = ElementBounds.Fixed(statusTop + pad + 15 + 3, pad + 58 + 0 + 40, 200, 25);
             ElementBounds energytextBounds = ElementBounds.Fixed(statusTop + pad + 15, pad + 58 + 56, 200, 25);
@@ -146,7 +146,7 @@ namespace brirazo.src.client.dialog
             ElementBounds baseBoundsBackgroundBar = ElementBounds.Fixed(353 + xposition, 92 + yposition).WithFixedPadding(50, 5);
             // The fuel bar's padding is the width computed from charge, so the drawn bar grows
             // with charge. The base bar uses a fixed padding of 50.
-            ElementBounds baseBoundsFuelBar = ElementBounds.Fixed(353 + xposition, 92 + yposition).WithFixedPadding(width2, 5);
+            ElementBounds baseBoundsFuelBar = ElementBounds.Fixed(353 + xposition, 92 + yposition).WithFixedPadding(chargeBarWidth, 5);
             Composers["vc-machinedialog-main-overlay"] =
                 capi.Gui.CreateCompo("vc-machinedialog-main-overlay", DialogBoundsMain)
                 .BeginChildElements(backgroundImageElementBoundsParent)
@@ -154,18 +154,18 @@ namespace brirazo.src.client.dialog
                     .AddStaticText(Lang.Get("Health") + ": " + curhealth + "/" + OwningEntity.GetIntByTypeMaxDurability(), CairoFont.WhiteDetailText(), healthtextBounds)
                     .AddStaticText(Lang.Get("Health") + ": " + curhealth + "/" + OwningEntity.GetIntByTypeMaxDurability(), CairoFont.WhiteDetailText(), healthtextBounds)
                     .AddIf(OwningEntity.WatchedAttributes.GetInt("wa-systemdurability-healthcurrent_vcm", 0) > 0)
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(statusTop + 20, 120).WithFixedPadding(width, 5), new DrawDelegateWithBounds(this.onDrawDurabilityBarImage))
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(statusTop + 20, 120).WithFixedPadding(healthBarWidth, 5), new DrawDelegateWithBounds(this.onDrawDurabilityBarImage))
                     .EndIf()
 
                 //LOW
                     .AddDynamicCustomDraw(baseBoundsBackgroundBar, new DrawDelegateWithBounds(this.onDrawFuelBaseBarImage))
                     .AddIf(OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) <= OwningEntity.UpdateMaxStoredEnergyCapByBattery())
-                        .AddStaticText(CalcFuelTime(frontfueltimthe, backtimecolor1, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText(), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
-                        .AddStaticText(CalcFuelTime(frontfueltimthe, backtimecolor1, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText(), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
+                        .AddStaticText(CalcFuelTime(fronttimecolor, backtimecolor, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText(), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
+                        .AddStaticText(CalcFuelTime(fronttimecolor, backtimecolor, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText(), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
                     .EndIf()
                     .AddIf(OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) > OwningEntity.UpdateMaxStoredEnergyCapByBattery())
-                        .AddStaticText(CalcFuelTime(frontfueltimthe, backtimecolor1, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText().WithColor(ColorUtil.Hex2Doubles("#ff8484")), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
-                        .AddStaticText(CalcFuelTime(frontfueltimthe, backtimecolor1, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText().WithColor(ColorUtil.Hex2Doubles("#ff8484")), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
+                        .AddStaticText(CalcFuelTime(fronttimecolor, backtimecolor, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText().WithColor(ColorUtil.Hex2Doubles("#ff8484")), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
+                        .AddStaticText(CalcFuelTime(fronttimecolor, backtimecolor, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText().WithColor(ColorUtil.Hex2Doubles("#ff8484")), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
                     .EndIf()
                     .AddIf(OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) > 0)
                     .AddDynamicCustomDraw(baseBoundsFuelBar, new DrawDelegateWithBounds(this.onDrawFuelBarImage))
@@ -177,8 +177,8 @@ namespace brirazo.src.client.dialog
                         .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, 40), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryGreenLight))
                     .EndIf()
                     .AddIf(OwningEntity.WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false) != true && OwningEntity.WatchedAttributes.GetInt("fuel-batterychargetimer_vcm", 0) <= (int)BatteryBarOverlayTimer)
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(219, 113+38).WithFixedPadding(7, width3), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryBlackCover))
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, width3), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryBlackCover))
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(219, 113+38).WithFixedPadding(7, rechargeCoverHeight), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryBlackCover))
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, rechargeCoverHeight), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryBlackCover))
                     .EndIf()
 
                 .EndChildElements();
@@ -609,7 +609,7 @@ namespace brirazo.src.client.dialog
             // The dialog closes itself every frame unless the check below returns true, which
             // happens only when the machine has an owner attribute and it matches this player's
             // UID. A machine with no owner attribute therefore closes the dialog as well.
-            if(IsInteractingPlayerNotOwner() != true) { TryClose(); }
+            if(IsInteractingPlayerOwner() != true) { TryClose(); }
             int storageScreensBefore = StorageScreensShown();
             // The same carrier/hauler detection as OnInventorySlotModified runs here every frame.
             // Both places must be kept in step if the item naming changes.
@@ -1106,28 +1106,28 @@ namespace brirazo.src.client.dialog
         /// </summary>
         private int CalcFuelTimePosition()
         {
-            int yesss;
+            int offset;
             int time = OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0);
             // A negative charge gives negative TimeSpan components. None of the tests below pass
             // then, so the widest offset, 36, is used.
             TimeSpan ts = TimeSpan.FromSeconds(time);
             if(ts.TotalHours >= 1)
             {
-                yesss = 003;
+                offset = 003;
             } else if (ts.Minutes > 0)
             {
-                yesss = 016;
+                offset = 016;
             }
             else if (ts.Seconds > 0)
             {
-                yesss = 032;
+                offset = 032;
             }
             else
             {
-                yesss = 036;
+                offset = 036;
             }
 
-            return yesss;
+            return offset;
         }
         /// <summary>
         /// Formats seconds as "hh h:mm m:ss s", "mm m:ss s" or "ss s" depending on the largest
@@ -1136,7 +1136,7 @@ namespace brirazo.src.client.dialog
         /// </summary>
         private string CalcFuelTime(string fronttimecolor1In, string backtimecolor1In, int numberIn)
         {
-            string firstTime1;
+            string timeText;
             //for active battery calc 
             if (!((ItemSlot)MachineInventory[0]).Empty)
             {
@@ -1144,15 +1144,15 @@ namespace brirazo.src.client.dialog
                 TimeSpan ts = TimeSpan.FromSeconds(time);
                 if (ts.TotalHours >= 1)
                 {
-                    firstTime1 = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
+                    timeText = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
                 }
                 else if (ts.Minutes > 0)
                 {
-                    firstTime1 = string.Format("{0:D2}m:{1:D2}s", ts.Minutes, ts.Seconds);
+                    timeText = string.Format("{0:D2}m:{1:D2}s", ts.Minutes, ts.Seconds);
                 }
                 else
                 {
-                    firstTime1 = string.Format("{0:D2}s", ts.Seconds);
+                    timeText = string.Format("{0:D2}s", ts.Seconds);
                 }
             }
             else //for no battery setting
@@ -1161,56 +1161,55 @@ namespace brirazo.src.client.dialog
                 TimeSpan ts = TimeSpan.FromSeconds(time);
                 if (ts.TotalHours >= 1)
                 {
-                    firstTime1 = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
+                    timeText = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
                 }
                 else if (ts.Minutes > 0)
                 {
-                    firstTime1 = string.Format("{0:D2}m:{1:D2}s", ts.Minutes, ts.Seconds);
+                    timeText = string.Format("{0:D2}m:{1:D2}s", ts.Minutes, ts.Seconds);
                 }
                 else
                 {
-                    firstTime1 = string.Format("{0:D2}s", ts.Seconds);
+                    timeText = string.Format("{0:D2}s", ts.Seconds);
                 }
             }
 
 
             // Zero formats as "00s" and is shown as "---".
-            if (firstTime1 == "00s")
+            if (timeText == "00s")
             {
-                firstTime1 = $"---";
+                timeText = $"---";
             }
-            return firstTime1;
+            return timeText;
         }
         private int CalcFuelMaxTimePosition(int numberIn)
         {
-            int yesss;
+            int offset;
             int time = numberIn;
             TimeSpan ts = TimeSpan.FromSeconds(time);
             if (ts.TotalHours >= 1)
             {
-                yesss = 003;
+                offset = 003;
             }
             else if (ts.Minutes > 0)
             {
-                yesss = 016;
+                offset = 016;
             }
             else if (ts.Seconds > 0)
             {
-                yesss = 032;
+                offset = 032;
             }
             else
             {
-                yesss = 036;
+                offset = 036;
             }
 
-            return yesss;
+            return offset;
         }
         /// <summary>
         /// Returns true only when the owner attribute exists and equals the interacting player's
-        /// UID. Despite the name, true means this player is the owner. The frame handler closes the
-        /// dialog on false.
+        /// UID. The frame handler closes the dialog on false.
         /// </summary>
-        private bool IsInteractingPlayerNotOwner()
+        private bool IsInteractingPlayerOwner()
         {
             bool res = false;
 

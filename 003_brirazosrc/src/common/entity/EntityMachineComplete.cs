@@ -63,7 +63,7 @@ namespace brirazo.src.common.entity
 			StorageVCM = new SystemStorage(this, StorageSlots, this.EntityId, this.Api);
 		}
 		public override float MaterialDensity { get { return 100; } }
-		private BlockPos plrpos = new BlockPos(0);
+		private BlockPos machinePos = new BlockPos(0);
 		//#################################################################
 		//#################################################################
 		public override void Initialize(EntityProperties properties, ICoreAPI api, long InChunkIndex3d)
@@ -963,7 +963,7 @@ namespace brirazo.src.common.entity
 		}
 		private void CheckRechargeFromMachineRechargerBlock()
 		{
-			plrpos.Set((int)this.SidedPos.X, (int)this.SidedPos.Y, (int)this.SidedPos.Z);
+			machinePos.Set((int)this.SidedPos.X, (int)this.SidedPos.Y, (int)this.SidedPos.Z);
 			if (World.Api.Side == EnumAppSide.Server)
 			{
 				// Charging happens only while the machine is powered off. Powering on, or leaving
@@ -971,12 +971,12 @@ namespace brirazo.src.common.entity
 				if (!WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false))
 				{
 					bool chargerInReach = false;
-					var room = World.Api.ModLoader.GetModSystem<RoomRegistry>().GetRoomForPosition(plrpos);
+					var room = World.Api.ModLoader.GetModSystem<RoomRegistry>().GetRoomForPosition(machinePos);
 					// Chargers are searched in a 5x5x5 box centred on the machine's block.
-					BlockPos plrpos1 = plrpos.AddCopy(-2, -2, -2);
-					BlockPos plrpos2 = plrpos.AddCopy(2, 2, 2);
+					BlockPos searchFrom = machinePos.AddCopy(-2, -2, -2);
+					BlockPos searchTo = machinePos.AddCopy(2, 2, 2);
 					this.blockAccess.Begin();
-					this.blockAccess.WalkBlocks(plrpos1, plrpos2, delegate (Block block, int x, int y, int z)
+					this.blockAccess.WalkBlocks(searchFrom, searchTo, delegate (Block block, int x, int y, int z)
 					{
 						if (block is BlockMachineChargerVM)
 						{

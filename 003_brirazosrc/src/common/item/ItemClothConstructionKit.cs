@@ -67,10 +67,10 @@ public class ItemClothConstructionKit: Item
             {//Sets the detailing texture kit
                 // Read as the siblings do; the packet carries the kit's cloth variant.
                 kitVariant = "basic";
-                JsonObject kitVar = slot.Itemstack.Collectible.Attributes;
-                if (kitVar != null && kitVar["kitVariant"].Exists)
+                JsonObject typeAttributes = slot.Itemstack.Collectible.Attributes;
+                if (typeAttributes != null && typeAttributes["kitVariant"].Exists)
                 {
-                    kitVariant = kitVar["kitVariant"].AsString();
+                    kitVariant = typeAttributes["kitVariant"].AsString();
                 }
 
                 //Execute on client a.k.a do a function

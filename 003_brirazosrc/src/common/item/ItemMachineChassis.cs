@@ -187,14 +187,14 @@ public class ItemMachineChassis : Item
         if (byEntity != null) byPlayer = byEntity.World.PlayerByUid(byEntity.PlayerUID);
         // The entity code is built from the item's "type" variant, so each chassis variant needs a
         // matching brirazo:machinechassis-<type> entity.
-        AssetLocation entitypos = new ("brirazo:machinechassis-" + Variant["type"]);
-        EntityProperties entityType = byEntity.World.GetEntityType(entitypos);
+        AssetLocation entityCode = new ("brirazo:machinechassis-" + Variant["type"]);
+        EntityProperties entityType = byEntity.World.GetEntityType(entityCode);
         if (entityType == null)
         {
 
             // A missing entity type logs an error and returns before TakeOut, so the item is not
             // used up.
-            byEntity.World.Logger.Error("brirazo: No such entity - {0}", entitypos);
+            byEntity.World.Logger.Error("brirazo: No such entity - {0}", entityCode);
 
             if (byEntity.World.Side == EnumAppSide.Client)
             {

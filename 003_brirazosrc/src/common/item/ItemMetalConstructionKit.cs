@@ -137,10 +137,10 @@ namespace brirazo.src.common.item
                     kitVariant = "basic";
                     // These are the item type's JSON attributes, shared by every stack, not the
                     // per-stack attributes.
-                    JsonObject ctsItemStackAttributes = slot.Itemstack.Collectible.Attributes; 
-                    if ((ctsItemStackAttributes != null) && ctsItemStackAttributes["kitVariant"].Exists)
+                    JsonObject typeAttributes = slot.Itemstack.Collectible.Attributes; 
+                    if ((typeAttributes != null) && typeAttributes["kitVariant"].Exists)
                     {
-                        kitVariant = ctsItemStackAttributes["kitVariant"].AsString();
+                        kitVariant = typeAttributes["kitVariant"].AsString();
                     }
 
                     // Only the client sends. The kit type in the packet is the kit's metal variant,

@@ -70,12 +70,12 @@ public class ItemPanelConstructionKit: Item
             {//Sets the detailing texture kit
                 // Reset on every use because the field is shared by all stacks of this item type.
                 kitVariant = "basic";
-                JsonObject kitVar = slot.Itemstack.Collectible.Attributes;
+                JsonObject typeAttributes = slot.Itemstack.Collectible.Attributes;
                 // The variant comes from the item type's attributes; without a "kitVariant" entry
                 // it stays "basic".
-                if (kitVar != null && kitVar["kitVariant"].Exists)
+                if (typeAttributes != null && typeAttributes["kitVariant"].Exists)
                 {
-                    kitVariant = kitVar["kitVariant"].AsString();
+                    kitVariant = typeAttributes["kitVariant"].AsString();
                 }
 
                 //Execute on client a.k.a do a function

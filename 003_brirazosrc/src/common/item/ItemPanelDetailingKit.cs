@@ -61,8 +61,8 @@ public class ItemPanelDetailingKit : Item
                 if (machineEntity.WatchedAttributes.HasAttribute("wa-machine-status-owner_vcm") && 
                     machineEntity.World.PlayerByUid(machineEntity.WatchedAttributes.GetString("wa-machine-status-owner_vcm")) != null)
                 {//Cast entity to player
-                    EntityPlayer playerEntityTarget = (EntityPlayer)byEntity;
-                    IPlayer playerWhoWantsApplyTheKit = playerEntityTarget.World.PlayerByUid(playerEntityTarget.PlayerUID);
+                    EntityPlayer entityPlayer = (EntityPlayer)byEntity;
+                    IPlayer playerWhoWantsApplyTheKit = entityPlayer.World.PlayerByUid(entityPlayer.PlayerUID);
                     //Verify if the player is the owner
                     if (machineEntity.World.PlayerByUid(machineEntity.WatchedAttributes.GetString("wa-machine-status-owner_vcm")).PlayerUID ==
                         playerWhoWantsApplyTheKit.PlayerUID)
@@ -93,8 +93,8 @@ public class ItemPanelDetailingKit : Item
         //Get entity
         Entity targetEntity = entitySel.Entity;
         //Filter by target entity, again broken or not and the owner, since the aim may have moved
-        if (targetEntity is EntityMachineComplete mme && !mme.WatchedAttributes.GetBool("wa-machine-status-broken_vcm")
-            && byEntity is EntityPlayer playerEntity && mme.WatchedAttributes.GetString("wa-machine-status-owner_vcm") == playerEntity.PlayerUID)
+        if (targetEntity is EntityMachineComplete machine && !machine.WatchedAttributes.GetBool("wa-machine-status-broken_vcm")
+            && byEntity is EntityPlayer playerEntity && machine.WatchedAttributes.GetString("wa-machine-status-owner_vcm") == playerEntity.PlayerUID)
         {//Apply texture.
             // Without a chosen texture nothing is sent, but the kit is still consumed below.
             if (slot.Itemstack.Attributes.HasAttribute("a-detailingkit-texturepanel_vcm"))

@@ -85,7 +85,7 @@ namespace brirazo.src.common.entity.features
             // Seat 0 is the driver; indexing seat 1 requires the machine to have at least two
             // seats, or this throws.
             EntityMountableSeat driverSeat = seats[0] as EntityMountableSeat;
-            EntityMountableSeat driverSeat1 = seats[1] as EntityMountableSeat;
+            EntityMountableSeat secondSeat = seats[1] as EntityMountableSeat;
             /// check movement key bind kinetics //
             if ((driverSeat as EntitySeat).Passenger is EntityPlayer)
             {

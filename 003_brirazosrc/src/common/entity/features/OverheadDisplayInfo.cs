@@ -75,18 +75,18 @@ namespace brirazo.src.common.entity.features
                     sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues9));
                     if (chassisMachineIn.WatchedAttributes.HasAttribute(Variables.s_activeDetailingKit_PanelTexture))
                     {
-						string strFirstOption = chassisMachineIn.WatchedAttributes.GetString(Variables.s_activeDetailingKit_PanelTexture);
-                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues10, strFirstOption));
+						string panelTexture = chassisMachineIn.WatchedAttributes.GetString(Variables.s_activeDetailingKit_PanelTexture);
+                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues10, panelTexture));
                     }
                     if (chassisMachineIn.WatchedAttributes.HasAttribute(Variables.s_activeDetailingKit_MetalTexture))
                     {
-						string strSecondOption = chassisMachineIn.WatchedAttributes.GetString(Variables.s_activeDetailingKit_MetalTexture);
-                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues11, strSecondOption));
+						string metalTexture = chassisMachineIn.WatchedAttributes.GetString(Variables.s_activeDetailingKit_MetalTexture);
+                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues11, metalTexture));
                     }
                     if (chassisMachineIn.WatchedAttributes.HasAttribute(Variables.s_activeDetailingKit_ClothTexture))
                     {
-						string strThirdOption = chassisMachineIn.WatchedAttributes.GetString(Variables.s_activeDetailingKit_ClothTexture);
-                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues12, strThirdOption));
+						string clothTexture = chassisMachineIn.WatchedAttributes.GetString(Variables.s_activeDetailingKit_ClothTexture);
+                        sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_Chassis_HeldValues12, clothTexture));
                     }
                 }
             }
@@ -162,12 +162,12 @@ namespace brirazo.src.common.entity.features
                 {
                     // Defaults to the offline label because PlayerByUid gives null when the owner
                     // is not known to this world.
-                    string recplayerName = Lang.Get(Variables.s_beloganging_Offline);
+                    string ownerName = Lang.Get(Variables.s_belongsto_Offline);
                     if (completeMachineIn.World.PlayerByUid(completeMachineIn.WatchedAttributes.GetString(Variables.s_vCStatus_Owner)) != null)
                     {
-                        recplayerName = completeMachineIn.World.PlayerByUid(completeMachineIn.WatchedAttributes.GetString(Variables.s_vCStatus_Owner)).PlayerName;
+                        ownerName = completeMachineIn.World.PlayerByUid(completeMachineIn.WatchedAttributes.GetString(Variables.s_vCStatus_Owner)).PlayerName;
                     }
-                    sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_CompleteMachine_belongsto, recplayerName));
+                    sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_CompleteMachine_belongsto, ownerName));
                 }
                 else
                 { sb.AppendLine(Lang.Get(Variables.s_overheaddisplay_CompleteMachine_belongsto_NoOwner)); }

@@ -76,10 +76,10 @@ public class SystemAnimation
     /// </summary>
     public void RunSetupMachineAnimations()
     {
-        var GetSeatBehavior = EntityMachineCore.GetBehavior<EntityBehaviorSeatable>();
-        GetSeatBehavior.Controller = null;
-        var SetSeatsRender = GetSeatBehavior.Seats;
-        var GetFirstSeatInSeats = SetSeatsRender[0] as EntityMountableSeat;
+        var seatable = EntityMachineCore.GetBehavior<EntityBehaviorSeatable>();
+        seatable.Controller = null;
+        var seats = seatable.Seats;
+        var driverSeat = seats[0] as EntityMountableSeat;
 
         /***********************
         * Ground Start
@@ -122,7 +122,7 @@ public class SystemAnimation
             {
                 // Left and right are checked separately, so holding both keys plays both turn
                 // animations at once.
-                if (GetFirstSeatInSeats.controls.Left)
+                if (driverSeat.controls.Left)
                 {
                     EntityMachineCore.MachineVCM.AnimationVCM.SetAnimation(
                     "seaturnleft",
@@ -134,7 +134,7 @@ public class SystemAnimation
                     EntityMachineCore.StopAnimation("seaturnleft");
                 }
 
-                if (GetFirstSeatInSeats.controls.Right)
+                if (driverSeat.controls.Right)
                 {
                     EntityMachineCore.MachineVCM.AnimationVCM.SetAnimation(
                     "seaturnright",

@@ -92,11 +92,11 @@ public class SystemFuel : IWatchedAttributes, ITickingEntity, IFuel
     public int GetBaseTick()
     {
         // 2 times faster if controls is sprinting so 1 fuel to charge is used up 2 times faster
-        var GetSeatBehavior = EntityMachineCore.GetBehavior<EntityBehaviorSeatable>();
-        GetSeatBehavior.Controller = null;
-        var SetSeatsRender = GetSeatBehavior.Seats;
-        var GetFirstSeatInSeats = SetSeatsRender[0] as EntityMountableSeat;
-        if (GetFirstSeatInSeats.controls.Sprint)
+        var seatable = EntityMachineCore.GetBehavior<EntityBehaviorSeatable>();
+        seatable.Controller = null;
+        var seats = seatable.Seats;
+        var driverSeat = seats[0] as EntityMountableSeat;
+        if (driverSeat.controls.Sprint)
         {
             return basetick * 2;
         }
@@ -371,15 +371,15 @@ public class SystemFuel : IWatchedAttributes, ITickingEntity, IFuel
     /// </summary>
     public int GetItemBurnTime(ItemStack stack)
     {
-        var MachInv = EntityMachineCore.StorageVCM.Inventory[EntityMachineCore.StorageVCM.InventorySlotFuel];
-        if (MachInv.Empty)
+        var fuelSlot = EntityMachineCore.StorageVCM.Inventory[EntityMachineCore.StorageVCM.InventorySlotFuel];
+        if (fuelSlot.Empty)
         {
             return 0;
         }
         else
         {
-            var wood = stack.Item;
-            if (wood == EntityMachineCore.World.GetItem(new AssetLocation("brirazo:pellets")))
+            var item = stack.Item;
+            if (item == EntityMachineCore.World.GetItem(new AssetLocation("brirazo:pellets")))
             {
                 return BriraZo.config.MACHINE_FUELAMOUNT;
             }

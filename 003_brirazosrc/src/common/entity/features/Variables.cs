@@ -31,7 +31,7 @@ namespace brirazo.src.common.entity.features
         public const string s_vCStatus_broken = VMReferences.WATCHEDATTRIBUTE_MACHINE_STATUS_BROKEN;
 
         // Hover text : lang keys, passed straight to Lang.Get, so they carry the mod domain
-        public const string s_beloganging_Offline = VMReferences.MOD_ID_WITH_COLON + "overheaddisplay-belongsto-offline";
+        public const string s_belongsto_Offline = VMReferences.MOD_ID_WITH_COLON + "overheaddisplay-belongsto-offline";
 
         public const string s_overheaddisplay_Chassis_HeldValues2 = VMReferences.MOD_ID_WITH_COLON + "overheaddisplay-chassis-heldvalues2";
         public const string s_overheaddisplay_Chassis_HeldValues3 = VMReferences.MOD_ID_WITH_COLON + "overheaddisplay-chassis-heldvalues3";

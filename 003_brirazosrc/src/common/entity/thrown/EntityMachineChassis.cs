@@ -94,10 +94,10 @@ namespace brirazo.src.common.entity.thrown
 					machineCloth = WatchedAttributes.GetString("a-detailingkit-texturecloth_vcm");
 
 					AssetLocation newEntityCode = new AssetLocation("brirazo:machinebasic-flying1");
-					EntityProperties type1 = World.GetEntityType(newEntityCode);
+					EntityProperties entityType = World.GetEntityType(newEntityCode);
 					// If the flying entity type is missing, the frame stays in place and the
 					// trigger flag stays true, so the error repeats on every tick.
-					if (type1 == null)
+					if (entityType == null)
 					{
 						World.Logger.Error("brirazo: No such entity - {0}", new object[]
 						{
@@ -110,26 +110,26 @@ namespace brirazo.src.common.entity.thrown
 						return;
 					}
 
-					Entity EntityTargetFinal = World.ClassRegistry.CreateEntity(type1);
+					Entity machine = World.ClassRegistry.CreateEntity(entityType);
 					// The new machine is offset by (-0.25, +0.25, -0.25) from the frame and copies
 					// its yaw, so it faces the way the frame was placed.
-					EntityTargetFinal.ServerPos.SetPos(ServerPos.XYZ.Add(-0.25D, 0.25D, -0.25D));
-					EntityTargetFinal.ServerPos.Yaw = ServerPos.Yaw; // Assign the main frame yaw to the spawned entity yaw			
+					machine.ServerPos.SetPos(ServerPos.XYZ.Add(-0.25D, 0.25D, -0.25D));
+					machine.ServerPos.Yaw = ServerPos.Yaw; // Assign the main frame yaw to the spawned entity yaw			
 					// Pos is copied from ServerPos so both start equal before the first sync.
-					EntityTargetFinal.Pos.SetFrom(EntityTargetFinal.ServerPos);
-					EntityTargetFinal.World = World;
+					machine.Pos.SetFrom(machine.ServerPos);
+					machine.World = World;
 					// Event 1 is set on the spawned machine before spawning so it is present from
 					// the first tick.
-					EntityTargetFinal.WatchedAttributes.SetInt("wa-eventtrigger-currentevent_vcm", 1);
-					EntityTargetFinal.WatchedAttributes.SetString("a-detailingkit-texturepanel_vcm", machinePanel);
-					EntityTargetFinal.WatchedAttributes.SetString("a-detailingkit-texturemetal_vcm", machineMetal);
-					EntityTargetFinal.WatchedAttributes.SetString("a-detailingkit-texturecloth_vcm", machineCloth);
+					machine.WatchedAttributes.SetInt("wa-eventtrigger-currentevent_vcm", 1);
+					machine.WatchedAttributes.SetString("a-detailingkit-texturepanel_vcm", machinePanel);
+					machine.WatchedAttributes.SetString("a-detailingkit-texturemetal_vcm", machineMetal);
+					machine.WatchedAttributes.SetString("a-detailingkit-texturecloth_vcm", machineCloth);
 					// The thrower who owns the frame owns the machine it becomes.
 					if (WatchedAttributes.HasAttribute("wa-machine-status-owner_vcm"))
 					{
-						EntityTargetFinal.WatchedAttributes.SetString("wa-machine-status-owner_vcm", WatchedAttributes.GetString("wa-machine-status-owner_vcm"));
+						machine.WatchedAttributes.SetString("wa-machine-status-owner_vcm", WatchedAttributes.GetString("wa-machine-status-owner_vcm"));
 					}
-					World.SpawnEntity(EntityTargetFinal);
+					World.SpawnEntity(machine);
 
 					// Die sets off the server-side throw sound in the override below.
 					Die();
@@ -215,19 +215,19 @@ namespace brirazo.src.common.entity.thrown
 		{
 			if (final || world.Rand.NextDouble() > 0.8)
 			{
-				int hue = 100 + world.Rand.Next(10);
+				int brightness = 100 + world.Rand.Next(10);
 				// pos.Add changes the caller's vector in place, so the caller's vector ends up
 				// shifted too.
 				particlesSmoke1.MinPos = pos.Add(-0.25, 0, -0.25);				
 
-				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(0, 0, hue));
+				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(0, 0, brightness));
 				particlesSmoke1.MinSize = 0.2f;
 				particlesSmoke1.ParticleModel = EnumParticleModel.Quad;
 				particlesSmoke1.OpacityEvolve = EvolvingNatFloat.create(EnumTransformFunction.LINEAR, -150f);
 
 				// This replaces the color set above with the same gray at alpha 150, so only this
 				// value takes effect.
-				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(0, 0, hue, 150));
+				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(0, 0, brightness, 150));
 				world.SpawnParticles(particlesSmoke1);
 			}
 		}
@@ -236,16 +236,16 @@ namespace brirazo.src.common.entity.thrown
 		{
 			if (final || world.Rand.NextDouble() > 0.8)
 			{
-				int hue = 100 + world.Rand.Next(10);
+				int brightness = 100 + world.Rand.Next(10);
 				particlesSmoke2.MinPos = pos.Add(-0.25, 0, -0.25);
-				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(25, 225, hue));
+				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(25, 225, brightness));
 				particlesSmoke2.MinSize = 0.2f;
 				particlesSmoke2.ParticleModel = EnumParticleModel.Quad;
 				particlesSmoke2.OpacityEvolve = EvolvingNatFloat.create(EnumTransformFunction.LINEAR, -150f);
 
 				// This replaces the earlier color with saturation 255 and alpha 150; the 225 above
 				// never takes effect.
-				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(25, 255, hue, 150));
+				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(25, 255, brightness, 150));
 
 				world.SpawnParticles(particlesSmoke2);
 			}

@@ -216,7 +216,7 @@ namespace brirazo.src.common.entity.thrown
 					return;
 				}
 
-				Entity e = World.ClassRegistry.CreateEntity(type);
+				Entity machine = World.ClassRegistry.CreateEntity(type);
 
 				float aimingAccuracy = 1f - Attributes.GetFloat("aimingAccuracy");
 
@@ -225,68 +225,68 @@ namespace brirazo.src.common.entity.thrown
 
 				// Spawns 0.25 back on X and Z and 0.25 up, with the same yaw. Pos is copied from
 				// ServerPos so both start equal.
-				e.ServerPos.SetPos(ServerPos.XYZ.Add(-0.25, 0.25, -0.25));
-				e.ServerPos.Yaw = ServerPos.Yaw;
-				e.Pos.SetFrom(e.ServerPos);
+				machine.ServerPos.SetPos(ServerPos.XYZ.Add(-0.25, 0.25, -0.25));
+				machine.ServerPos.Yaw = ServerPos.Yaw;
+				machine.Pos.SetFrom(machine.ServerPos);
 
-				e.World = World;
+				machine.World = World;
 
 				// Broken state, charge and health are always written, falling back to false or 0
 				// when the thrown entity lacked them.
-				e.WatchedAttributes.SetBool("wa-machine-status-broken_vcm", isBroken);
-				e.WatchedAttributes.SetInt("fuel-batterycharge_vcm", fuelActive);
-				e.WatchedAttributes.SetInt("wa-systemdurability-healthcurrent_vcm", durabilityActive);
+				machine.WatchedAttributes.SetBool("wa-machine-status-broken_vcm", isBroken);
+				machine.WatchedAttributes.SetInt("fuel-batterycharge_vcm", fuelActive);
+				machine.WatchedAttributes.SetInt("wa-systemdurability-healthcurrent_vcm", durabilityActive);
 
 				// The energy and the name the item carried go on with the machine, under the keys
 				// they were read from.
 				if (WatchedAttributes.HasAttribute("wa-systemenergy-energycurrent_vcm"))
 				{
-					e.WatchedAttributes.SetInt("wa-systemenergy-energycurrent_vcm", energyActive);
+					machine.WatchedAttributes.SetInt("wa-systemenergy-energycurrent_vcm", energyActive);
 				}
 
 				if (WatchedAttributes.HasAttribute("vcm-energy-total"))
 				{
-					e.WatchedAttributes.SetInt("vcm-energy-total", energyTotal);
+					machine.WatchedAttributes.SetInt("vcm-energy-total", energyTotal);
 				}
 
 				if (WatchedAttributes.HasAttribute("vcm-stored-name"))
 				{
-					e.WatchedAttributes.SetString("vcm-stored-name", storedName);
+					machine.WatchedAttributes.SetString("vcm-stored-name", storedName);
 				}
 
 				// Owner and paint choices are written only if present. Otherwise the new machine
 				// keeps its own defaults.
 				if (WatchedAttributes.HasAttribute("wa-machine-status-owner_vcm"))
 				{
-					e.WatchedAttributes.SetString("wa-machine-status-owner_vcm", owner);
+					machine.WatchedAttributes.SetString("wa-machine-status-owner_vcm", owner);
 				}
 
 				if (WatchedAttributes.HasAttribute("a-detailingkit-texturepanel_vcm"))
 				{
-					e.WatchedAttributes.SetString("a-detailingkit-texturepanel_vcm", texturepanel);
+					machine.WatchedAttributes.SetString("a-detailingkit-texturepanel_vcm", texturepanel);
 				}
 
 				if (WatchedAttributes.HasAttribute("a-detailingkit-texturemetal_vcm"))
 				{
-					e.WatchedAttributes.SetString("a-detailingkit-texturemetal_vcm", texturemetal);
+					machine.WatchedAttributes.SetString("a-detailingkit-texturemetal_vcm", texturemetal);
 				}
 
 				if (WatchedAttributes.HasAttribute("a-detailingkit-texturecloth_vcm"))
 				{
-					e.WatchedAttributes.SetString("a-detailingkit-texturecloth_vcm", texturecloth);
+					machine.WatchedAttributes.SetString("a-detailingkit-texturecloth_vcm", texturecloth);
 				}
 
 				if (WatchedAttributes.HasAttribute("a-detailingkit-textureframe_vcm"))
 				{
-					e.WatchedAttributes.SetString("a-detailingkit-textureframe_vcm", textureframe);
+					machine.WatchedAttributes.SetString("a-detailingkit-textureframe_vcm", textureframe);
 				}
 
 				// The stored item and its name are always written, even when null.
-				e.WatchedAttributes.SetItemstack("vc-invslot0", slot0);
-				e.WatchedAttributes.SetString("vc-nameslot0", slot0name);
+				machine.WatchedAttributes.SetItemstack("vc-invslot0", slot0);
+				machine.WatchedAttributes.SetString("vc-nameslot0", slot0name);
 
 				// The replacement is spawned before base.Die removes this entity.
-				World.SpawnEntity(e);
+				World.SpawnEntity(machine);
 			}
 			base.Die(reason, damageSourceForDeath);
 		}
@@ -310,17 +310,17 @@ namespace brirazo.src.common.entity.thrown
 			if (final || world.Rand.NextDouble() > 0.8)
 			{
 				// Brightness 100 to 109 out of 255 with zero saturation gives a mid grey.
-				int hue = 100 + world.Rand.Next(10);
+				int brightness = 100 + world.Rand.Next(10);
 
 				particlesSmoke1.MinPos = pos.AddCopy(-0.25, 0, -0.25);
-				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(0, (byte)0, (byte)hue, (byte)255));
+				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(0, (byte)0, (byte)brightness, (byte)255));
 				particlesSmoke1.MinSize = 0.2f;
 				particlesSmoke1.ParticleModel = EnumParticleModel.Cube;
 
 				particlesSmoke1.OpacityEvolve = EvolvingNatFloat.create(EnumTransformFunction.LINEAR, -150.0f);
 				// The colour that actually spawns uses alpha 150 and fades out through
 				// OpacityEvolve.
-				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba((byte)0, (byte)0, (byte)hue, (byte)150));
+				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba((byte)0, (byte)0, (byte)brightness, (byte)150));
 
 				world.SpawnParticles(particlesSmoke1);
 			}
@@ -329,17 +329,17 @@ namespace brirazo.src.common.entity.thrown
 		{
 			if (final || world.Rand.NextDouble() > 0.8)
 			{
-				int hue2 = 100 + world.Rand.Next(10);
+				int brightness = 100 + world.Rand.Next(10);
 
 				particlesSmoke2.MinPos = pos.AddCopy(-0.25, 0, -0.25);
 				// Same as the first smoke, but with saturation above zero, so this smoke is tinted
 				// rather than grey.
-				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba((byte)25, (byte)225, (byte)hue2, (byte)255));
+				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba((byte)25, (byte)225, (byte)brightness, (byte)255));
 				particlesSmoke2.MinSize = 0.2f;
 				particlesSmoke2.ParticleModel = EnumParticleModel.Cube;
 
 				particlesSmoke2.OpacityEvolve = EvolvingNatFloat.create(EnumTransformFunction.LINEAR, -150.0f);
-				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba((byte)25, (byte)255, (byte)hue2, (byte)150));
+				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba((byte)25, (byte)255, (byte)brightness, (byte)150));
 
 				world.SpawnParticles(particlesSmoke2);
 			}

@@ -37,8 +37,8 @@ public class ItemLockKey : Item
             if (machineEntity.WatchedAttributes.HasAttribute("wa-machine-status-owner_vcm") &&
                 machineEntity.World.PlayerByUid(machineEntity.WatchedAttributes.GetString("wa-machine-status-owner_vcm")) != null)
             {//Cast entity to player
-                EntityPlayer playerEntityTarget = (EntityPlayer)byEntity;
-                IPlayer playerWhoWantsApplyTheKit = playerEntityTarget.World.PlayerByUid(playerEntityTarget.PlayerUID);
+                EntityPlayer entityPlayer = (EntityPlayer)byEntity;
+                IPlayer playerWhoWantsApplyTheKit = entityPlayer.World.PlayerByUid(entityPlayer.PlayerUID);
                 // Only the vehicle's owner starts the held use.
                 if (machineEntity.World.PlayerByUid(machineEntity.WatchedAttributes.GetString("wa-machine-status-owner_vcm")).PlayerUID ==
                     playerWhoWantsApplyTheKit.PlayerUID)

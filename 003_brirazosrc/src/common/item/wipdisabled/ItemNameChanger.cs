@@ -47,8 +47,8 @@ public class ItemNameChanger : Item
         if(entitySel == null) return;
         Entity targetEntity = entitySel.Entity;
         //Filter by target entity
-        if (targetEntity is EntityMachineComplete tmc)
-        {if (slot.Itemstack.Attributes.HasAttribute("vcm-stored-name") && !tmc.MachineVCM.IsBroken())
+        if (targetEntity is EntityMachineComplete machine)
+        {if (slot.Itemstack.Attributes.HasAttribute("vcm-stored-name") && !machine.MachineVCM.IsBroken())
         {//Apply raytrace
             handling = EnumHandHandling.PreventDefault;
         }} else handling = EnumHandHandling.NotHandled;

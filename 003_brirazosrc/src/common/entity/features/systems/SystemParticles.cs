@@ -134,11 +134,11 @@ namespace brirazo.src.common.entity.features.systems
 				int hue = 180 + world.Rand.Next(20);
 				int sat = 10 + world.Rand.Next(20);
 				int val = 200 + world.Rand.Next(20);
-				int dark = 225 + world.Rand.Next(24);
+				int alpha = 225 + world.Rand.Next(24);
 
 				// ReverseColorBytes turns the HSV helper's byte order into the order the particle
 				// color expects.
-				particlesConstructionSmoke.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(hue, sat, val, dark));
+				particlesConstructionSmoke.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(hue, sat, val, alpha));
 
 				// Moves the template's box to the target each call; the -1 on X and Z centres the
 				// 1.5-wide spread roughly on pos.
@@ -163,9 +163,9 @@ namespace brirazo.src.common.entity.features.systems
 				int hue = 180 + world.Rand.Next(20);
 				int sat = 10 + world.Rand.Next(20);
 				int val = 200 + world.Rand.Next(20);
-				int dark = 225 + world.Rand.Next(24);
+				int alpha = 225 + world.Rand.Next(24);
 
-				particlesPatchSmoke.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(hue, sat, val, dark));
+				particlesPatchSmoke.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(hue, sat, val, alpha));
 
 				particlesPatchSmoke.MinPos = new Vec3d(pos.X - 1, pos.Y, pos.Z - 1);
 				particlesPatchSmoke.MinSize = 0.2f;

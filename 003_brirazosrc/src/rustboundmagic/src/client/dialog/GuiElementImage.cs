@@ -41,23 +41,23 @@ namespace rustboundmagic.src.client.dialog
             // The context state is saved so the scale and operator changed below do not leak into
             // elements composed after this one.
             context.Save();
-            Operator @operator = context.Operator;
+            Operator previousOperator = context.Operator;
             context.Operator = _blendMode;
             // The surface is disposed after drawing, so it is loaded afresh on every compose.
             using (ImageSurface imageSurface = GuiElement.getImageSurfaceFromAsset(api, _imageAsset, 255))
             {
                 // These factors stretch the image to fill the bounds. For example, 200 outer width
                 // over a 100 pixel wide image gives 2.0.
-                double num = base.Bounds.OuterWidth / (double)imageSurface.Width;
-                double num2 = base.Bounds.OuterHeight / (double)imageSurface.Height;
+                double scaleX = base.Bounds.OuterWidth / (double)imageSurface.Width;
+                double scaleY = base.Bounds.OuterHeight / (double)imageSurface.Height;
                 context.SetSourceRGBA(0.0, 0.0, 0.0, 0.0);
                 context.SetSource(imageSurface);
-                context.Scale(num, num2);
+                context.Scale(scaleX, scaleY);
                 // The position is divided by the scale because drawing happens in scaled space. A
                 // drawX of 50 at scale 2.0 becomes 25, which lands back at 50.
-                imageSurface.Show(context, base.Bounds.drawX / num, base.Bounds.drawY / num2);
+                imageSurface.Show(context, base.Bounds.drawX / scaleX, base.Bounds.drawY / scaleY);
                 // The operator is put back before the context state is restored.
-                context.Operator = @operator;
+                context.Operator = previousOperator;
                 context.Restore();
             }
         }
