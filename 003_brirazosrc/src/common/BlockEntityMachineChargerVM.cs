@@ -154,7 +154,7 @@ namespace brirazo.src.common
                 // clears the reference so it is rebuilt next time.
                 case 1001:
                     {
-                        (Api.World as IClientWorldAccessor).Player.InventoryManager.CloseInventory((IInventory)base.Inventory);
+                        (Api.World as IClientWorldAccessor).Player.InventoryManager.CloseInventory(base.Inventory);
                         GuiDialogBlockEntity geBlockVM = invDialog;
                         if (geBlockVM != null)
                         {

@@ -82,7 +82,7 @@ namespace brirazo.src.client.dialog
                 SetupDialogLockedNotOwner();
                 return;
             }
-            if (((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Empty)
+            if (MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly].Empty)
             {
                 SetupDialogNoAssembly();
                 return;
@@ -172,7 +172,7 @@ namespace brirazo.src.client.dialog
                     .EndIf()
 
                 //DYNAMIC MACHINE IS CHARGED
-                    .AddIf(OwningEntity.WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false) != true && !((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotFuel]).Empty)
+                    .AddIf(OwningEntity.WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false) != true && !MachineInventory[OwningEntity.StorageVCM.InventorySlotFuel].Empty)
                         .AddDynamicCustomDraw(ElementBounds.Fixed(219, 113+38).WithFixedPadding(7, 40), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryGreenLight))
                         .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, 40), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryGreenLight))
                     .EndIf()
@@ -574,9 +574,9 @@ namespace brirazo.src.client.dialog
         /// </summary>
         private void OnInventorySlotModified(int slotid)
         {
-            if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Empty)
+            if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly].Empty)
             {
-                string itemname = ((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Itemstack.Item.Code.Path;
+                string itemname = MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly].Itemstack.Item.Code.Path;
                 // A path containing both words ends up as hauler, because the second test runs
                 // last and clears the carrier flag.
                 if (itemname.Contains("carrier") && ItemslotHasCarrier == false)
@@ -613,9 +613,9 @@ namespace brirazo.src.client.dialog
             int storageScreensBefore = StorageScreensShown();
             // The same carrier/hauler detection as OnInventorySlotModified runs here every frame.
             // Both places must be kept in step if the item naming changes.
-            if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Empty)
+            if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly].Empty)
             {
-                string itemname = ((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Itemstack.Item.Code.Path;
+                string itemname = MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly].Itemstack.Item.Code.Path;
                 if (itemname.Contains("carrier") && ItemslotHasCarrier == false)
                 {
                     ItemslotHasCarrier = true;
@@ -631,10 +631,10 @@ namespace brirazo.src.client.dialog
                 // ShouldShowInventoryN flag to match, or none when the count is 0. For example,
                 // boxes 1 and 3 filled give a count of 2, which sets only ShouldShowInventory2.
                 int NumberInventoryNotEmpty = 0;
-                if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox1]).Empty) { NumberInventoryNotEmpty++; }
-                if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox2]).Empty) { NumberInventoryNotEmpty++; }
-                if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox3]).Empty) { NumberInventoryNotEmpty++; }
-                if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox4]).Empty) { NumberInventoryNotEmpty++; }
+                if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox1].Empty) { NumberInventoryNotEmpty++; }
+                if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox2].Empty) { NumberInventoryNotEmpty++; }
+                if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox3].Empty) { NumberInventoryNotEmpty++; }
+                if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox4].Empty) { NumberInventoryNotEmpty++; }
                 // The thresholds are tested from highest to lowest, so the first matching branch
                 // wins and exactly one flag stays true.
                 if (NumberInventoryNotEmpty >= 4) 
@@ -1138,7 +1138,7 @@ namespace brirazo.src.client.dialog
         {
             string timeText;
             //for active battery calc 
-            if (!((ItemSlot)MachineInventory[0]).Empty)
+            if (!MachineInventory[0].Empty)
             {
                 int time = numberIn;
                 TimeSpan ts = TimeSpan.FromSeconds(time);

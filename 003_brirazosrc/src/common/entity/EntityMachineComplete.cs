@@ -226,7 +226,7 @@ namespace brirazo.src.common.entity
 						// attribute exists, so the first player to mount keeps it.
 						if (!WatchedAttributes.HasAttribute("wa-machine-status-owner_vcm"))
 						{
-							this.NoCreatorAssignedFirstMounted((EntityPlayer)vSeat.Passenger);
+							this.NoCreatorAssignedFirstMounted(masterPlayerPassenger);
 						}
 					}
 					if (this.Api.Side == EnumAppSide.Client)
@@ -266,7 +266,7 @@ namespace brirazo.src.common.entity
 			{
 				// Non-player interactors give -1 here and return at once. Box indices are shifted
 				// down by one before the accessory slot lookup.
-				int selectionBoxIndex = ((byEntity as EntityPlayer)!).EntitySelection?.SelectionBoxIndex ?? -1;
+				int selectionBoxIndex = (byEntity as EntityPlayer).EntitySelection?.SelectionBoxIndex ?? -1;
 				if (selectionBoxIndex <= 0)
 				{
 					return;
@@ -283,9 +283,9 @@ namespace brirazo.src.common.entity
 					// denial message.
 					if (slotItem.Inventory.GetSlotId(slotItem) == RideableAccessoriesSlotLockingSlot)
 					{
-                        if (byEntity! is EntityPlayer)
+                        if (byEntity is EntityPlayer)
 						{
-							var entityplayer = byEntity.World.PlayerByUid((byEntity as EntityPlayer)!.PlayerUID);
+							var entityplayer = byEntity.World.PlayerByUid((byEntity as EntityPlayer).PlayerUID);
 							if (!WatchedAttributes.GetString("wa-machine-status-owner_vcm", "noowner").Equals(entityplayer.PlayerUID))
 							{
 								if (byEntity.World.Side.IsServer()) byEntity.World.PlaySoundAt(new AssetLocation("game:sounds/thud"), this.SidedPos.XYZ.X, this.SidedPos.XYZ.Y, this.SidedPos.XYZ.Z, null, false, 16f, 1.0f);
@@ -302,9 +302,9 @@ namespace brirazo.src.common.entity
 						{
 							if (slotItem.Itemstack.Collectible.Code.Path.Contains("-ridingseat"))
 							{
-								if (byEntity! is EntityPlayer)
+								if (byEntity is EntityPlayer)
 								{
-									if (!(byEntity as EntityPlayer)!.Controls.CtrlKey)
+									if (!(byEntity as EntityPlayer).Controls.CtrlKey)
 									{
 										base.OnInteract(byEntity, itemslot, hitPosition, mode);
 										return;
@@ -319,9 +319,9 @@ namespace brirazo.src.common.entity
 			// owner.
 			if (WatchedAttributes.GetBool("wa-machine-status-locked_vcm", false))
 			{
-				if (byEntity! is EntityPlayer)
+				if (byEntity is EntityPlayer)
 				{
-					var entityplayer = byEntity.World.PlayerByUid((byEntity as EntityPlayer)!.PlayerUID);
+					var entityplayer = byEntity.World.PlayerByUid((byEntity as EntityPlayer).PlayerUID);
 					if (!WatchedAttributes.GetString("wa-machine-status-owner_vcm", "noowner").Equals(entityplayer.PlayerUID))
 					{
 						byEntity.World.PlaySoundAt(new AssetLocation("game:sounds/thud"), this.SidedPos.XYZ.X, this.SidedPos.XYZ.Y, this.SidedPos.XYZ.Z, null, false, 16f, 1.0f);
@@ -344,9 +344,9 @@ namespace brirazo.src.common.entity
 					float dmg = (itemslot.Itemstack == null) ? 0.5f : itemslot.Itemstack.Collectible.GetAttackPower(itemslot.Itemstack);
 					int dmgTier = (itemslot.Itemstack == null) ? 0 : itemslot.Itemstack.Collectible.ToolTier;
 					dmg *= byEntity.Stats.GetBlended("meleeWeaponsDamage");
-					if (((TreeAttribute)this.Attributes).GetBool("isMechanical", false)) dmg *= byEntity.Stats.GetBlended("mechanicalsDamage");
-					var plr = (IPlayer)null;
-					if (byEntity! is EntityPlayer)
+					if (this.Attributes.GetBool("isMechanical", false)) dmg *= byEntity.Stats.GetBlended("mechanicalsDamage");
+					IPlayer plr = null;
+					if (byEntity is EntityPlayer)
                     {
 						if (!IsActivityRunning("invulnerable"))
                         {
@@ -385,7 +385,7 @@ namespace brirazo.src.common.entity
 					}
 					var dmgsource = new DamageSource()
 					{
-						Source = (((byEntity as EntityPlayer)!).Player == null) ? EnumDamageSource.Entity : EnumDamageSource.Player,
+						Source = ((byEntity as EntityPlayer).Player == null) ? EnumDamageSource.Entity : EnumDamageSource.Player,
 						SourceEntity = byEntity,
 						Type = EnumDamageType.BluntAttack,
 						HitPosition = hitPosition,
@@ -425,7 +425,7 @@ namespace brirazo.src.common.entity
 						if (byEntity is EntityPlayer)
 						{
 							if (WatchedAttributes.GetBool("wa-machine-status-locked_vcm", false)
-							&& !(byEntity as EntityPlayer)!.PlayerUID.Equals(WatchedAttributes.GetString("wa-machine-status-owner_vcm")))
+							&& !(byEntity as EntityPlayer).PlayerUID.Equals(WatchedAttributes.GetString("wa-machine-status-owner_vcm")))
 							{
 								NetworkHandler.clientChannel.SendPacket(new NetworkMessageSendMessgeToPlayer()
 								{

@@ -160,9 +160,9 @@ public class ItemAdminTool : Item
             // The machine is killed on whichever side calls this; the chat confirmation is sent by
             // the server only.
             machine.Die();
-            if (byEntity.Api.Side == EnumAppSide.Server && (byEntity as EntityPlayer) != null)
+            if (byEntity.Api.Side == EnumAppSide.Server && byEntity != null)
             {
-                IServerPlayer serverplayer = byEntity.World.PlayerByUid((byEntity as EntityPlayer).PlayerUID) as IServerPlayer;
+                IServerPlayer serverplayer = byEntity.World.PlayerByUid(byEntity.PlayerUID) as IServerPlayer;
                 // This key uses the help- prefix while the other two actions use msg-, and mod and
                 // tool names are joined without a separator, so lang files must match exactly.
                 serverplayer.SendMessage(GlobalConstants.GeneralChatGroup, Lang.Get("brirazo:help-" + base_mod_name + self_name + "-message-success", []), EnumChatType.Notification);
@@ -180,9 +180,9 @@ public class ItemAdminTool : Item
             {
                 machine.WatchedAttributes.RemoveAttribute("wa-machine-status-owner_vcm");
             }
-            if (byEntity.Api.Side == EnumAppSide.Server && (byEntity as EntityPlayer) != null)
+            if (byEntity.Api.Side == EnumAppSide.Server && byEntity != null)
             {
-                IServerPlayer serverplayer = byEntity.World.PlayerByUid((byEntity as EntityPlayer).PlayerUID) as IServerPlayer;
+                IServerPlayer serverplayer = byEntity.World.PlayerByUid(byEntity.PlayerUID) as IServerPlayer;
                 serverplayer.SendMessage(GlobalConstants.GeneralChatGroup, Lang.Get("brirazo:msg-" + base_mod_name + self_name + "-message-success", []), EnumChatType.Notification);
             }
         }
@@ -193,9 +193,9 @@ public class ItemAdminTool : Item
             machine.WatchedAttributes.SetBool("wa-machine-status-broken_vcm", false);
             machine.WatchedAttributes.SetInt("wa-machine-status-verybrokencounter_vcm", 0);
             machine.WatchedAttributes.SetInt("wa-systemdurability-healthcurrent_vcm", 999);
-            if (byEntity.Api.Side == EnumAppSide.Server && (byEntity as EntityPlayer) != null)
+            if (byEntity.Api.Side == EnumAppSide.Server && byEntity != null)
             {
-                IServerPlayer serverplayer = byEntity.World.PlayerByUid((byEntity as EntityPlayer).PlayerUID) as IServerPlayer;
+                IServerPlayer serverplayer = byEntity.World.PlayerByUid(byEntity.PlayerUID) as IServerPlayer;
                 serverplayer.SendMessage(GlobalConstants.GeneralChatGroup, Lang.Get("brirazo:msg-" + base_mod_name + self_name + "-message-success", []), EnumChatType.Notification);
             }
         }

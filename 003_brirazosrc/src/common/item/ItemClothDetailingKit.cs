@@ -98,7 +98,7 @@ namespace brirazo.src.common.item
                 if (entity is EntityMachineComplete && byEntity is EntityPlayer)
                 {
                     // Broken machines refuse every kit, whoever owns them.
-                    if (((EntityMachineComplete)entity).WatchedAttributes.GetBool("wa-machine-status-broken_vcm"))
+                    if (entity.WatchedAttributes.GetBool("wa-machine-status-broken_vcm"))
                     {
                         handling = EnumHandHandling.NotHandled;
                         return;

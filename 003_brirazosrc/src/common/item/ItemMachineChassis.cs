@@ -51,8 +51,8 @@ public class ItemMachineChassis : Item
         // Sneaking skips aiming completely, so a sneak-click never throws.
         if (byEntity.Controls.Sneak) return;
 
-        ((TreeAttribute)byEntity.Attributes).SetInt("aiming", 1);
-        ((TreeAttribute)byEntity.Attributes).SetInt("aimingCancel", 0);
+        byEntity.Attributes.SetInt("aiming", 1);
+        byEntity.Attributes.SetInt("aimingCancel", 0);
 
         byEntity.StartAnimation("aim");
 
@@ -62,14 +62,14 @@ public class ItemMachineChassis : Item
 
     public override bool OnHeldInteractCancel(float secondsUsed, ItemSlot slot, EntityAgent byEntity, BlockSelection blockSel, EntitySelection entitySel, EnumItemUseCancelReason cancelReason)
     {
-        ((TreeAttribute)byEntity.Attributes).SetInt("aiming", 0);
+        byEntity.Attributes.SetInt("aiming", 0);
         byEntity.StopAnimation("aim");
 
         // Any cancel other than releasing the mouse is marked, so the following stop call knows
         // not to throw.
         if (cancelReason != EnumItemUseCancelReason.ReleasedMouse)
         {
-            ((TreeAttribute)byEntity.Attributes).SetInt("aimingCancel", 1);
+            byEntity.Attributes.SetInt("aimingCancel", 1);
         }
 
         return true;
@@ -82,9 +82,9 @@ public class ItemMachineChassis : Item
     {
         if (byEntity.World.Api.Side == EnumAppSide.Server)
         {
-            if (((TreeAttribute)byEntity.Attributes).GetInt("aimingCancel", 0) == 1) return;
+            if (byEntity.Attributes.GetInt("aimingCancel", 0) == 1) return;
 
-            ((TreeAttribute)byEntity.Attributes).SetInt("aiming", 0);
+            byEntity.Attributes.SetInt("aiming", 0);
             byEntity.StopAnimation("aim");
 
             // A hold shorter than 0.35 seconds counts as a tap, and nothing is thrown.
@@ -239,7 +239,7 @@ public class ItemMachineChassis : Item
 
         if (byEntity is EntityPlayer)
         {
-            owner = (byEntity as EntityPlayer).PlayerUID;
+            owner = byEntity.PlayerUID;
         }
 
         // The owner is always written from the thrower's player UID, so the unfolded machine

@@ -291,7 +291,7 @@ namespace brirazo.src.common.item
                 ItemStack out1 = slot.TakeOut(1);
                 slot.MarkDirty();
 
-                byEntity.World.SpawnEntity((Entity)entity);
+                byEntity.World.SpawnEntity(entity);
                 byEntity.StartAnimation("throw");
             }
         }

@@ -96,7 +96,7 @@ namespace brirazo.src.common.item
                 if (entity is EntityMachineComplete && byEntity is EntityPlayer)
                 {
                     // Broken machines refuse the kit.
-                    if (((EntityMachineComplete)entity).WatchedAttributes.GetBool("wa-machine-status-broken_vcm"))
+                    if (entity.WatchedAttributes.GetBool("wa-machine-status-broken_vcm"))
                     {
                         handling = EnumHandHandling.NotHandled;
                         return;

@@ -87,9 +87,9 @@ namespace brirazo.src.common.entity.features
             EntityMountableSeat driverSeat = seats[0] as EntityMountableSeat;
             EntityMountableSeat secondSeat = seats[1] as EntityMountableSeat;
             /// check movement key bind kinetics //
-            if ((driverSeat as EntitySeat).Passenger is EntityPlayer)
+            if (driverSeat.Passenger is EntityPlayer)
             {
-                if ((driverSeat as EntitySeat).Passenger == playerIn)
+                if (driverSeat.Passenger == playerIn)
                 {
                     // Same test as CurrentKeyPressed, written out inline.
                     if (capi.Input.KeyboardKeyState[capi.Input.HotKeys["hotkey-moveforward_vcm"].CurrentMapping.KeyCode])

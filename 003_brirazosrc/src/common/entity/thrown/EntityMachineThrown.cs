@@ -220,8 +220,8 @@ namespace brirazo.src.common.entity.thrown
 
 				float aimingAccuracy = 1f - Attributes.GetFloat("aimingAccuracy");
 
-				double pitch = WatchedAttributes.GetDouble("aimingRandPitch", 1) * (double)aimingAccuracy * 0.75;
-				double yaw = WatchedAttributes.GetDouble("aimingRandYaw", 1) * (double)aimingAccuracy * 0.75;
+				double pitch = WatchedAttributes.GetDouble("aimingRandPitch", 1) * aimingAccuracy * 0.75;
+				double yaw = WatchedAttributes.GetDouble("aimingRandYaw", 1) * aimingAccuracy * 0.75;
 
 				// Spawns 0.25 back on X and Z and 0.25 up, with the same yaw. Pos is copied from
 				// ServerPos so both start equal.
@@ -313,14 +313,14 @@ namespace brirazo.src.common.entity.thrown
 				int brightness = 100 + world.Rand.Next(10);
 
 				particlesSmoke1.MinPos = pos.AddCopy(-0.25, 0, -0.25);
-				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(0, (byte)0, (byte)brightness, (byte)255));
+				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(0, 0, brightness, 255));
 				particlesSmoke1.MinSize = 0.2f;
 				particlesSmoke1.ParticleModel = EnumParticleModel.Cube;
 
 				particlesSmoke1.OpacityEvolve = EvolvingNatFloat.create(EnumTransformFunction.LINEAR, -150.0f);
 				// The colour that actually spawns uses alpha 150 and fades out through
 				// OpacityEvolve.
-				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba((byte)0, (byte)0, (byte)brightness, (byte)150));
+				particlesSmoke1.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(0, 0, brightness, 150));
 
 				world.SpawnParticles(particlesSmoke1);
 			}
@@ -334,12 +334,12 @@ namespace brirazo.src.common.entity.thrown
 				particlesSmoke2.MinPos = pos.AddCopy(-0.25, 0, -0.25);
 				// Same as the first smoke, but with saturation above zero, so this smoke is tinted
 				// rather than grey.
-				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba((byte)25, (byte)225, (byte)brightness, (byte)255));
+				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(25, 225, brightness, 255));
 				particlesSmoke2.MinSize = 0.2f;
 				particlesSmoke2.ParticleModel = EnumParticleModel.Cube;
 
 				particlesSmoke2.OpacityEvolve = EvolvingNatFloat.create(EnumTransformFunction.LINEAR, -150.0f);
-				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba((byte)25, (byte)255, (byte)brightness, (byte)150));
+				particlesSmoke2.Color = ColorUtil.ReverseColorBytes(ColorUtil.HsvToRgba(25, 255, brightness, 150));
 
 				world.SpawnParticles(particlesSmoke2);
 			}

@@ -48,8 +48,8 @@ namespace rustboundmagic.src.client.dialog
             {
                 // These factors stretch the image to fill the bounds. For example, 200 outer width
                 // over a 100 pixel wide image gives 2.0.
-                double scaleX = base.Bounds.OuterWidth / (double)imageSurface.Width;
-                double scaleY = base.Bounds.OuterHeight / (double)imageSurface.Height;
+                double scaleX = base.Bounds.OuterWidth / imageSurface.Width;
+                double scaleY = base.Bounds.OuterHeight / imageSurface.Height;
                 context.SetSourceRGBA(0.0, 0.0, 0.0, 0.0);
                 context.SetSource(imageSurface);
                 context.Scale(scaleX, scaleY);
