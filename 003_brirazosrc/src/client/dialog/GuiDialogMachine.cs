@@ -111,7 +111,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogMainOverlay()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -191,7 +190,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogNoAssembly()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -222,7 +220,7 @@ namespace brirazo.src.client.dialog
             Composers["vc-machinedialog-main"] =
                 capi.Gui.CreateCompo("vc-machinedialog-main", DialogBoundsMain)
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
-                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {obj1.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
+                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {OwningEntity.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
                     .BeginChildElements(backgroundImageElementBoundsParent)
                         //LEFT Background Image
                         .AddInset(leftColumnBackgroundImageElementBounds, 2, 0.0f)
@@ -267,7 +265,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogLockedNotOwner()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -293,7 +290,7 @@ namespace brirazo.src.client.dialog
             Composers["vc-machinedialog-main"] =
                 capi.Gui.CreateCompo("vc-machinedialog-main", DialogBoundsMain)
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
-                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {obj1.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
+                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {OwningEntity.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
                     .BeginChildElements(backgroundImageElementBoundsParent)
 
                         .AddInset(leftColumnBackgroundImageElementBounds, 2, 0.0f)
@@ -310,7 +307,6 @@ namespace brirazo.src.client.dialog
         /// </summary>
         private void SetupDialogMain()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -353,7 +349,7 @@ namespace brirazo.src.client.dialog
             Composers["vc-machinedialog-main"] =
                 capi.Gui.CreateCompo("vc-machinedialog-main", DialogBoundsMain)
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
-                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {obj1.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
+                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {OwningEntity.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
                     .BeginChildElements(backgroundImageElementBoundsParent)
                         .AddStaticImage(new AssetLocation("brirazo:dialogs/mainmachinemenu.png"), inventoryBackgroundImageElementBounds, Operator.Over)
 
@@ -374,7 +370,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogStorageBoxCarrier()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -410,7 +405,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogStorageBoxHauler()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -442,7 +436,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogStorageBoxInventory1()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             ElementBounds backgroundImageElementBounds = ElementBounds.Fixed(25.0d, 24, 0, 0);
@@ -467,7 +460,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogStorageBoxInventory2()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             ElementBounds backgroundImageElementBounds = ElementBounds.Fixed(25.0d, 24, 0, 0);
@@ -491,7 +483,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogStorageBoxInventory3()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             ElementBounds backgroundImageElementBounds = ElementBounds.Fixed(25.0d, 24, 0, 0);
@@ -517,7 +508,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogStorageBoxInventory4()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             ElementBounds backgroundImageElementBounds = ElementBounds.Fixed(25.0d, 24, 0, 0);
@@ -545,7 +535,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogStorageCarrierInventory()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             ElementBounds backgroundImageElementBounds = ElementBounds.Fixed(25.0d, 24, 0, 0);
@@ -1140,8 +1129,7 @@ namespace brirazo.src.client.dialog
             //for active battery calc 
             if (!MachineInventory[0].Empty)
             {
-                int time = numberIn;
-                TimeSpan ts = TimeSpan.FromSeconds(time);
+                TimeSpan ts = TimeSpan.FromSeconds(numberIn);
                 if (ts.TotalHours >= 1)
                 {
                     timeText = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
@@ -1157,8 +1145,7 @@ namespace brirazo.src.client.dialog
             }
             else //for no battery setting
             {
-                int time = numberIn;
-                TimeSpan ts = TimeSpan.FromSeconds(time);
+                TimeSpan ts = TimeSpan.FromSeconds(numberIn);
                 if (ts.TotalHours >= 1)
                 {
                     timeText = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
@@ -1184,8 +1171,7 @@ namespace brirazo.src.client.dialog
         private int CalcFuelMaxTimePosition(int numberIn)
         {
             int offset;
-            int time = numberIn;
-            TimeSpan ts = TimeSpan.FromSeconds(time);
+            TimeSpan ts = TimeSpan.FromSeconds(numberIn);
             if (ts.TotalHours >= 1)
             {
                 offset = 003;

@@ -558,8 +558,7 @@ namespace brirazo.src.common.entity
 		}
 		public override string GetInfoText()
 		{
-			var text = base.GetInfoText() + "\n" + OverheadDisplayInfo.GetCompleteMachineInfoText(this);
-			return text;
+			return base.GetInfoText() + "\n" + OverheadDisplayInfo.GetCompleteMachineInfoText(this);
 		}
 		public override void CloseOutOfGUI()
 		{
@@ -593,8 +592,7 @@ namespace brirazo.src.common.entity
         }
         public override int MachineType()
         {
-            int result = WA_MachineStatusTypeCurrent;
-            return result;
+            return WA_MachineStatusTypeCurrent;
         }
 		public override bool IsGroundMachineTooLow()
 		{
@@ -637,8 +635,7 @@ namespace brirazo.src.common.entity
 		}
 		public Block FindBlockUnderEntity(Entity parEntity, int pointonhitboxX, int pointonhitboxY, int pointonhitboxZ)
 		{
-			Block currentblock = parEntity.World.BlockAccessor.GetBlock(new BlockPos(this.SidedPos.XYZInt.X + pointonhitboxX, this.SidedPos.XYZInt.Y + pointonhitboxY, this.SidedPos.XYZInt.Z + pointonhitboxZ, 0));
-			return currentblock;
+			return parEntity.World.BlockAccessor.GetBlock(new BlockPos(this.SidedPos.XYZInt.X + pointonhitboxX, this.SidedPos.XYZInt.Y + pointonhitboxY, this.SidedPos.XYZInt.Z + pointonhitboxZ, 0));
 		}
 		public override bool IsSeaMachineBelowAir()
 		{
@@ -933,7 +930,6 @@ namespace brirazo.src.common.entity
 			var allseats = seatable.Seats;
 			for (int i = 0; i < allseats.Length; i++)
 			{
-				var vSeat = allseats[i] as EntityMountableSeat;
 				if (allseats[i].Passenger != null)
 				{
 					if (allseats[i].Passenger is EntityAgent)
@@ -1059,23 +1055,21 @@ namespace brirazo.src.common.entity
 		}
 		private void RunNewAnimation(string animIn, float speedIn)
 		{
-			string code = animIn;
-			float speed = speedIn;
-			animMeta = Properties.Client.Animations.FirstOrDefault((AnimationMetaData meta) => meta.Code == code);
+			animMeta = Properties.Client.Animations.FirstOrDefault((AnimationMetaData meta) => meta.Code == animIn);
 			if (animMeta != null)
 			{
 				// The shared metadata is cloned so that changing the speed does not alter the
 				// entity type's animation definition.
 				animMeta = animMeta.Clone();
-				animMeta.AnimationSpeed = speed;
+				animMeta.AnimationSpeed = speedIn;
 			}
 			else
 			{
 				animMeta = new AnimationMetaData
 				{
-					Code = code,
-					Animation = code,
-					AnimationSpeed = speed
+					Code = animIn,
+					Animation = animIn,
+					AnimationSpeed = speedIn
 				}.Init();
 				animMeta.EaseInSpeed = 1f;
 				animMeta.EaseOutSpeed = 1f;

@@ -247,7 +247,7 @@ public class ItemMachineChassis : Item
         entity.WatchedAttributes.SetString("wa-machine-status-owner_vcm", owner);
         // One chassis is taken from the stack only after every check has passed, just before the
         // entity is spawned.
-        ItemStack newmachineItem = slot.TakeOut(1);
+        slot.TakeOut(1);
         slot.MarkDirty();
         byEntity.World.SpawnEntity(entity);
         byEntity.StartAnimation("throw");

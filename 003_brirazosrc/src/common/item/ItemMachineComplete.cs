@@ -288,7 +288,7 @@ namespace brirazo.src.common.item
 
                 // One item is removed before spawning; the spawned entity holds the only copy of
                 // the machine data from here on.
-                ItemStack out1 = slot.TakeOut(1);
+                slot.TakeOut(1);
                 slot.MarkDirty();
 
                 byEntity.World.SpawnEntity(entity);

@@ -59,8 +59,7 @@ namespace brirazo.src.common.item.rideableaccessories.basic
         private string CalcFuelTime(int numberIn)
         {
             string buildTime;
-            int num = numberIn;
-            TimeSpan time = TimeSpan.FromSeconds(num);
+            TimeSpan time = TimeSpan.FromSeconds(numberIn);
 
             if (time.TotalHours >= 1)
             {
