@@ -155,16 +155,8 @@ namespace brirazo.src.common
                 case 1001:
                     {
                         (Api.World as IClientWorldAccessor).Player.InventoryManager.CloseInventory(base.Inventory);
-                        GuiDialogBlockEntity geBlockVM = invDialog;
-                        if (geBlockVM != null)
-                        {
-                            geBlockVM.TryClose();
-                        }
-                        GuiDialogBlockEntity geBlockVM2 = invDialog;
-                        if (geBlockVM2 != null)
-                        {
-                            geBlockVM2.Dispose();
-                        }
+                        invDialog?.TryClose();
+                        invDialog?.Dispose();
                         invDialog = null;
                         break;
                     }

@@ -153,11 +153,11 @@ namespace brirazo.src.client.dialog
                     .AddStaticText(Lang.Get("Health") + ": " + curhealth + "/" + OwningEntity.GetIntByTypeMaxDurability(), CairoFont.WhiteDetailText(), healthtextBounds)
                     .AddStaticText(Lang.Get("Health") + ": " + curhealth + "/" + OwningEntity.GetIntByTypeMaxDurability(), CairoFont.WhiteDetailText(), healthtextBounds)
                     .AddIf(OwningEntity.WatchedAttributes.GetInt("wa-systemdurability-healthcurrent_vcm", 0) > 0)
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(statusTop + 20, 120).WithFixedPadding(healthBarWidth, 5), new DrawDelegateWithBounds(this.onDrawDurabilityBarImage))
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(statusTop + 20, 120).WithFixedPadding(healthBarWidth, 5), onDrawDurabilityBarImage)
                     .EndIf()
 
                 //LOW
-                    .AddDynamicCustomDraw(baseBoundsBackgroundBar, new DrawDelegateWithBounds(this.onDrawFuelBaseBarImage))
+                    .AddDynamicCustomDraw(baseBoundsBackgroundBar, onDrawFuelBaseBarImage)
                     .AddIf(OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) <= OwningEntity.UpdateMaxStoredEnergyCapByBattery())
                         .AddStaticText(CalcFuelTime(fronttimecolor, backtimecolor, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText(), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
                         .AddStaticText(CalcFuelTime(fronttimecolor, backtimecolor, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText(), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
@@ -167,17 +167,17 @@ namespace brirazo.src.client.dialog
                         .AddStaticText(CalcFuelTime(fronttimecolor, backtimecolor, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText().WithColor(ColorUtil.Hex2Doubles("#ff8484")), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
                     .EndIf()
                     .AddIf(OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) > 0)
-                    .AddDynamicCustomDraw(baseBoundsFuelBar, new DrawDelegateWithBounds(this.onDrawFuelBarImage))
+                    .AddDynamicCustomDraw(baseBoundsFuelBar, onDrawFuelBarImage)
                     .EndIf()
 
                 //DYNAMIC MACHINE IS CHARGED
                     .AddIf(OwningEntity.WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false) != true && !MachineInventory[OwningEntity.StorageVCM.InventorySlotFuel].Empty)
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(219, 113+38).WithFixedPadding(7, 40), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryGreenLight))
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, 40), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryGreenLight))
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(219, 113+38).WithFixedPadding(7, 40), onDrawCanRechargeBatteryGreenLight)
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, 40), onDrawCanRechargeBatteryGreenLight)
                     .EndIf()
                     .AddIf(OwningEntity.WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false) != true && OwningEntity.WatchedAttributes.GetInt("fuel-batterychargetimer_vcm", 0) <= (int)BatteryBarOverlayTimer)
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(219, 113+38).WithFixedPadding(7, rechargeCoverHeight), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryBlackCover))
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, rechargeCoverHeight), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryBlackCover))
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(219, 113+38).WithFixedPadding(7, rechargeCoverHeight), onDrawCanRechargeBatteryBlackCover)
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, rechargeCoverHeight), onDrawCanRechargeBatteryBlackCover)
                     .EndIf()
 
                 .EndChildElements();
@@ -227,33 +227,33 @@ namespace brirazo.src.client.dialog
                         .AddStaticText(Lang.Get("brirazo:gui-info"), CairoFont.WhiteDetailText().WithWeight(FontWeight.Bold), mainMenuTextElementBounds)
                         .AddInset(connectorBackgroundImageElementBounds, 2, 0.0f)
                         .AddStaticText(Lang.Get("brirazo:gui-assembly"), CairoFont.WhiteDetailText().WithWeight(FontWeight.Bold), infoTextElementBounds)
-                        .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotAssembly }, gridSlotElementBounds, "slot-assembly")
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(39, 220).WithFixedPadding(10, 18), new DrawDelegateWithBounds(this.onDrawSlotAssemblyRed))
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(104, 220).WithFixedPadding(41, 18), new DrawDelegateWithBounds(this.onDrawSlotAssemblyRed))
+                        .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotAssembly }, gridSlotElementBounds, "slot-assembly")
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(39, 220).WithFixedPadding(10, 18), onDrawSlotAssemblyRed)
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(104, 220).WithFixedPadding(41, 18), onDrawSlotAssemblyRed)
                         .AddDialogBG(slotAssemblyRedPlateBarBoundary, true, 1.0f)
                         .AddDialogBG(slotAssemblyGreenPlateBarBoundary, true, 1.0f)
 
                         //Mid Background Image
                         .AddInset(metalpulsatingswitchbackgroundImageElementBounds, 2, 0.0f)
                         .AddStaticText(Lang.Get("brirazo:gui-converttoitem"), CairoFont.WhiteDetailText().WithWeight(FontWeight.Bold), buttontextElementBounds)
-                        .AddSmallButton("     ", new ActionConsumable(this.OnConvertMachineToItem), ElementBounds.Fixed(tabPosHigher + 117, tabPosNoHigher + 62 + tabPos).WithFixedPadding(10.0, 10.0), EnumButtonStyle.Small, "button-converttoitem")
-                            .AddDynamicCustomDraw(ElementBounds.Fixed(tabPosHigher + 8 + 117, tabPosNoHigher + 68 + tabPos).WithFixedPadding(25, 25), new DrawDelegateWithBounds(this.onDrawIconConvertToItem))
+                        .AddSmallButton("     ", OnConvertMachineToItem, ElementBounds.Fixed(tabPosHigher + 117, tabPosNoHigher + 62 + tabPos).WithFixedPadding(10.0, 10.0), EnumButtonStyle.Small, "button-converttoitem")
+                            .AddDynamicCustomDraw(ElementBounds.Fixed(tabPosHigher + 8 + 117, tabPosNoHigher + 68 + tabPos).WithFixedPadding(25, 25), onDrawIconConvertToItem)
 
                         //right background Image
                         .AddInset(convertBackgroundImageElementBounds, 1, 0.0f)
                         .AddStaticText(Lang.Get("brirazo:gui-battery"), CairoFont.WhiteDetailText().WithWeight(FontWeight.Bold), convertTextElementBounds)
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(296, 76+30).WithFixedPadding(50, 50), new DrawDelegateWithBounds(this.onDrawCanRechargeBattery))
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(296, 76+30).WithFixedPadding(50, 50), onDrawCanRechargeBattery)
                         .AddStaticText(Lang.Get("brirazo:gui-totalfueltime"), CairoFont.WhiteDetailText(), ElementBounds.Fixed(pad+311, pad + 58, 90, 25))
                         .AddStaticText(Lang.Get("brirazo:gui-totalfueltime"), CairoFont.WhiteDetailText(), ElementBounds.Fixed(pad + 311, pad + 58, 90, 25))
-                        .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotFuel }, ignitionkeyslotElementBounds, "slot-fuel")
+                        .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotFuel }, ignitionkeyslotElementBounds, "slot-fuel")
                         .AddInset(infoBackgroundImageElementBounds, 2, 0.0f)
                         .AddStaticText(Lang.Get("brirazo:gui-locking"), CairoFont.WhiteDetailText().WithWeight(FontWeight.Bold), infoTextElementBoundsLocking)
                     //encase with secret locking button
                     .AddIf(OwningEntity.WatchedAttributes.GetBool("wa-machine-status-broken_vcm", false) != true && OwningEntity.WatchedAttributes.HasAttribute("wa-machine-status-owner_vcm"))
-                        .AddSmallButton(Lang.Get("     "), new ActionConsumable(this.OnToggleLocked), ElementBounds.Fixed(164, 144).WithFixedPadding(10.0, 10.0), EnumButtonStyle.Small, "button-locking")
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(225, 144).WithFixedPadding(41, 39), new DrawDelegateWithBounds(this.onDrawButtonBaseMetalImage))
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(205, 160).WithFixedPadding(41, 39), new DrawDelegateWithBounds(this.onDrawButtonConnectorMetalImage))
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(172, 150).WithFixedPadding(25, 25), new DrawDelegateWithBounds(this.onDrawIconLocked))
+                        .AddSmallButton(Lang.Get("     "), OnToggleLocked, ElementBounds.Fixed(164, 144).WithFixedPadding(10.0, 10.0), EnumButtonStyle.Small, "button-locking")
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(225, 144).WithFixedPadding(41, 39), onDrawButtonBaseMetalImage)
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(205, 160).WithFixedPadding(41, 39), onDrawButtonConnectorMetalImage)
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(172, 150).WithFixedPadding(25, 25), onDrawIconLocked)
                     .EndIf()
 
                     //info
@@ -362,7 +362,7 @@ namespace brirazo.src.client.dialog
                         .AddStaticText(CalcFuelTime("", "", OwningEntity.UpdateMaxStoredEnergyCapByBattery()), CairoFont.WhiteDetailText(), currentMaxFuelCapTextElementBounds)
 
 
-                        .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotFuel }, ignitionkeyslotElementBoundsWindow, "slot-fuel")
+                        .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotFuel }, ignitionkeyslotElementBoundsWindow, "slot-fuel")
 
                     .EndChildElements()
                     .Compose(true);
@@ -398,7 +398,7 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar(" ", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox1 }, ignitionkeyslotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox1 }, ignitionkeyslotElementBounds, "slot-storagecrate1")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
@@ -426,10 +426,10 @@ namespace brirazo.src.client.dialog
                         .AddDialogTitleBar(" ", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
                             .AddAutoSizeHoverText(Lang.Get("brirazo:gui-storageboxhovertext"), CairoFont.WhiteDetailText(), 200, gridSlotElementBounds)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox1 }, ignitionkeyslotElementBounds, "slot-storagecrate1")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox2 }, ignitionkeyslotElementBounds2, "slot-storagecrate2")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox3 }, ignitionkeyslotElementBounds3, "slot-storagecrate3")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox4 }, ignitionkeyslotElementBounds4, "slot-storagecrate4")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox1 }, ignitionkeyslotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox2 }, ignitionkeyslotElementBounds2, "slot-storagecrate2")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox3 }, ignitionkeyslotElementBounds3, "slot-storagecrate3")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox4 }, ignitionkeyslotElementBounds4, "slot-storagecrate4")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
@@ -453,7 +453,7 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar("Storage", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] {1,2,3,4,5,6,7,8}, gridSlotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] {1,2,3,4,5,6,7,8}, gridSlotElementBounds, "slot-storagecrate1")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
@@ -475,8 +475,8 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar("Storage", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 9, 10,11,12,13,14,15,16 }, gridSlotElementBounds2, "slot-storagecrate2")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 9, 10,11,12,13,14,15,16 }, gridSlotElementBounds2, "slot-storagecrate2")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
@@ -499,9 +499,9 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar("Storage", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 9, 10, 11, 12, 13, 14, 15, 16 }, gridSlotElementBounds2, "slot-storagecrate2")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 17, 18, 19, 20, 21, 22, 23, 24 }, gridSlotElementBounds3, "slot-storagecrate3")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 9, 10, 11, 12, 13, 14, 15, 16 }, gridSlotElementBounds2, "slot-storagecrate2")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 17, 18, 19, 20, 21, 22, 23, 24 }, gridSlotElementBounds3, "slot-storagecrate3")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
@@ -525,10 +525,10 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar("Storage", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 9, 10, 11, 12, 13, 14, 15, 16 }, gridSlotElementBounds2, "slot-storagecrate2")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 17, 18, 19, 20, 21, 22, 23, 24 }, gridSlotElementBounds3, "slot-storagecrate3")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 25, 26, 27, 28, 29, 30, 31, 32 }, gridSlotElementBounds4, "slot-storagecrate4")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 9, 10, 11, 12, 13, 14, 15, 16 }, gridSlotElementBounds2, "slot-storagecrate2")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 17, 18, 19, 20, 21, 22, 23, 24 }, gridSlotElementBounds3, "slot-storagecrate3")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 25, 26, 27, 28, 29, 30, 31, 32 }, gridSlotElementBounds4, "slot-storagecrate4")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
@@ -551,7 +551,7 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar("Storage", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[4] { 1, 2, 3, 4 }, gridSlotElementBounds, "slot-storagecarrier1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[4] { 1, 2, 3, 4 }, gridSlotElementBounds, "slot-storagecarrier1")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;

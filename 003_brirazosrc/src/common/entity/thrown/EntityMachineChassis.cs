@@ -99,10 +99,7 @@ namespace brirazo.src.common.entity.thrown
 					// trigger flag stays true, so the error repeats on every tick.
 					if (entityType == null)
 					{
-						World.Logger.Error("brirazo: No such entity - {0}", new object[]
-						{
-							newEntityCode
-						});
+						World.Logger.Error("brirazo: No such entity - {0}", newEntityCode);
 						if (World.Side == EnumAppSide.Client)
 						{
 							(World.Api as ICoreClientAPI)?.TriggerIngameError(this, "nosuchentity", "No such entity '{0}' loaded.");

@@ -205,10 +205,7 @@ namespace brirazo.src.common.entity.thrown
 				// With an unknown code, the error is logged and no machine is spawned.
 				if (type == null)
 				{
-					World.Logger.Error("brirazo: No such entity - {0}", new object[]
-					{
-						cType
-					});
+					World.Logger.Error("brirazo: No such entity - {0}", cType);
 					if (World.Side == EnumAppSide.Client)
 					{
 						(World.Api as ICoreClientAPI)?.TriggerIngameError(this, "nosuchentity", "No such entity '{0}' loaded.");
