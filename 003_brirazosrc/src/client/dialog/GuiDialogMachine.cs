@@ -1127,7 +1127,7 @@ namespace brirazo.src.client.dialog
         {
             string timeText;
             //for active battery calc 
-            if (!MachineInventory[0].Empty)
+            if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotFuel].Empty)
             {
                 TimeSpan ts = TimeSpan.FromSeconds(numberIn);
                 if (ts.TotalHours >= 1)

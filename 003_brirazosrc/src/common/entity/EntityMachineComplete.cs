@@ -684,60 +684,60 @@ namespace brirazo.src.common.entity
 					{
 						if (curitemType.Contains("darter"))
 						{
-							if (WA_MachineStatusTypeCurrent != 8) WA_MachineStatusTypeCurrent = 8;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.flyingdarter) WA_MachineStatusTypeCurrent = (int)EMachineType.flyingdarter;
 						}
 						if (curitemType.Contains("carrier"))
 						{
-							if (WA_MachineStatusTypeCurrent != 9) WA_MachineStatusTypeCurrent = 9;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.flyingcarrier) WA_MachineStatusTypeCurrent = (int)EMachineType.flyingcarrier;
 						}
 						if (curitemType.Contains("hauler"))
 						{
-							if (WA_MachineStatusTypeCurrent != 10) WA_MachineStatusTypeCurrent = 10;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.flyinghauler) WA_MachineStatusTypeCurrent = (int)EMachineType.flyinghauler;
 						}
 					}
 					if (curitemType.Contains("ground"))
 					{
 						if (curitemType.Contains("darter"))
 						{
-							if (WA_MachineStatusTypeCurrent != 5) WA_MachineStatusTypeCurrent = 5;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.grounddarter) WA_MachineStatusTypeCurrent = (int)EMachineType.grounddarter;
 						}
 						if (curitemType.Contains("carrier"))
 						{
-							if (WA_MachineStatusTypeCurrent != 6) WA_MachineStatusTypeCurrent = 6;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.groundcarrier) WA_MachineStatusTypeCurrent = (int)EMachineType.groundcarrier;
 						}
 						if (curitemType.Contains("hauler"))
 						{
-							if (WA_MachineStatusTypeCurrent != 7) WA_MachineStatusTypeCurrent = 7;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.groundhauler) WA_MachineStatusTypeCurrent = (int)EMachineType.groundhauler;
 						}
 					}
 					if (curitemType.Contains("sea"))
 					{
 						if (curitemType.Contains("darter"))
 						{
-							if (WA_MachineStatusTypeCurrent != 2) WA_MachineStatusTypeCurrent = 2;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.seadarter) WA_MachineStatusTypeCurrent = (int)EMachineType.seadarter;
 						}
 						if (curitemType.Contains("carrier"))
 						{
-							if (WA_MachineStatusTypeCurrent != 3) WA_MachineStatusTypeCurrent = 3;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.seacarrier) WA_MachineStatusTypeCurrent = (int)EMachineType.seacarrier;
 						}
 						if (curitemType.Contains("hauler"))
 						{
-							if (WA_MachineStatusTypeCurrent != 4) WA_MachineStatusTypeCurrent = 4;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.seahauler) WA_MachineStatusTypeCurrent = (int)EMachineType.seahauler;
 						}
 					}
 					if (curitemType.Contains("underwater"))
 					{
 						if (curitemType.Contains("darter"))
 						{
-							if (WA_MachineStatusTypeCurrent != 11) WA_MachineStatusTypeCurrent = 11;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.underwaterdarter) WA_MachineStatusTypeCurrent = (int)EMachineType.underwaterdarter;
 						}
 						if (curitemType.Contains("carrier"))
 						{
-							if (WA_MachineStatusTypeCurrent != 12) WA_MachineStatusTypeCurrent = 12;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.underwatercarrier) WA_MachineStatusTypeCurrent = (int)EMachineType.underwatercarrier;
 						}
 						if (curitemType.Contains("hauler"))
 						{
-							if (WA_MachineStatusTypeCurrent != 13) WA_MachineStatusTypeCurrent = 13;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.underwaterhauler) WA_MachineStatusTypeCurrent = (int)EMachineType.underwaterhauler;
 						}
 					}
 				}
@@ -745,12 +745,12 @@ namespace brirazo.src.common.entity
 				{
 					// Anything in the assembly slot that is not a temporal assembly falls back to
 					// type 1.
-					if (WA_MachineStatusTypeCurrent != 1) WA_MachineStatusTypeCurrent = 1;
+					if (WA_MachineStatusTypeCurrent != (int)EMachineType.basic) WA_MachineStatusTypeCurrent = (int)EMachineType.basic;
 				}
             }
             else
             {
-				if (WA_MachineStatusTypeCurrent != 1) WA_MachineStatusTypeCurrent = 1;
+				if (WA_MachineStatusTypeCurrent != (int)EMachineType.basic) WA_MachineStatusTypeCurrent = (int)EMachineType.basic;
 			}
 		}
 		private void NoTemporalAssemblyItemInSlotMachineShutdown()

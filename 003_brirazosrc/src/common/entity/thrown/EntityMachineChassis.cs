@@ -115,9 +115,9 @@ namespace brirazo.src.common.entity.thrown
 					// Pos is copied from ServerPos so both start equal before the first sync.
 					machine.Pos.SetFrom(machine.ServerPos);
 					machine.World = World;
-					// Event 1 is set on the spawned machine before spawning so it is present from
-					// the first tick.
-					machine.WatchedAttributes.SetInt("wa-eventtrigger-currentevent_vcm", 1);
+					// The first-spawned event is set on the spawned machine before spawning so it is
+					// present from the first tick.
+					machine.WatchedAttributes.SetInt("wa-eventtrigger-currentevent_vcm", (int)ETriggerEvents.firstspawned);
 					machine.WatchedAttributes.SetString("a-detailingkit-texturepanel_vcm", machinePanel);
 					machine.WatchedAttributes.SetString("a-detailingkit-texturemetal_vcm", machineMetal);
 					machine.WatchedAttributes.SetString("a-detailingkit-texturecloth_vcm", machineCloth);
