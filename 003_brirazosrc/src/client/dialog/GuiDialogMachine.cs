@@ -77,12 +77,12 @@ namespace brirazo.src.client.dialog
             // Without this clear, composers from an earlier layout would stay registered under
             // their keys next to the new one.
             ClearComposers();
-            if (OwningEntity.WatchedAttributes.GetBool("wa-machine-status-locked_vcm", false) && !IsInteractingPlayerNotOwner())
+            if (OwningEntity.WatchedAttributes.GetBool("wa-machine-status-locked_vcm", false) && !IsInteractingPlayerOwner())
             {
                 SetupDialogLockedNotOwner();
                 return;
             }
-            if (((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Empty)
+            if (MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly].Empty)
             {
                 SetupDialogNoAssembly();
                 return;
@@ -111,7 +111,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogMainOverlay()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -127,18 +126,18 @@ namespace brirazo.src.client.dialog
             // The health bar width is scaled into 48 units, which is 58 minus the margin of 10.
             // For example, 75 of 100 health gives 36. A maximum durability of 0 produces an
             // infinite or NaN width, because float division does not throw.
-            float width = (((float)curhealth / (float)OwningEntity.GetIntByTypeMaxDurability()) * (58 - healthbarmargin));
+            float healthBarWidth = (((float)curhealth / (float)OwningEntity.GetIntByTypeMaxDurability()) * (58 - healthbarmargin));
             // The charge bar is scaled to 55 units of the stored-energy cap. For example, a charge
             // of 300 with a cap of 600 gives 27.5. A charge above the cap gives a width above 55.
-            float width2 = ((float)OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) / OwningEntity.UpdateMaxStoredEnergyCapByBattery()) * 55f;
+            float chargeBarWidth = ((float)OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) / OwningEntity.UpdateMaxStoredEnergyCapByBattery()) * 55f;
             // The cover height is the recharge timer as a fraction of BatteryBarOverlayTimer,
             // times 20. For example, a timer of 10 with a scale of 19 gives about 10.5.
-            float width3 = ((float)OwningEntity.WatchedAttributes.GetInt("fuel-batterychargetimer_vcm", 0) / BatteryBarOverlayTimer) * 20;
+            float rechargeCoverHeight = ((float)OwningEntity.WatchedAttributes.GetInt("fuel-batterychargetimer_vcm", 0) / BatteryBarOverlayTimer) * 20;
 
             int xposition = -280;
             int yposition = 122 - 20 + 0;
-            string frontfueltimthe = "";
-            string backtimecolor1 = "";
+            string fronttimecolor = "";
+            string backtimecolor = "";
 
             ElementBounds healthtextBounds = ElementBounds.Fixed(statusTop + pad + 15 + 3, pad + 58 + 0 + 40, 200, 25);
             ElementBounds energytextBounds = ElementBounds.Fixed(statusTop + pad + 15, pad + 58 + 56, 200, 25);
@@ -146,7 +145,7 @@ namespace brirazo.src.client.dialog
             ElementBounds baseBoundsBackgroundBar = ElementBounds.Fixed(353 + xposition, 92 + yposition).WithFixedPadding(50, 5);
             // The fuel bar's padding is the width computed from charge, so the drawn bar grows
             // with charge. The base bar uses a fixed padding of 50.
-            ElementBounds baseBoundsFuelBar = ElementBounds.Fixed(353 + xposition, 92 + yposition).WithFixedPadding(width2, 5);
+            ElementBounds baseBoundsFuelBar = ElementBounds.Fixed(353 + xposition, 92 + yposition).WithFixedPadding(chargeBarWidth, 5);
             Composers["vc-machinedialog-main-overlay"] =
                 capi.Gui.CreateCompo("vc-machinedialog-main-overlay", DialogBoundsMain)
                 .BeginChildElements(backgroundImageElementBoundsParent)
@@ -154,31 +153,31 @@ namespace brirazo.src.client.dialog
                     .AddStaticText(Lang.Get("Health") + ": " + curhealth + "/" + OwningEntity.GetIntByTypeMaxDurability(), CairoFont.WhiteDetailText(), healthtextBounds)
                     .AddStaticText(Lang.Get("Health") + ": " + curhealth + "/" + OwningEntity.GetIntByTypeMaxDurability(), CairoFont.WhiteDetailText(), healthtextBounds)
                     .AddIf(OwningEntity.WatchedAttributes.GetInt("wa-systemdurability-healthcurrent_vcm", 0) > 0)
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(statusTop + 20, 120).WithFixedPadding(width, 5), new DrawDelegateWithBounds(this.onDrawDurabilityBarImage))
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(statusTop + 20, 120).WithFixedPadding(healthBarWidth, 5), onDrawDurabilityBarImage)
                     .EndIf()
 
                 //LOW
-                    .AddDynamicCustomDraw(baseBoundsBackgroundBar, new DrawDelegateWithBounds(this.onDrawFuelBaseBarImage))
+                    .AddDynamicCustomDraw(baseBoundsBackgroundBar, onDrawFuelBaseBarImage)
                     .AddIf(OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) <= OwningEntity.UpdateMaxStoredEnergyCapByBattery())
-                        .AddStaticText(CalcFuelTime(frontfueltimthe, backtimecolor1, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText(), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
-                        .AddStaticText(CalcFuelTime(frontfueltimthe, backtimecolor1, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText(), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
+                        .AddStaticText(CalcFuelTime(fronttimecolor, backtimecolor, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText(), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
+                        .AddStaticText(CalcFuelTime(fronttimecolor, backtimecolor, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText(), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
                     .EndIf()
                     .AddIf(OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) > OwningEntity.UpdateMaxStoredEnergyCapByBattery())
-                        .AddStaticText(CalcFuelTime(frontfueltimthe, backtimecolor1, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText().WithColor(ColorUtil.Hex2Doubles("#ff8484")), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
-                        .AddStaticText(CalcFuelTime(frontfueltimthe, backtimecolor1, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText().WithColor(ColorUtil.Hex2Doubles("#ff8484")), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
+                        .AddStaticText(CalcFuelTime(fronttimecolor, backtimecolor, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText().WithColor(ColorUtil.Hex2Doubles("#ff8484")), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
+                        .AddStaticText(CalcFuelTime(fronttimecolor, backtimecolor, OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0)), CairoFont.WhiteDetailText().WithColor(ColorUtil.Hex2Doubles("#ff8484")), ElementBounds.Fixed(357 + pad + CalcFuelTimePosition() + xposition, 77 + pad - 7 + yposition, 90, 25))
                     .EndIf()
                     .AddIf(OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0) > 0)
-                    .AddDynamicCustomDraw(baseBoundsFuelBar, new DrawDelegateWithBounds(this.onDrawFuelBarImage))
+                    .AddDynamicCustomDraw(baseBoundsFuelBar, onDrawFuelBarImage)
                     .EndIf()
 
                 //DYNAMIC MACHINE IS CHARGED
-                    .AddIf(OwningEntity.WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false) != true && !((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotFuel]).Empty)
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(219, 113+38).WithFixedPadding(7, 40), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryGreenLight))
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, 40), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryGreenLight))
+                    .AddIf(OwningEntity.WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false) != true && !MachineInventory[OwningEntity.StorageVCM.InventorySlotFuel].Empty)
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(219, 113+38).WithFixedPadding(7, 40), onDrawCanRechargeBatteryGreenLight)
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, 40), onDrawCanRechargeBatteryGreenLight)
                     .EndIf()
                     .AddIf(OwningEntity.WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false) != true && OwningEntity.WatchedAttributes.GetInt("fuel-batterychargetimer_vcm", 0) <= (int)BatteryBarOverlayTimer)
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(219, 113+38).WithFixedPadding(7, width3), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryBlackCover))
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, width3), new DrawDelegateWithBounds(this.onDrawCanRechargeBatteryBlackCover))
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(219, 113+38).WithFixedPadding(7, rechargeCoverHeight), onDrawCanRechargeBatteryBlackCover)
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(286, 113+38).WithFixedPadding(7, rechargeCoverHeight), onDrawCanRechargeBatteryBlackCover)
                     .EndIf()
 
                 .EndChildElements();
@@ -191,7 +190,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogNoAssembly()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -222,40 +220,40 @@ namespace brirazo.src.client.dialog
             Composers["vc-machinedialog-main"] =
                 capi.Gui.CreateCompo("vc-machinedialog-main", DialogBoundsMain)
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
-                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {obj1.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
+                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {OwningEntity.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
                     .BeginChildElements(backgroundImageElementBoundsParent)
                         //LEFT Background Image
                         .AddInset(leftColumnBackgroundImageElementBounds, 2, 0.0f)
                         .AddStaticText(Lang.Get("brirazo:gui-info"), CairoFont.WhiteDetailText().WithWeight(FontWeight.Bold), mainMenuTextElementBounds)
                         .AddInset(connectorBackgroundImageElementBounds, 2, 0.0f)
                         .AddStaticText(Lang.Get("brirazo:gui-assembly"), CairoFont.WhiteDetailText().WithWeight(FontWeight.Bold), infoTextElementBounds)
-                        .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotAssembly }, gridSlotElementBounds, "slot-assembly")
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(39, 220).WithFixedPadding(10, 18), new DrawDelegateWithBounds(this.onDrawSlotAssemblyRed))
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(104, 220).WithFixedPadding(41, 18), new DrawDelegateWithBounds(this.onDrawSlotAssemblyRed))
+                        .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotAssembly }, gridSlotElementBounds, "slot-assembly")
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(39, 220).WithFixedPadding(10, 18), onDrawSlotAssemblyRed)
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(104, 220).WithFixedPadding(41, 18), onDrawSlotAssemblyRed)
                         .AddDialogBG(slotAssemblyRedPlateBarBoundary, true, 1.0f)
                         .AddDialogBG(slotAssemblyGreenPlateBarBoundary, true, 1.0f)
 
                         //Mid Background Image
                         .AddInset(metalpulsatingswitchbackgroundImageElementBounds, 2, 0.0f)
                         .AddStaticText(Lang.Get("brirazo:gui-converttoitem"), CairoFont.WhiteDetailText().WithWeight(FontWeight.Bold), buttontextElementBounds)
-                        .AddSmallButton("     ", new ActionConsumable(this.OnConvertMachineToItem), ElementBounds.Fixed(tabPosHigher + 117, tabPosNoHigher + 62 + tabPos).WithFixedPadding(10.0, 10.0), EnumButtonStyle.Small, "button-converttoitem")
-                            .AddDynamicCustomDraw(ElementBounds.Fixed(tabPosHigher + 8 + 117, tabPosNoHigher + 68 + tabPos).WithFixedPadding(25, 25), new DrawDelegateWithBounds(this.onDrawIconConvertToItem))
+                        .AddSmallButton("     ", OnConvertMachineToItem, ElementBounds.Fixed(tabPosHigher + 117, tabPosNoHigher + 62 + tabPos).WithFixedPadding(10.0, 10.0), EnumButtonStyle.Small, "button-converttoitem")
+                            .AddDynamicCustomDraw(ElementBounds.Fixed(tabPosHigher + 8 + 117, tabPosNoHigher + 68 + tabPos).WithFixedPadding(25, 25), onDrawIconConvertToItem)
 
                         //right background Image
                         .AddInset(convertBackgroundImageElementBounds, 1, 0.0f)
                         .AddStaticText(Lang.Get("brirazo:gui-battery"), CairoFont.WhiteDetailText().WithWeight(FontWeight.Bold), convertTextElementBounds)
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(296, 76+30).WithFixedPadding(50, 50), new DrawDelegateWithBounds(this.onDrawCanRechargeBattery))
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(296, 76+30).WithFixedPadding(50, 50), onDrawCanRechargeBattery)
                         .AddStaticText(Lang.Get("brirazo:gui-totalfueltime"), CairoFont.WhiteDetailText(), ElementBounds.Fixed(pad+311, pad + 58, 90, 25))
                         .AddStaticText(Lang.Get("brirazo:gui-totalfueltime"), CairoFont.WhiteDetailText(), ElementBounds.Fixed(pad + 311, pad + 58, 90, 25))
-                        .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotFuel }, ignitionkeyslotElementBounds, "slot-fuel")
+                        .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotFuel }, ignitionkeyslotElementBounds, "slot-fuel")
                         .AddInset(infoBackgroundImageElementBounds, 2, 0.0f)
                         .AddStaticText(Lang.Get("brirazo:gui-locking"), CairoFont.WhiteDetailText().WithWeight(FontWeight.Bold), infoTextElementBoundsLocking)
                     //encase with secret locking button
                     .AddIf(OwningEntity.WatchedAttributes.GetBool("wa-machine-status-broken_vcm", false) != true && OwningEntity.WatchedAttributes.HasAttribute("wa-machine-status-owner_vcm"))
-                        .AddSmallButton(Lang.Get("     "), new ActionConsumable(this.OnToggleLocked), ElementBounds.Fixed(164, 144).WithFixedPadding(10.0, 10.0), EnumButtonStyle.Small, "button-locking")
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(225, 144).WithFixedPadding(41, 39), new DrawDelegateWithBounds(this.onDrawButtonBaseMetalImage))
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(205, 160).WithFixedPadding(41, 39), new DrawDelegateWithBounds(this.onDrawButtonConnectorMetalImage))
-                        .AddDynamicCustomDraw(ElementBounds.Fixed(172, 150).WithFixedPadding(25, 25), new DrawDelegateWithBounds(this.onDrawIconLocked))
+                        .AddSmallButton(Lang.Get("     "), OnToggleLocked, ElementBounds.Fixed(164, 144).WithFixedPadding(10.0, 10.0), EnumButtonStyle.Small, "button-locking")
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(225, 144).WithFixedPadding(41, 39), onDrawButtonBaseMetalImage)
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(205, 160).WithFixedPadding(41, 39), onDrawButtonConnectorMetalImage)
+                        .AddDynamicCustomDraw(ElementBounds.Fixed(172, 150).WithFixedPadding(25, 25), onDrawIconLocked)
                     .EndIf()
 
                     //info
@@ -267,7 +265,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogLockedNotOwner()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -293,7 +290,7 @@ namespace brirazo.src.client.dialog
             Composers["vc-machinedialog-main"] =
                 capi.Gui.CreateCompo("vc-machinedialog-main", DialogBoundsMain)
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
-                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {obj1.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
+                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {OwningEntity.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
                     .BeginChildElements(backgroundImageElementBoundsParent)
 
                         .AddInset(leftColumnBackgroundImageElementBounds, 2, 0.0f)
@@ -310,7 +307,6 @@ namespace brirazo.src.client.dialog
         /// </summary>
         private void SetupDialogMain()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -353,7 +349,7 @@ namespace brirazo.src.client.dialog
             Composers["vc-machinedialog-main"] =
                 capi.Gui.CreateCompo("vc-machinedialog-main", DialogBoundsMain)
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
-                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {obj1.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
+                    .AddDialogTitleBar(Lang.Get("brirazo:gui-machine") + " " + Lang.Get("brirazo:gui-menu") + $" | ID: {OwningEntity.EntityId}", OnTitleBarClose, CairoFont.WhiteSmallText().WithWeight(FontWeight.Bold))
                     .BeginChildElements(backgroundImageElementBoundsParent)
                         .AddStaticImage(new AssetLocation("brirazo:dialogs/mainmachinemenu.png"), inventoryBackgroundImageElementBounds, Operator.Over)
 
@@ -366,7 +362,7 @@ namespace brirazo.src.client.dialog
                         .AddStaticText(CalcFuelTime("", "", OwningEntity.UpdateMaxStoredEnergyCapByBattery()), CairoFont.WhiteDetailText(), currentMaxFuelCapTextElementBounds)
 
 
-                        .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotFuel }, ignitionkeyslotElementBoundsWindow, "slot-fuel")
+                        .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotFuel }, ignitionkeyslotElementBoundsWindow, "slot-fuel")
 
                     .EndChildElements()
                     .Compose(true);
@@ -374,7 +370,6 @@ namespace brirazo.src.client.dialog
         }
         private void SetupDialogStorageBoxCarrier()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -403,14 +398,13 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar(" ", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox1 }, ignitionkeyslotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox1 }, ignitionkeyslotElementBounds, "slot-storagecrate1")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
         }
         private void SetupDialogStorageBoxHauler()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             double infoSectionHeight = 84.0;
@@ -432,17 +426,16 @@ namespace brirazo.src.client.dialog
                         .AddDialogTitleBar(" ", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
                             .AddAutoSizeHoverText(Lang.Get("brirazo:gui-storageboxhovertext"), CairoFont.WhiteDetailText(), 200, gridSlotElementBounds)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox1 }, ignitionkeyslotElementBounds, "slot-storagecrate1")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox2 }, ignitionkeyslotElementBounds2, "slot-storagecrate2")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox3 }, ignitionkeyslotElementBounds3, "slot-storagecrate3")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox4 }, ignitionkeyslotElementBounds4, "slot-storagecrate4")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox1 }, ignitionkeyslotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox2 }, ignitionkeyslotElementBounds2, "slot-storagecrate2")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox3 }, ignitionkeyslotElementBounds3, "slot-storagecrate3")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 1, new int[1] { OwningEntity.StorageVCM.InventorySlotStorageBox4 }, ignitionkeyslotElementBounds4, "slot-storagecrate4")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
         }
         private void SetupDialogStorageBoxInventory1()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             ElementBounds backgroundImageElementBounds = ElementBounds.Fixed(25.0d, 24, 0, 0);
@@ -460,14 +453,13 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar("Storage", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] {1,2,3,4,5,6,7,8}, gridSlotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] {1,2,3,4,5,6,7,8}, gridSlotElementBounds, "slot-storagecrate1")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
         }
         private void SetupDialogStorageBoxInventory2()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             ElementBounds backgroundImageElementBounds = ElementBounds.Fixed(25.0d, 24, 0, 0);
@@ -483,15 +475,14 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar("Storage", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 9, 10,11,12,13,14,15,16 }, gridSlotElementBounds2, "slot-storagecrate2")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 9, 10,11,12,13,14,15,16 }, gridSlotElementBounds2, "slot-storagecrate2")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
         }
         private void SetupDialogStorageBoxInventory3()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             ElementBounds backgroundImageElementBounds = ElementBounds.Fixed(25.0d, 24, 0, 0);
@@ -508,16 +499,15 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar("Storage", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 9, 10, 11, 12, 13, 14, 15, 16 }, gridSlotElementBounds2, "slot-storagecrate2")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 17, 18, 19, 20, 21, 22, 23, 24 }, gridSlotElementBounds3, "slot-storagecrate3")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 9, 10, 11, 12, 13, 14, 15, 16 }, gridSlotElementBounds2, "slot-storagecrate2")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 17, 18, 19, 20, 21, 22, 23, 24 }, gridSlotElementBounds3, "slot-storagecrate3")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
         }
         private void SetupDialogStorageBoxInventory4()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             ElementBounds backgroundImageElementBounds = ElementBounds.Fixed(25.0d, 24, 0, 0);
@@ -535,17 +525,16 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar("Storage", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 9, 10, 11, 12, 13, 14, 15, 16 }, gridSlotElementBounds2, "slot-storagecrate2")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 17, 18, 19, 20, 21, 22, 23, 24 }, gridSlotElementBounds3, "slot-storagecrate3")
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[8] { 25, 26, 27, 28, 29, 30, 31, 32 }, gridSlotElementBounds4, "slot-storagecrate4")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 1, 2, 3, 4, 5, 6, 7, 8 }, gridSlotElementBounds, "slot-storagecrate1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 9, 10, 11, 12, 13, 14, 15, 16 }, gridSlotElementBounds2, "slot-storagecrate2")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 17, 18, 19, 20, 21, 22, 23, 24 }, gridSlotElementBounds3, "slot-storagecrate3")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[8] { 25, 26, 27, 28, 29, 30, 31, 32 }, gridSlotElementBounds4, "slot-storagecrate4")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
         }
         private void SetupDialogStorageCarrierInventory()
         {
-            EntityMachineComplete obj1 = OwningEntity;
             double pad = GuiElementItemSlotGridBase.unscaledSlotPadding;
             double testOrigHight = 20.0 + pad;
             ElementBounds backgroundImageElementBounds = ElementBounds.Fixed(25.0d, 24, 0, 0);
@@ -562,7 +551,7 @@ namespace brirazo.src.client.dialog
                     .AddShadedDialogBG(backgroundImageElementBoundsParent, true)
                         .AddDialogTitleBar("Storage", OnTitleBarClose, CairoFont.WhiteDetailText())
                         .BeginChildElements(backgroundImageElementBoundsParent)
-                            .AddItemSlotGrid(MachineInventory, new Action<object>(this.DoSendPacket), 8, new int[4] { 1, 2, 3, 4 }, gridSlotElementBounds, "slot-storagecarrier1")
+                            .AddItemSlotGrid(MachineInventory, DoSendPacket, 8, new int[4] { 1, 2, 3, 4 }, gridSlotElementBounds, "slot-storagecarrier1")
                         .EndChildElements()
                         .Compose(true);
             lastRedrawMs = capi.ElapsedMilliseconds;
@@ -574,9 +563,9 @@ namespace brirazo.src.client.dialog
         /// </summary>
         private void OnInventorySlotModified(int slotid)
         {
-            if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Empty)
+            if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly].Empty)
             {
-                string itemname = ((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Itemstack.Item.Code.Path;
+                string itemname = MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly].Itemstack.Item.Code.Path;
                 // A path containing both words ends up as hauler, because the second test runs
                 // last and clears the carrier flag.
                 if (itemname.Contains("carrier") && ItemslotHasCarrier == false)
@@ -609,13 +598,13 @@ namespace brirazo.src.client.dialog
             // The dialog closes itself every frame unless the check below returns true, which
             // happens only when the machine has an owner attribute and it matches this player's
             // UID. A machine with no owner attribute therefore closes the dialog as well.
-            if(IsInteractingPlayerNotOwner() != true) { TryClose(); }
+            if(IsInteractingPlayerOwner() != true) { TryClose(); }
             int storageScreensBefore = StorageScreensShown();
             // The same carrier/hauler detection as OnInventorySlotModified runs here every frame.
             // Both places must be kept in step if the item naming changes.
-            if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Empty)
+            if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly].Empty)
             {
-                string itemname = ((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly]).Itemstack.Item.Code.Path;
+                string itemname = MachineInventory[OwningEntity.StorageVCM.InventorySlotAssembly].Itemstack.Item.Code.Path;
                 if (itemname.Contains("carrier") && ItemslotHasCarrier == false)
                 {
                     ItemslotHasCarrier = true;
@@ -631,10 +620,10 @@ namespace brirazo.src.client.dialog
                 // ShouldShowInventoryN flag to match, or none when the count is 0. For example,
                 // boxes 1 and 3 filled give a count of 2, which sets only ShouldShowInventory2.
                 int NumberInventoryNotEmpty = 0;
-                if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox1]).Empty) { NumberInventoryNotEmpty++; }
-                if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox2]).Empty) { NumberInventoryNotEmpty++; }
-                if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox3]).Empty) { NumberInventoryNotEmpty++; }
-                if (!((ItemSlot)MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox4]).Empty) { NumberInventoryNotEmpty++; }
+                if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox1].Empty) { NumberInventoryNotEmpty++; }
+                if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox2].Empty) { NumberInventoryNotEmpty++; }
+                if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox3].Empty) { NumberInventoryNotEmpty++; }
+                if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotStorageBox4].Empty) { NumberInventoryNotEmpty++; }
                 // The thresholds are tested from highest to lowest, so the first matching branch
                 // wins and exactly one flag stays true.
                 if (NumberInventoryNotEmpty >= 4) 
@@ -1106,28 +1095,28 @@ namespace brirazo.src.client.dialog
         /// </summary>
         private int CalcFuelTimePosition()
         {
-            int yesss;
+            int offset;
             int time = OwningEntity.WatchedAttributes.GetInt("fuel-batterycharge_vcm", 0);
             // A negative charge gives negative TimeSpan components. None of the tests below pass
             // then, so the widest offset, 36, is used.
             TimeSpan ts = TimeSpan.FromSeconds(time);
             if(ts.TotalHours >= 1)
             {
-                yesss = 003;
+                offset = 003;
             } else if (ts.Minutes > 0)
             {
-                yesss = 016;
+                offset = 016;
             }
             else if (ts.Seconds > 0)
             {
-                yesss = 032;
+                offset = 032;
             }
             else
             {
-                yesss = 036;
+                offset = 036;
             }
 
-            return yesss;
+            return offset;
         }
         /// <summary>
         /// Formats seconds as "hh h:mm m:ss s", "mm m:ss s" or "ss s" depending on the largest
@@ -1136,81 +1125,77 @@ namespace brirazo.src.client.dialog
         /// </summary>
         private string CalcFuelTime(string fronttimecolor1In, string backtimecolor1In, int numberIn)
         {
-            string firstTime1;
+            string timeText;
             //for active battery calc 
-            if (!((ItemSlot)MachineInventory[0]).Empty)
+            if (!MachineInventory[OwningEntity.StorageVCM.InventorySlotFuel].Empty)
             {
-                int time = numberIn;
-                TimeSpan ts = TimeSpan.FromSeconds(time);
+                TimeSpan ts = TimeSpan.FromSeconds(numberIn);
                 if (ts.TotalHours >= 1)
                 {
-                    firstTime1 = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
+                    timeText = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
                 }
                 else if (ts.Minutes > 0)
                 {
-                    firstTime1 = string.Format("{0:D2}m:{1:D2}s", ts.Minutes, ts.Seconds);
+                    timeText = string.Format("{0:D2}m:{1:D2}s", ts.Minutes, ts.Seconds);
                 }
                 else
                 {
-                    firstTime1 = string.Format("{0:D2}s", ts.Seconds);
+                    timeText = string.Format("{0:D2}s", ts.Seconds);
                 }
             }
             else //for no battery setting
             {
-                int time = numberIn;
-                TimeSpan ts = TimeSpan.FromSeconds(time);
+                TimeSpan ts = TimeSpan.FromSeconds(numberIn);
                 if (ts.TotalHours >= 1)
                 {
-                    firstTime1 = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
+                    timeText = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
                 }
                 else if (ts.Minutes > 0)
                 {
-                    firstTime1 = string.Format("{0:D2}m:{1:D2}s", ts.Minutes, ts.Seconds);
+                    timeText = string.Format("{0:D2}m:{1:D2}s", ts.Minutes, ts.Seconds);
                 }
                 else
                 {
-                    firstTime1 = string.Format("{0:D2}s", ts.Seconds);
+                    timeText = string.Format("{0:D2}s", ts.Seconds);
                 }
             }
 
 
             // Zero formats as "00s" and is shown as "---".
-            if (firstTime1 == "00s")
+            if (timeText == "00s")
             {
-                firstTime1 = $"---";
+                timeText = $"---";
             }
-            return firstTime1;
+            return timeText;
         }
         private int CalcFuelMaxTimePosition(int numberIn)
         {
-            int yesss;
-            int time = numberIn;
-            TimeSpan ts = TimeSpan.FromSeconds(time);
+            int offset;
+            TimeSpan ts = TimeSpan.FromSeconds(numberIn);
             if (ts.TotalHours >= 1)
             {
-                yesss = 003;
+                offset = 003;
             }
             else if (ts.Minutes > 0)
             {
-                yesss = 016;
+                offset = 016;
             }
             else if (ts.Seconds > 0)
             {
-                yesss = 032;
+                offset = 032;
             }
             else
             {
-                yesss = 036;
+                offset = 036;
             }
 
-            return yesss;
+            return offset;
         }
         /// <summary>
         /// Returns true only when the owner attribute exists and equals the interacting player's
-        /// UID. Despite the name, true means this player is the owner. The frame handler closes the
-        /// dialog on false.
+        /// UID. The frame handler closes the dialog on false.
         /// </summary>
-        private bool IsInteractingPlayerNotOwner()
+        private bool IsInteractingPlayerOwner()
         {
             bool res = false;
 

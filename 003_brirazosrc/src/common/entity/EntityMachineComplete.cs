@@ -63,7 +63,7 @@ namespace brirazo.src.common.entity
 			StorageVCM = new SystemStorage(this, StorageSlots, this.EntityId, this.Api);
 		}
 		public override float MaterialDensity { get { return 100; } }
-		private BlockPos plrpos = new BlockPos(0);
+		private BlockPos machinePos = new BlockPos(0);
 		//#################################################################
 		//#################################################################
 		public override void Initialize(EntityProperties properties, ICoreAPI api, long InChunkIndex3d)
@@ -226,7 +226,7 @@ namespace brirazo.src.common.entity
 						// attribute exists, so the first player to mount keeps it.
 						if (!WatchedAttributes.HasAttribute("wa-machine-status-owner_vcm"))
 						{
-							this.NoCreatorAssignedFirstMounted((EntityPlayer)vSeat.Passenger);
+							this.NoCreatorAssignedFirstMounted(masterPlayerPassenger);
 						}
 					}
 					if (this.Api.Side == EnumAppSide.Client)
@@ -266,7 +266,7 @@ namespace brirazo.src.common.entity
 			{
 				// Non-player interactors give -1 here and return at once. Box indices are shifted
 				// down by one before the accessory slot lookup.
-				int selectionBoxIndex = ((byEntity as EntityPlayer)!).EntitySelection?.SelectionBoxIndex ?? -1;
+				int selectionBoxIndex = (byEntity as EntityPlayer).EntitySelection?.SelectionBoxIndex ?? -1;
 				if (selectionBoxIndex <= 0)
 				{
 					return;
@@ -283,9 +283,9 @@ namespace brirazo.src.common.entity
 					// denial message.
 					if (slotItem.Inventory.GetSlotId(slotItem) == RideableAccessoriesSlotLockingSlot)
 					{
-                        if (byEntity! is EntityPlayer)
+                        if (byEntity is EntityPlayer)
 						{
-							var entityplayer = byEntity.World.PlayerByUid((byEntity as EntityPlayer)!.PlayerUID);
+							var entityplayer = byEntity.World.PlayerByUid((byEntity as EntityPlayer).PlayerUID);
 							if (!WatchedAttributes.GetString("wa-machine-status-owner_vcm", "noowner").Equals(entityplayer.PlayerUID))
 							{
 								if (byEntity.World.Side.IsServer()) byEntity.World.PlaySoundAt(new AssetLocation("game:sounds/thud"), this.SidedPos.XYZ.X, this.SidedPos.XYZ.Y, this.SidedPos.XYZ.Z, null, false, 16f, 1.0f);
@@ -302,9 +302,9 @@ namespace brirazo.src.common.entity
 						{
 							if (slotItem.Itemstack.Collectible.Code.Path.Contains("-ridingseat"))
 							{
-								if (byEntity! is EntityPlayer)
+								if (byEntity is EntityPlayer)
 								{
-									if (!(byEntity as EntityPlayer)!.Controls.CtrlKey)
+									if (!(byEntity as EntityPlayer).Controls.CtrlKey)
 									{
 										base.OnInteract(byEntity, itemslot, hitPosition, mode);
 										return;
@@ -319,9 +319,9 @@ namespace brirazo.src.common.entity
 			// owner.
 			if (WatchedAttributes.GetBool("wa-machine-status-locked_vcm", false))
 			{
-				if (byEntity! is EntityPlayer)
+				if (byEntity is EntityPlayer)
 				{
-					var entityplayer = byEntity.World.PlayerByUid((byEntity as EntityPlayer)!.PlayerUID);
+					var entityplayer = byEntity.World.PlayerByUid((byEntity as EntityPlayer).PlayerUID);
 					if (!WatchedAttributes.GetString("wa-machine-status-owner_vcm", "noowner").Equals(entityplayer.PlayerUID))
 					{
 						byEntity.World.PlaySoundAt(new AssetLocation("game:sounds/thud"), this.SidedPos.XYZ.X, this.SidedPos.XYZ.Y, this.SidedPos.XYZ.Z, null, false, 16f, 1.0f);
@@ -344,9 +344,9 @@ namespace brirazo.src.common.entity
 					float dmg = (itemslot.Itemstack == null) ? 0.5f : itemslot.Itemstack.Collectible.GetAttackPower(itemslot.Itemstack);
 					int dmgTier = (itemslot.Itemstack == null) ? 0 : itemslot.Itemstack.Collectible.ToolTier;
 					dmg *= byEntity.Stats.GetBlended("meleeWeaponsDamage");
-					if (((TreeAttribute)this.Attributes).GetBool("isMechanical", false)) dmg *= byEntity.Stats.GetBlended("mechanicalsDamage");
-					var plr = (IPlayer)null;
-					if (byEntity! is EntityPlayer)
+					if (this.Attributes.GetBool("isMechanical", false)) dmg *= byEntity.Stats.GetBlended("mechanicalsDamage");
+					IPlayer plr = null;
+					if (byEntity is EntityPlayer)
                     {
 						if (!IsActivityRunning("invulnerable"))
                         {
@@ -385,7 +385,7 @@ namespace brirazo.src.common.entity
 					}
 					var dmgsource = new DamageSource()
 					{
-						Source = (((byEntity as EntityPlayer)!).Player == null) ? EnumDamageSource.Entity : EnumDamageSource.Player,
+						Source = ((byEntity as EntityPlayer).Player == null) ? EnumDamageSource.Entity : EnumDamageSource.Player,
 						SourceEntity = byEntity,
 						Type = EnumDamageType.BluntAttack,
 						HitPosition = hitPosition,
@@ -425,7 +425,7 @@ namespace brirazo.src.common.entity
 						if (byEntity is EntityPlayer)
 						{
 							if (WatchedAttributes.GetBool("wa-machine-status-locked_vcm", false)
-							&& !(byEntity as EntityPlayer)!.PlayerUID.Equals(WatchedAttributes.GetString("wa-machine-status-owner_vcm")))
+							&& !(byEntity as EntityPlayer).PlayerUID.Equals(WatchedAttributes.GetString("wa-machine-status-owner_vcm")))
 							{
 								NetworkHandler.clientChannel.SendPacket(new NetworkMessageSendMessgeToPlayer()
 								{
@@ -558,8 +558,7 @@ namespace brirazo.src.common.entity
 		}
 		public override string GetInfoText()
 		{
-			var text = base.GetInfoText() + "\n" + OverheadDisplayInfo.GetCompleteMachineInfoText(this);
-			return text;
+			return base.GetInfoText() + "\n" + OverheadDisplayInfo.GetCompleteMachineInfoText(this);
 		}
 		public override void CloseOutOfGUI()
 		{
@@ -593,8 +592,7 @@ namespace brirazo.src.common.entity
         }
         public override int MachineType()
         {
-            int result = WA_MachineStatusTypeCurrent;
-            return result;
+            return WA_MachineStatusTypeCurrent;
         }
 		public override bool IsGroundMachineTooLow()
 		{
@@ -637,8 +635,7 @@ namespace brirazo.src.common.entity
 		}
 		public Block FindBlockUnderEntity(Entity parEntity, int pointonhitboxX, int pointonhitboxY, int pointonhitboxZ)
 		{
-			Block currentblock = parEntity.World.BlockAccessor.GetBlock(new BlockPos(this.SidedPos.XYZInt.X + pointonhitboxX, this.SidedPos.XYZInt.Y + pointonhitboxY, this.SidedPos.XYZInt.Z + pointonhitboxZ, 0));
-			return currentblock;
+			return parEntity.World.BlockAccessor.GetBlock(new BlockPos(this.SidedPos.XYZInt.X + pointonhitboxX, this.SidedPos.XYZInt.Y + pointonhitboxY, this.SidedPos.XYZInt.Z + pointonhitboxZ, 0));
 		}
 		public override bool IsSeaMachineBelowAir()
 		{
@@ -687,60 +684,60 @@ namespace brirazo.src.common.entity
 					{
 						if (curitemType.Contains("darter"))
 						{
-							if (WA_MachineStatusTypeCurrent != 8) WA_MachineStatusTypeCurrent = 8;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.flyingdarter) WA_MachineStatusTypeCurrent = (int)EMachineType.flyingdarter;
 						}
 						if (curitemType.Contains("carrier"))
 						{
-							if (WA_MachineStatusTypeCurrent != 9) WA_MachineStatusTypeCurrent = 9;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.flyingcarrier) WA_MachineStatusTypeCurrent = (int)EMachineType.flyingcarrier;
 						}
 						if (curitemType.Contains("hauler"))
 						{
-							if (WA_MachineStatusTypeCurrent != 10) WA_MachineStatusTypeCurrent = 10;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.flyinghauler) WA_MachineStatusTypeCurrent = (int)EMachineType.flyinghauler;
 						}
 					}
 					if (curitemType.Contains("ground"))
 					{
 						if (curitemType.Contains("darter"))
 						{
-							if (WA_MachineStatusTypeCurrent != 5) WA_MachineStatusTypeCurrent = 5;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.grounddarter) WA_MachineStatusTypeCurrent = (int)EMachineType.grounddarter;
 						}
 						if (curitemType.Contains("carrier"))
 						{
-							if (WA_MachineStatusTypeCurrent != 6) WA_MachineStatusTypeCurrent = 6;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.groundcarrier) WA_MachineStatusTypeCurrent = (int)EMachineType.groundcarrier;
 						}
 						if (curitemType.Contains("hauler"))
 						{
-							if (WA_MachineStatusTypeCurrent != 7) WA_MachineStatusTypeCurrent = 7;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.groundhauler) WA_MachineStatusTypeCurrent = (int)EMachineType.groundhauler;
 						}
 					}
 					if (curitemType.Contains("sea"))
 					{
 						if (curitemType.Contains("darter"))
 						{
-							if (WA_MachineStatusTypeCurrent != 2) WA_MachineStatusTypeCurrent = 2;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.seadarter) WA_MachineStatusTypeCurrent = (int)EMachineType.seadarter;
 						}
 						if (curitemType.Contains("carrier"))
 						{
-							if (WA_MachineStatusTypeCurrent != 3) WA_MachineStatusTypeCurrent = 3;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.seacarrier) WA_MachineStatusTypeCurrent = (int)EMachineType.seacarrier;
 						}
 						if (curitemType.Contains("hauler"))
 						{
-							if (WA_MachineStatusTypeCurrent != 4) WA_MachineStatusTypeCurrent = 4;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.seahauler) WA_MachineStatusTypeCurrent = (int)EMachineType.seahauler;
 						}
 					}
 					if (curitemType.Contains("underwater"))
 					{
 						if (curitemType.Contains("darter"))
 						{
-							if (WA_MachineStatusTypeCurrent != 11) WA_MachineStatusTypeCurrent = 11;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.underwaterdarter) WA_MachineStatusTypeCurrent = (int)EMachineType.underwaterdarter;
 						}
 						if (curitemType.Contains("carrier"))
 						{
-							if (WA_MachineStatusTypeCurrent != 12) WA_MachineStatusTypeCurrent = 12;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.underwatercarrier) WA_MachineStatusTypeCurrent = (int)EMachineType.underwatercarrier;
 						}
 						if (curitemType.Contains("hauler"))
 						{
-							if (WA_MachineStatusTypeCurrent != 13) WA_MachineStatusTypeCurrent = 13;
+							if (WA_MachineStatusTypeCurrent != (int)EMachineType.underwaterhauler) WA_MachineStatusTypeCurrent = (int)EMachineType.underwaterhauler;
 						}
 					}
 				}
@@ -748,12 +745,12 @@ namespace brirazo.src.common.entity
 				{
 					// Anything in the assembly slot that is not a temporal assembly falls back to
 					// type 1.
-					if (WA_MachineStatusTypeCurrent != 1) WA_MachineStatusTypeCurrent = 1;
+					if (WA_MachineStatusTypeCurrent != (int)EMachineType.basic) WA_MachineStatusTypeCurrent = (int)EMachineType.basic;
 				}
             }
             else
             {
-				if (WA_MachineStatusTypeCurrent != 1) WA_MachineStatusTypeCurrent = 1;
+				if (WA_MachineStatusTypeCurrent != (int)EMachineType.basic) WA_MachineStatusTypeCurrent = (int)EMachineType.basic;
 			}
 		}
 		private void NoTemporalAssemblyItemInSlotMachineShutdown()
@@ -933,7 +930,6 @@ namespace brirazo.src.common.entity
 			var allseats = seatable.Seats;
 			for (int i = 0; i < allseats.Length; i++)
 			{
-				var vSeat = allseats[i] as EntityMountableSeat;
 				if (allseats[i].Passenger != null)
 				{
 					if (allseats[i].Passenger is EntityAgent)
@@ -963,7 +959,7 @@ namespace brirazo.src.common.entity
 		}
 		private void CheckRechargeFromMachineRechargerBlock()
 		{
-			plrpos.Set((int)this.SidedPos.X, (int)this.SidedPos.Y, (int)this.SidedPos.Z);
+			machinePos.Set((int)this.SidedPos.X, (int)this.SidedPos.Y, (int)this.SidedPos.Z);
 			if (World.Api.Side == EnumAppSide.Server)
 			{
 				// Charging happens only while the machine is powered off. Powering on, or leaving
@@ -971,12 +967,12 @@ namespace brirazo.src.common.entity
 				if (!WatchedAttributes.GetBool("wa-machine-status-powered_vcm", false))
 				{
 					bool chargerInReach = false;
-					var room = World.Api.ModLoader.GetModSystem<RoomRegistry>().GetRoomForPosition(plrpos);
+					var room = World.Api.ModLoader.GetModSystem<RoomRegistry>().GetRoomForPosition(machinePos);
 					// Chargers are searched in a 5x5x5 box centred on the machine's block.
-					BlockPos plrpos1 = plrpos.AddCopy(-2, -2, -2);
-					BlockPos plrpos2 = plrpos.AddCopy(2, 2, 2);
+					BlockPos searchFrom = machinePos.AddCopy(-2, -2, -2);
+					BlockPos searchTo = machinePos.AddCopy(2, 2, 2);
 					this.blockAccess.Begin();
-					this.blockAccess.WalkBlocks(plrpos1, plrpos2, delegate (Block block, int x, int y, int z)
+					this.blockAccess.WalkBlocks(searchFrom, searchTo, delegate (Block block, int x, int y, int z)
 					{
 						if (block is BlockMachineChargerVM)
 						{
@@ -1059,23 +1055,21 @@ namespace brirazo.src.common.entity
 		}
 		private void RunNewAnimation(string animIn, float speedIn)
 		{
-			string code = animIn;
-			float speed = speedIn;
-			animMeta = Properties.Client.Animations.FirstOrDefault((AnimationMetaData meta) => meta.Code == code);
+			animMeta = Properties.Client.Animations.FirstOrDefault((AnimationMetaData meta) => meta.Code == animIn);
 			if (animMeta != null)
 			{
 				// The shared metadata is cloned so that changing the speed does not alter the
 				// entity type's animation definition.
 				animMeta = animMeta.Clone();
-				animMeta.AnimationSpeed = speed;
+				animMeta.AnimationSpeed = speedIn;
 			}
 			else
 			{
 				animMeta = new AnimationMetaData
 				{
-					Code = code,
-					Animation = code,
-					AnimationSpeed = speed
+					Code = animIn,
+					Animation = animIn,
+					AnimationSpeed = speedIn
 				}.Init();
 				animMeta.EaseInSpeed = 1f;
 				animMeta.EaseOutSpeed = 1f;

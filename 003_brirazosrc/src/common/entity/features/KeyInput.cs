@@ -85,11 +85,11 @@ namespace brirazo.src.common.entity.features
             // Seat 0 is the driver; indexing seat 1 requires the machine to have at least two
             // seats, or this throws.
             EntityMountableSeat driverSeat = seats[0] as EntityMountableSeat;
-            EntityMountableSeat driverSeat1 = seats[1] as EntityMountableSeat;
+            EntityMountableSeat secondSeat = seats[1] as EntityMountableSeat;
             /// check movement key bind kinetics //
-            if ((driverSeat as EntitySeat).Passenger is EntityPlayer)
+            if (driverSeat.Passenger is EntityPlayer)
             {
-                if ((driverSeat as EntitySeat).Passenger == playerIn)
+                if (driverSeat.Passenger == playerIn)
                 {
                     // Same test as CurrentKeyPressed, written out inline.
                     if (capi.Input.KeyboardKeyState[capi.Input.HotKeys["hotkey-moveforward_vcm"].CurrentMapping.KeyCode])
